@@ -1,0 +1,13 @@
+/*
+ * Delegate for reporting progress on an id, with a callback that receives a bool result.
+ */
+using System;
+using GooglePlayGames.OurUtils;
+using GooglePlayGames.BasicApi;
+
+namespace GooglePlayGames
+{
+			internal delegate void ReportProgress (string id,
+		                                       double progress,
+		                                       System.Action<bool> callback);
+}

@@ -1,0 +1,10 @@
+using MideTra.Math;
+
+namespace Game.Services.Settings
+{
+	public class PrestigeSettings
+	{
+		public StepFunctionMapper populationcontrib;
+		public float penaltydecay;
+	}
+}

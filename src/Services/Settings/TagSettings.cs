@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Game.Services.Settings
+{
+	public class TagSettings
+	{
+		public Dictionary<string, float> all = new Dictionary<string, float>();
+	}
+}

@@ -1,0 +1,20 @@
+/*
+ * Names the range kinds. TOTAL equals 7, the number of kinds before it.
+ */
+using Game.Services;
+using UnityEngine;
+
+namespace Game.Session.Board
+{
+	public enum RangeType
+	{
+		Nav,
+		UtilWater,
+		UtilGas,
+		UtilPower,
+		UtilPhone,
+		UtilCable,
+		UtilHVAC,
+		TOTAL
+	}
+}

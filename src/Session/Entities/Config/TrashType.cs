@@ -1,0 +1,12 @@
+/*
+ * Trash kinds; TOTAL is 2, the count of the real kinds listed before it.
+ */
+namespace Game.Session.Entities.Config
+{
+    public enum TrashType
+    {
+        Trash,
+        Recycling,
+        TOTAL,
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+using Game.Systems.Tools;
+using Game.Systems.Events;
+
+using Game.Session.Sim;
+using Game.Session.History;
+using Game.Session.Board;
+using Game.Session.Entities;
+
+namespace Game.Session.Quests {
+	// Goal is completed when there are at least X floor tiles built in the current facility
+	public class GoalCountFloorTiles : BaseGoal {
+
+		// Parameters of the goal
+		// There are no parameters
+		
+		public GoalCountFloorTiles() {
+			
+		}
+
+		public override void OnAdded() {
+			Game.ctx.board.space.onBuildingStatsChanged.Add(OnBuildingChanged);
+			RecountUnits(true);
+		}
+
+		public override void OnRemoved() {
+			Game.ctx.board.space.onBuildingStatsChanged.Remove(OnBuildingChanged);
+		}
+
+		// event handlers ..................
+
+		private void OnBuildingChanged() {
+			RecountUnits(false);
+		}
+
+		// core ............................
+
+		private void RecountUnits(bool startup) {
+			int trueValue = Game.ctx.board.space.stats.floorTiles;
+			RegisterProgress(trueValue, startup);
+		}
+
+	}
+
+}

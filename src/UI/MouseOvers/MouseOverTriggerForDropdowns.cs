@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+
+namespace Game.UI.MouseOvers
+{
+    public class MouseOverTriggerForDropdowns : MouseOverTrigger
+    {
+        
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Report cell that supplies its text through GetText.
+ */
+namespace Game.UI.Session.Ada
+{
+    internal interface IReportCell
+    {
+        string GetText();
+    }
+}

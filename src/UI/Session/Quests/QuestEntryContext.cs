@@ -1,0 +1,18 @@
+using Game.Services.Settings;
+using Game.Services.Platform;
+using Game.UI.Popups;
+using Game.UI.Profiles;
+using Game.UI.v3_2;
+using Game.Util;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine;
+using QuestService = Game.Services.Quest;
+using Logger = Game.Services.Logger;
+
+namespace Game.UI.Session.Quests {
+    public class QuestEntryContext : MonoBehaviour {
+        public bool locked;
+        public QuestDefinition def;
+    }
+}
