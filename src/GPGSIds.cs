@@ -1,4 +1,3 @@
-using Assets.Code.Managers;
 using Com.Google.Android.Gms.Common.Api;
 using Com.Google.Android.Gms.Games.Achievement;
 using Com.Google.Android.Gms.Games.Stats;

@@ -3,7 +3,6 @@ using Game.Screens;
 using Game.Services;
 using Game.Services.Settings;
 using Game.Session;
-using Game.Session.Agents;
 using Game.Util;
 using System;
 using UnityEngine;

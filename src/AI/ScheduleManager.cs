@@ -1,6 +1,4 @@
 using Game.CameraUtil;
-using Game.Model;
-using Game.Schemas;
 using Game.Systems;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,9 +7,6 @@ using Game.Services.Settings;
 using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.Session.Entities.Data;
-using Game.Session.Agents;
-using Game.Session.Agents.Need;
-using Game.View.TileMap;
 using Game.Services;
 using Game.Session.Entities.Config;
 using Game.Session.Sim;

@@ -2,10 +2,7 @@
  * Separates layout pieces into ordinary layout, grime and border pieces. The ordinary piece is 0,
  * so it is the default.
  */
-using Game.Loader;
 using Game.Services;
-using Game.Services.Deploy;
-using Game.Services.Localize;
 using Game.Services.Settings;
 using Game.Session.Assets;
 using UnityEngine;

@@ -18,7 +18,6 @@ using Game.Services.Screens;
 using Game.Services.Settings;
 using Game.Systems;
 using Game.Util;
-using Logger;
 using UnityEngine;
 
 namespace Game.Services

@@ -1,7 +1,6 @@
 /*
  * Declares an object that writes its state into a Hashtable and reads it back from one.
  */
-using Game.Loader;
 using System.Collections;
 
 namespace Game.Services

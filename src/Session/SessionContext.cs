@@ -12,7 +12,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using MideTra.Serializer;
-using Logger;
 using Game.AI;
 using Game.Screens;
 using Game.Services;

@@ -15,7 +15,6 @@ using MideTra.SION;
 
 using Game.Util;
 using Game.Services.Platform;
-using Game.Serializers;
 
 namespace Game.Services.Filesystem
 {

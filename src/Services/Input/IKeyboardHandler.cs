@@ -1,7 +1,6 @@
 /*
  * Declares an object that returns its KeyboardHandler on request.
  */
-using Game.Loader;
 using UnityEngine;
 
 namespace Game.Services.Input {

@@ -6,7 +6,6 @@
    */
   using System.Collections.Generic;
   using Game.Session.Board;
-  using Game.UI.Keyboard;
   using UnityEngine;
   
   namespace Game.Services.Input {

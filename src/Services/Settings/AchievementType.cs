@@ -3,7 +3,6 @@
  * to HotelEvent at 18.
  */
 using UnityEngine;
-using Game.Services.Localize;
 using Game.Session.Assets;
 using Game.Session.Board;
 using Game.Session.Entities.Config;

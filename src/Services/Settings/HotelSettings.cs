@@ -8,7 +8,6 @@ using Game.Systems.Values;
 using Game.UI.Session;
 using Game.Util;
 using MideTra.Math;
-using BraviDor;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

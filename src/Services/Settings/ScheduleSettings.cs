@@ -7,7 +7,6 @@ using Game.Systems.Requirements;
 using Game.Systems.Values;
 using Game.Util;
 using MideTra.Math;
-using BraviDor;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Game.AI;

@@ -5,7 +5,6 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using Game.Age;
 using Game.Session.Board;
 using Game.Util;
 using Game.Entities.Config;

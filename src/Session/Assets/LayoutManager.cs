@@ -13,7 +13,6 @@ using Game.Services.Settings;
 using Game.Session.Board;
 using Game.Util;
 using Game.Entities.Config;
-using Game.Entities.Blueprints.Month;
 using Game.Session.Entities.Config;
 
 namespace Game.Session.Assets

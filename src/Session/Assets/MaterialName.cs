@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 using Game.Components;
-using Game.Loader;
 using Game.Services;
 using Game.Session.Board;
 using Game.Services.Settings;

@@ -3,14 +3,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Services;
-using Game.Services.Settings;
-using Game.Session.Entities;
-using Game.Session.Entities.Config;
-using Game.Session.Entities.Components;
-using Game.Systems.Events;
-using Game.Session.Sim;
-using Game.Util;
+using global::Game.Services;
+using global::Game.Services.Settings;
+using global::Game.Session.Entities;
+using global::Game.Session.Entities.Config;
+using global::Game.Session.Entities.Components;
+using global::Game.Systems.Events;
+using global::Game.Session.Sim;
+using global::Game.Util;
 
 public class Heatmaps : SubManager<BoardManager>, ISaveLoadProvider {
 	internal BoardManager board;

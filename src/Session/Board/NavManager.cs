@@ -1,10 +1,10 @@
 namespace Game.Session.Board {
 using System;
 using System.Collections.Generic;
-using Game.Services;
-using Game.Session.Entities;
-using Game.Systems.Events;
-using Game.Session.Entities.Components;
+using global::Game.Services;
+using global::Game.Session.Entities;
+using global::Game.Systems.Events;
+using global::Game.Session.Entities.Components;
 using MideTra.Utils;
 
 public class NavManager : SubManager<BoardManager>, ISaveLoadObserver {

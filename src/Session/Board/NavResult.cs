@@ -1,6 +1,6 @@
 namespace Game.Session.Board {
 using System.Collections.Generic;
-using Game.Util;
+using global::Game.Util;
 using MideTra.Utils;
 
 public class NavResult {

@@ -1,6 +1,6 @@
 namespace Game.Session.Board {
 using System;
-using Game.Session.Entities;
+using global::Game.Session.Entities;
 using MideTra.Utils;
 
 

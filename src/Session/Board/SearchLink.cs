@@ -1,7 +1,7 @@
 namespace Game.Session.Board {
 using System.Diagnostics;
-using Game.Session.Entities;
-using Game.Session.Entities.Components;
+using global::Game.Session.Entities;
+using global::Game.Session.Entities.Components;
 using MideTra.Utils;
 
 

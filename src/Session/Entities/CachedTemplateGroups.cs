@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Game.Session.Entities.Behaviors;
 using Game.Session.Entities.Config;
 
 namespace Game.Session.Entities {

@@ -2,25 +2,13 @@ using UnityEngine;
 
 namespace Game.Session.Entities
 {
-    using Board;
-    using Compatibility.Security.Cryptography;
-    using Game.Components;
-    using Game.Serialization;
-    using Game.Serialization.Data.Region;
-    using Game.Services.Audio;
-    using Game.Services.Input;
-    using Game.Session;
-    using Game.Session.Assets;
-    using Game.Session.Camera;
-    using Game.Session.Entities;
-    using Game.Session.Entities.Backdrop;
-    using Game.Session.Input;
-    using Game.Session.Regions;
-    using Game.Session.Scenarios;
-    using Game.Session.UI;
-    using Game.Session.World;
-    using Game.Util;
-    using Logging;
+    using global::Game.Components;
+    using global::Game.Services.Input;
+    using global::Game.Session;
+    using global::Game.Session.Assets;
+    using global::Game.Session.Entities;
+    using global::Game.Session.Input;
+    using global::Game.Util;
     using System;
     using System.Collections.Generic;
     

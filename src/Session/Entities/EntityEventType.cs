@@ -1,7 +1,6 @@
 /*
  * Names the two entity events: enabled and disabled.
  */
-using Game.Loader;
 using UnityEngine;
 
 namespace Game.Session.Entities

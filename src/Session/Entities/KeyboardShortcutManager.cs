@@ -7,7 +7,6 @@ using Game.Session.Input;
 using Game.Session.Assets;
 using Game.Session.Board;
 using Game.Session.Entities;
-using Game.Session.Entities.Behaviors;
 using Game.Session.Entities.Data;
 using Game.Session.Quests;
 using Game.Session.Sim;

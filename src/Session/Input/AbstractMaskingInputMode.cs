@@ -1,19 +1,15 @@
 using Game.Services;
-using Item.Decoration;
 using UnityEngine;
 
 namespace Game.Session.Input
 {
-    using Game.Session.Board;
-    using Game.Session.Building;
-    using Game.Session.Camera;
-    using Game.Session.Entities;
-    using Game.Session.Entities.Config;
-    using Game.Session.Sim;
-    using Game.Util;
+    using global::Game.Session.Board;
+    using global::Game.Session.Entities;
+    using global::Game.Session.Entities.Config;
+    using global::Game.Session.Sim;
+    using global::Game.Util;
     using System;
     using System.Collections.Generic;
-    using Core.State;
     
     public abstract class AbstractMaskingInputMode : AbstractPaintInputMode
     {

@@ -13,8 +13,6 @@ using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.Session.Entities.Config;
-using Game.Session.Presentation.Info;
-using Game.Session.Presentation.UI;
 using Game.Session.Sim;
 using Game.Util;
 using MideTra.Utils;

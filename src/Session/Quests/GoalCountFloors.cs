@@ -1,10 +1,8 @@
 using UnityEngine;
 
-using Game.Systems.Tools;
 using Game.Systems.Events;
 
 using Game.Session.Sim;
-using Game.Session.History;
 using Game.Session.Board;
 using Game.Session.Entities;
 

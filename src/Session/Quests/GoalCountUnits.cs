@@ -1,15 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Game.Misc;
-using Game.Assets;
-using Game.Session.Player;
-using Game.Session.Space;
 using Game.Systems;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 using Game.Session.Entities;
-using Game.Session.Space.Utils;
-using Game.Services.Features;
 using Game.Session.Entities.Config;
 using static Logger;
 

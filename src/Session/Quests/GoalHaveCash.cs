@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Game.Session.Sim;
-using Game.Systems.Tools;
 using Game.Systems.Events;
 
 using static Game.Session.Sim.DailyLedger;

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Game.Session.Quests;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 
 namespace Game.Session.Quests {
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 using Game.Session.Sim;
-using Game.Session.Sim.Consultants;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 
 namespace Game.Session.Quests {
 	// Goal is completed when the player activates a certain stack of consultant cards

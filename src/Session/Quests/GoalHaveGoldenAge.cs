@@ -7,7 +7,6 @@ using Game.Session.Entities;
 using Game.Session.Entities.Config;
 using Game.Services;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 using Game.Session.Sim;
 
 namespace Game.Session.Quests {

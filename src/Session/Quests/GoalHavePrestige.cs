@@ -1,9 +1,7 @@
 using static Logger;
 using UnityEngine;
-using Game.Services.Features;
 using Game.Session.Sim;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 
 namespace Game.Session.Quests {
 	// Goal is completed when the player has the specified amount of prestige points

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Game.Session.Sim;
 using Game.Systems.Events;
-using Game.Systems.Tools;
 using static Game.Session.Sim.DailyLedger;
 
 namespace Game.Session.Quests {

@@ -1,9 +1,7 @@
 using UnityEngine;
-using Game.Misc;
 using Game.Services;
 using Game.Systems.Events;
 using Game.Session.Sim;
-using Game.Systems.Tools;
 
 namespace Game.Session.Quests {
 	// Goal is completed when the player has the specified amount of tokens of the given type

@@ -8,10 +8,8 @@ using Game.Util;
 using Game.Services;
 using Game.UI.Popups;
 using Game.UI.Session.Scenarios;
-using Game.Session.Player;
 using Game.Systems.Events;
 using Game.Session.Entities;
-using Game.Services.Data;
 using Game.Session.Entities.Components;
 using static Logger;
 

@@ -6,7 +6,6 @@ using Game.Session.Quests;
 using Game.Systems.Events;
 using Game.Services.Settings;
 using Game.UI.Session.HUD;
-using Game.UI.Session.Meta.Stipend;
 using Game.Util;
 using Logger=Game.Util.Logger;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using MideTra;
 using MideTra.AI;
 using MideTra.Math;
-using MideTra.Schedule;
 using MideTra.Util;
 using MideTra.Utils;
 using Game;

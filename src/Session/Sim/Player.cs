@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Game.Services;
 using Game.Session.Entities;
-using Game.Systems.Changes;
 using Game.Util;
 using Logger = MideTra.Util.Logger;
 using MideTra.Math;

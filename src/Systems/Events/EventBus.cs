@@ -1,21 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Game.Systems.Tutorial;
 using Game.Session;
 using Game.Session.Board;
 using Game.Session.Sim;
-using Game.Systems.Trade;
 using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.Session.Entities.Config;
-using Game.Systems.Pauses;
 using Game.Services;
 using Game.Services.Settings;
 using Game.Util;
-using Game.Actions.Commands;
 using M = Game.Session.Sim.Money;
 using UnityEngine;
-using MideTra.Log;
 using MideTra.Utils;
 
 namespace Game.Systems.Events {

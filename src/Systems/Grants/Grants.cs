@@ -5,7 +5,6 @@ using Game.Session.Sim;
 using Game.Services.Platform;
 using Game.Session.Entities;
 using Game.Util;
-using Game.Session.Quest;
 using UnityEngine;
 
 namespace Game.Systems.Grants {

@@ -6,7 +6,6 @@ using Game.Session.Board;
 using Game.Session.Entities.Components;
 using Game.Session.Entities.Config;
 using Game.Session.Sim;
-using Game.Session.Quest;
 using Game.Services;
 using Game.Services.Settings;
 using Game.Services.Platform;

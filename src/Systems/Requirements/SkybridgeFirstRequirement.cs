@@ -5,7 +5,6 @@ using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.Session.Board;
 using UnityEngine;
-using Game.Session.Sim.Actors;
 using Game.Services;
 
 namespace Game.Systems.Requirements

@@ -1,5 +1,4 @@
 using System;
-using Game.Session.Sim.Actors;
 using Game.Session.Entities;
 using System.Collections.Generic;
 

@@ -1,12 +1,10 @@
 using System;
 using Game.Session.Board;
 using Game.Session.Entities;
-using Game.Session.Sim.Actors;
 using Game.Session.Entities.Config;
 using Game.Services;
 using Game.Systems;
 using Game.Session.Sim;
-using Game.Session.Sim.Needs;
 using Game.Session.Entities.Components;
 using System.Collections.Generic;
 using Logger = Game.Services.Logger;

@@ -1,7 +1,3 @@
-using MideTra.Cities.src;
-using MideTra.Cities.src.Logic;
-using MideTra.Cities.src.Conf;
-using MideTra.Cities.src.Conf.ExpenseTypes;
 using MideTra.Math;
 using UnityEngine;
 using UnityEngine.UI;

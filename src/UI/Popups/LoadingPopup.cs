@@ -1,5 +1,4 @@
 using System;
-using MideTra.Cities.src.Logic;
 using MideTra.Math;
 using UnityEngine;
 using UnityEngine.UI;

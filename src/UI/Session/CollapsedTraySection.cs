@@ -6,7 +6,6 @@ using TMPro;
 using MideTra.Util;
 using Logger = Game.Session.SessionLogger;
 
-using Game.Session.World;
 using Game.Session;
 using Game.Services;
 using Game.Util;

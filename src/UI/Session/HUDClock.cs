@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Game.Data.Tutorial;
 using Game.Services;
 using Game.Util;
 using Game.Session;

@@ -9,7 +9,6 @@ using Game.UI.Session.HUD;
 using Game.UI.Session.Lot;
 using Game.UI.Session.MoveIns;
 using Game.UI.Session.InfoDialogs;
-using Game.UI.Flyouts;
 using Game.Session.Quests;
 using Game.Session.Sim;
 using Game.Session.Board;

@@ -1,12 +1,9 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.UI.Flyouts;
 using Game.UI.Session.HUD;
 using Game.Session.Sim;
-using Game.Session.Placement;
 using Game.Session.Entities.Config;
-using Game.Session.Entities.Placement;
 using Game.Services;
 using Game.Util;
 

@@ -8,7 +8,6 @@ using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.Session.Entities.Data;
 using Game.Session.Sim;
-using Game.Session.Sim.Actions;
 using Game.Services.Settings;
 using Game.Util;
 using Game.Session.Entities.Config;

@@ -17,7 +17,6 @@ using Game.UI.Session.Hotels;
 using Game.Session.Input;
 using Game.Session.Sim;
 using Game.Util;
-using Game.Session.Sim.Details;
 
 namespace Game.AI.Actions.Tutorial
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.Util;
-using Game.Session.Rules;
 using Game.Session.Board;
 using Game.Session.Entities;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game.Components;
 using Game.Entities.Config;
-using Game.Services.ScenarioDefinition;
 using Game.Session.Board;
 using Game.Session.Entities.Config;
 using Game.Util;

@@ -8,7 +8,6 @@ using Game.Session.Sim;
 using Game.Systems;
 using Game.Systems.Events;
 using Game.UI.Popups;
-using Game.Session.Board.Peeps;
 using Game.UI.Session.HUD;
 using Game.UI.Session;
 using Game.Util;

@@ -9,15 +9,12 @@ using System.Collections.Generic;
 
 using MideTra.Utils;
 using Game.Session.Sim;
-using Game.Simulation;
 using Game.Services;
 using Game.Util;
 
 using Game.UI.Session.Ada;
 using Game.UI.Popups;
-using Game.UI.Navigation;
 
-using Assets.Code.Services;
 using Assets.Code.Music;
 
 namespace Game.UI.Session.Economy {

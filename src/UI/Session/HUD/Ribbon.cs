@@ -1,5 +1,4 @@
 using System.Linq;
-using Game.Curtains;
 using Game.Services;
 using Game.Services.Settings;
 using Game.Session.Board;

@@ -14,7 +14,6 @@ using Game.Util;
 using MideTra.Utils;
 using MideTra.Math;
 using Assets.Code.Music;
-using Game.Assets;
 
 namespace Game.UI.Session.Hotels
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Session.Sim;
-using Game.ScreenManagement;
-using Game.Session.Entities.Component.Guest;
 using Game.Services.Settings;
 using Game.Services;
 using Game.UI.Popups;

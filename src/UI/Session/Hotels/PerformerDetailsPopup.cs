@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
-using Game.ScreenManagement;
 using Game.Session.Sim;
 using Game.Session.Entities;
 using Game.Services;
 using Game.Services.Settings;
-using Game.Assets;
 using Game.UI.Popups;
 using Game.Util;
 using MideTra.Math;
 using MideTra.Utils;
-using Game.GameState.Serialization;
 using Game.Session.Entities.Config;
 using Assets.Code.Music;
 

@@ -5,7 +5,6 @@ using Game.Services.Settings;
 using Game.Session.Entities;
 using Game.Session.Entities.Config;
 using Game.Session.Entities.Data;
-using Game.Session.Entities.Interfaces;
 using Game.Session.Sim;
 using Game.Session.Board;
 using Game.Util;

@@ -11,7 +11,6 @@ using Game.UI.Popups;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using MideTra.WorldSim;
 
 namespace Game.UI.Session.MoveIns
 {

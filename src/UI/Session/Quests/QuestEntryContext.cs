@@ -1,8 +1,6 @@
 using Game.Services.Settings;
 using Game.Services.Platform;
 using Game.UI.Popups;
-using Game.UI.Profiles;
-using Game.UI.v3_2;
 using Game.Util;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,12 +1,9 @@
 using Game.Services;
 using Game.Session;
-using Game.Session.Inventory;
 using Game.Session.Quests;
-using Game.Session.Scenarios;
 using Game.Session.Sim;
 using Game.Util;
 using System;
-using Game.Session.Goals;
 using MideTra.Utils;
 using UnityEngine;
 using UnityEngine.Events;

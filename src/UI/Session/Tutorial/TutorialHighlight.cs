@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.UI.Hud.Board;
 using Game.Session;
 using Game.Util;
 using Game.UI.Session;
