@@ -2,7 +2,6 @@
  * Delegate for reporting progress on an id, with a callback that receives a bool result.
  */
 using System;
-using GooglePlayGames.OurUtils;
 using GooglePlayGames.BasicApi;
 
 namespace GooglePlayGames

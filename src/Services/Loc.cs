@@ -152,7 +152,7 @@
               string minStr = minute.ToString("00", CultureInfo.InvariantCulture);
   
               GamePreferences prefs = Game.serv.saveload.player.prefs.game;
-              if (prefs.timeformat == GamePreferences.TimeFormat.Time24h) {
+              if (prefs.timeformat == GamePreferences.TimeFormatting.Time24h) {
                   string hourStr = hour.ToString(CultureInfo.InvariantCulture);
                   return Get("ui.time.24", "h", hourStr, "m", minStr);
               } else {

@@ -65,7 +65,7 @@ namespace Game.Services
 		}
 
 		// Helper to deserialize a single key with a parameterized deserialize & function proc
-		public static void DeserializeSingleKey<T>(Hashtable data, string key, Action<T> proc)
+		public static void DeserializeSingleKey<T>(this Hashtable data, string key, Action<T> proc)
 		{
 			if(data.ContainsKey(key))
 			{

@@ -8,7 +8,7 @@ using System;
 using System.Text;
 
 namespace Game.Util {
-public class TextUtil {
+public static class TextUtil {
   public const string TEXT_DEFAULT = "FFFFFFFF";
 	public const string TEXT_RIBBON_HIGHLIGHT = "FFA500FF";   // orange to look like ribbon
 
@@ -49,7 +49,7 @@ public class TextUtil {
 		return result;
 	}
 
-	public static string ColorifyTextMesh(string text, string color, bool apply = true) {
+	public static string ColorifyTextMesh(this string text, string color, bool apply = true) {
 		if (apply) {
 			_sb.Append("<color=#");
 			_sb.Append(color);
@@ -103,7 +103,7 @@ public class TextUtil {
 		return value.ToString("F" + decimals);
 	}
 
-	public static string FormatAsIntOrWithPrecision(float value, int decimals) {
+	public static string FormatAsIntOrWithPrecision(this float value, int decimals = 1) {
 		// Whole values print with no decimals, so 3.0 gives "3", while 3.14 with one decimal gives
 		// "3.1".
 		bool isInt = value == Math.Round(value);

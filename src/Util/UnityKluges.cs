@@ -3,7 +3,6 @@
  * RectTransform; both do nothing when there is no RectTransform.
  */
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Game.Util

@@ -6,7 +6,7 @@ namespace Game.Services.Platform
 {
     public enum PackID
     {
-        None = 0,
+        None = 0, Base = 0,
         EPApartments = 1, EPHotels = 2, EPOffices = 3,
         Demo = 9, 
         CPFurniture = 10, CPDecos = 11, CPPlazas = 12, CPLobbies = 13, CPFountains = 14, CPAsia = 15, CPFall = 16, CPXmas = 17, CPSummer = 18,

@@ -47,7 +47,7 @@ namespace Game.Services.Settings
 				return false;
 			}
 
-			if(type == UIButtonType.Build)
+			if(type == UIButtonType.ribbon)
 			{
 				return true;
 			}

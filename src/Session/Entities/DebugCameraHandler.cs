@@ -215,7 +215,7 @@ namespace Game.Session.Entities
             public override KeyboardHandler.Priority priority => KeyboardHandler.Priority.HighNonModalDialog;
             public override List<KeyInput> keyhandlers => _handlers;
             public override KeyboardHandler.Fallthrough fallthrough => wasCameraMovement ?
-                KeyboardHandler.Fallthrough.To : KeyboardHandler.Fallthrough.None;
+                KeyboardHandler.Fallthrough.Always : KeyboardHandler.Fallthrough.Never;
 
             public override void Reset()
             {

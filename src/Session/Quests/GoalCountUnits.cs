@@ -6,7 +6,6 @@ using Game.Session.Entities;
 using Game.Session.Entities.Config;
 using static Logger;
 
-using static Game.Session.Entities.EntityConsts;
 using Game.Services;
 
 namespace Game.Session.Quests {

@@ -220,10 +220,10 @@ namespace Game.Session.Sim
 			Money deltaCash = unlcheat.cash - curCash;
 			if (deltaCash > 0)
 			{
-				player.DoAddBatch(deltaCash,  Reason.OtherOneTimeRevenue);
+				player.DoAddBatch(deltaCash,  Reason.OtherOneTimeRevenue, 0);
 			}
 			
-			int curPrestige = Game.ctx.sim.prestige.GetPrestigeCurrent();
+			int curPrestige = (int)Game.ctx.sim.prestige.GetPrestigeCurrent();
 			int deltaPrestige = (int)(unlcheat.prestige - curPrestige);
 			if (deltaPrestige > 0)
 			{

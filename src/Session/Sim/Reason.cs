@@ -17,6 +17,9 @@ namespace Game.Session.Sim
         Renovations,
         HotelRevenues,
         EventRevenues,
-        EventBookingExpense
+        EventBookingExpense,
+        Default,
+        kDebugAdd,
+        kDebugRemove
     }
 }

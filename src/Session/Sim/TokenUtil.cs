@@ -4,13 +4,6 @@ using Game.Util;
 namespace Game.Session.Sim
 {
 
-// Special currency
-public enum TokenType
-{
-	Any = 0,
-	Design = 1,
-};
-
 public static class TokenUtil
 {
     private static StringBuilder _sb = new StringBuilder();

@@ -7,6 +7,7 @@ using Game.UI.Popups;
 using Game.Util;
 using UnityEngine;
 using UnityEngine.UI;
+using static global::Game.Game;
 
 namespace Game.UI.Menu
 {

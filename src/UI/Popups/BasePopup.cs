@@ -35,6 +35,8 @@ namespace Game.UI.Popups
         internal GameObject go => _go;
         
         protected GameObject _go;
+        protected static global::Game.Services.ServiceContext serv => Game.serv;
+        protected static global::Game.Session.SessionContext ctx => Game.ctx;
         
         protected virtual GameObject DestroyGameObject()
         {

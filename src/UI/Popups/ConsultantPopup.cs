@@ -72,7 +72,7 @@ namespace Game.UI.Popups
 				panel.OnShow.Remove (CollapseUtils.ToggleStatus);
 				panel.OnHide.Remove (CollapseUtils.ToggleBanners);
 				panel.OnHide.Remove (CollapseUtils.ToggleStatus);
-				Destroy(card.gameObject);
+				UnityEngine.Object.Destroy(card.gameObject);
 			}
 		}
 

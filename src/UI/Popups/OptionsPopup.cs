@@ -215,7 +215,7 @@ public class OptionsPopup : BasePopup {
 					QualitySettings.SetQualityLevel(index);
 					serv.dialogs.RemovePopup(this);
 					// would prefer to not do this but iffy refresh ordering - especially TextMeshes - causes crashes
-					TimerUtil.RunNextFrame(instance.Stop);
+					TimerUtil.RunNextFrame(Game.instance.Stop);
 				},
 				() => TimerUtil.RunNextFrame(UpdateDropdownTexts)
 			));

@@ -15,7 +15,7 @@ namespace Game.UI.Popups
 		private ScenarioDefinition _def;
 		private ScenarioMapDef _mapdef;
 
-		public ScenarioInfoPopup(ScenarioMapDef mapdef, ScenarioDefinition def) : base(blocking: false, ribbonbehavior: RibbonBehavior.Default)
+		public ScenarioInfoPopup(ScenarioMapDef mapdef, ScenarioDefinition def) : base(false, RibbonBehavior.Default)
 		{
 			this._def = def;
 			this._mapdef = mapdef;

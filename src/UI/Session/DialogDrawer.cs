@@ -5,7 +5,6 @@ using Game.UI.Session.Lot;
 using Game.UI.Session.Quests;
 using Game.Util;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Game.UI.Session

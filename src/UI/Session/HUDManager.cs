@@ -15,7 +15,6 @@ using Game.Session.Board;
 using System.Linq;
 using Game.Util;
 using Game.UI.Session.Ada;
-using UnityEngine.SceneManagement;
 
 namespace Game.UI.Session
 {

@@ -12,7 +12,6 @@ using Game.Util;
 using MideTra.Collections;
 using System;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Game.UI.Session

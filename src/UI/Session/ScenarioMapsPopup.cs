@@ -366,7 +366,7 @@ namespace Game.UI.Session {
                 parent.HandleChildExpanded(this);
             }
 
-            OnShow(gameObject);
+            OnShow.Invoke(gameObject);
         }
 
         void CleanUpExpansion(float p) {

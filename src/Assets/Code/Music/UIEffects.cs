@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MideTra.Serializer;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Game.Session.Entities;
 using Game.Session.Entities.Data;
 using Game.Util;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Game.Components;
 using Game.Entities.Config;
+using static global::Game.Services.ScenarioDefinition;
 using Game.Session.Board;
 using Game.Session.Entities.Config;
 using Game.Util;

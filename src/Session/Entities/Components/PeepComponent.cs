@@ -735,7 +735,7 @@ namespace Game.Session.Entities.Components {
                 return PeepType.OfficeWorker;
             }
 
-            if (work.config.service != null && work.config.service.servicetype == ServiceType.Food) {
+            if (work.config.service != null && work.config.service.servicetype == ScoringType.Restaurant) {
                 return PeepType.ServiceWorker;
             }
 

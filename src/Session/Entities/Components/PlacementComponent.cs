@@ -252,7 +252,7 @@ namespace Game.Session.Entities.Components
 			}
 			else 
 			{
-				SupportTaskType type = _entity.components.floor != null ? SupportTaskType.MatrixConstructWallpaper : SupportTaskType.MatrixConstructFurn;
+				SupportTaskType type = _entity.components.floor != null ? SupportTaskType.TaskBuildWall : SupportTaskType.TaskBuild;
 				float buildhours = _entity.config.placement.buildhours;
 				if ( Game.serv.tutorial.IsAnyRunning )
 				{

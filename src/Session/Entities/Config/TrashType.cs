@@ -8,5 +8,6 @@ namespace Game.Session.Entities.Config
         Trash,
         Recycling,
         TOTAL,
+        ProductWaste = Trash,   // name some callers use for Trash
     }
 }

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Logger = Game.Logger;

@@ -1,5 +1,6 @@
 using System.Linq;
 using Game.Services;
+using Game.Services.Platform;
 using Game.Services.Settings;
 using Game.Session.Board;
 using Game.Session.Sim;

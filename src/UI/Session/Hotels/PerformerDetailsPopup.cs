@@ -84,7 +84,7 @@ public class PerformerDetailsPopup : BasePopup
         Game.ctx.sim.eventspaces.BookPerformerAndAssignToRoom(_rec, room);
 
         // good sfx
-        Game.serv.audio.PlayUISFX(_rec.def.IsEntertainer() ? UIEffectType.PopupEntertainer : UIEffectType.PopupPerformer);
+        Game.serv.audio.PlayUISFX(_rec.def.IsEntertainer() ? UIEffectType.BookMusicEvent : UIEffectType.BookBusinessEvent);
 
         Game.serv.dialogs.RemoveTopPopup(); // details
         Game.serv.dialogs.RemoveTopPopup(); // list

@@ -119,7 +119,7 @@ namespace Game.UI.Session.InfoDialogs
 
       if (active)
       {
-        FeedbackUtil.PopulateGameStateRequirements(def.reqs, sb);
+        FeedbackUtil.PopulateGameStateRequirements(def.reqs, sb, 0);
       }
 
       string description = StringBuilderPool.Instance.ProduceValueAndFree(sb);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Assets.Code.Music;
-using Common.Logging;
 using Game.Services;
 using Game.Services.Input;
 using Game.Services.Settings;
@@ -245,7 +244,7 @@ namespace Game.UI.Session.InfoDialogs {
 				PController happiness = entity.data.unit.satvalue;
 				var curSpriteKey = HappinessToSpriteKey(happiness.current);
 				var deltaSpriteKey = HappinessMovementToSpriteKey(happiness.goal - happiness.current);
-				var curReasons = FeedbackUtil.PopulateSatisfactionReasons(entity);
+				var curReasons = FeedbackUtil.PopulateSatisfactionReasons(entity, true);
 				if (curSpriteKey != lastHappinessKey || deltaSpriteKey != lastHappinessChangeKey || !ListUtil.ElementsEqual(curReasons, lastSatReasons)) {
 					_sb.Append(Loc.Get("ui.unitinfo.sat"));
 					_sb.Append(" ");

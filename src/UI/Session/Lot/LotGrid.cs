@@ -127,14 +127,14 @@ namespace Game.UI.Session.Lot
       for (int x = 0, w = lot.width + 1; x < w; x++)
       {
         bool border = x == 0 || x == w - 1;
-        var prefabid = border ? UIPrefab.LotBorderRulerVertical : UIPrefab.LotRulerVertical;
+        var prefabid = border ? UIPrefab.LotVLineBorder : UIPrefab.LotVLine;
         _vlines.Add(UIUtil.MakeUIPrefab(prefabid, _container));
       }
 
       for (int y = 0, h = lot.height + 1; y < h; y++)
       {
         bool border = y == 0 || y == h - 1;
-        var prefabid = border ? UIPrefab.LotBorderRulerHorizontal : UIPrefab.LotRulerHorizontal;
+        var prefabid = border ? UIPrefab.LotHLineBorder : UIPrefab.LotHLine;
         _hlines.Add(UIUtil.MakeUIPrefab(prefabid, _container));
       }
 

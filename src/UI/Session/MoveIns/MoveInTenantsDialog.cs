@@ -7,6 +7,7 @@ using Game.Session.Entities.Config;
 using Game.Session.Entities.Data;
 using Game.Session.Sim;
 using Game.Session.Board;
+using Game.UI.Session.InfoDialogs;
 using Game.Util;
 using TMPro;
 using UnityEngine;
@@ -36,7 +37,7 @@ namespace Game.UI.Session.MoveIns
 
 		protected override GameObject CreateGameObject()
 		{
-			UIPrefab prefab = (_instant) ? UIPrefab.SessionEmptySpaceTenantDialogInstant : UIPrefab.SessionEmptySpaceTenantDialog;
+			UIPrefab prefab = (_instant) ? UIPrefab.MoveInsTenantsDialogResidential : UIPrefab.MoveInsTenantsDialog;
 			return UIUtil.MakeUIPrefab(prefab, UIUtil.FindCanvas());
 		}
 
@@ -189,7 +190,7 @@ namespace Game.UI.Session.MoveIns
 		/// </summary>
 		private GameObject MakeEntry(GameObject parent)
 		{
-			UIPrefab prefab = (_instant) ? UIPrefab.SessionEmptySpaceTenantEntryInstant : UIPrefab.SessionEmptySpaceTenantEntry;
+			UIPrefab prefab = (_instant) ? UIPrefab.MoveInsTenantEntryResidential : UIPrefab.MoveInsTenantEntry;
 			GameObject ret = UIUtil.MakeUIPrefab(prefab, parent);
 			TenantEntryContext ctx = ret.AddComponent<TenantEntryContext>();
 			ret.GetComponent<Button>().onClick.SetListener(() => OnExplainClick(ctx));
@@ -315,17 +316,17 @@ namespace Game.UI.Session.MoveIns
 
 				if (MoveInUtil.PopulateSatisfactionMods(template.unit, _comments))
 				{
-					_comments.PopulateString(_sb, wantblank: true);
+					_comments.PopulateString(_sb, true);
 				}
 
 				if (MoveInUtil.PopulateNeedTrash(template.unit, _comments))
 				{
-					_comments.PopulateString(_sb, wantblank: true);
+					_comments.PopulateString(_sb, true);
 				}
 
 				if (MoveInUtil.PopulateNeedServices(template, _comments))
 				{
-					_comments.PopulateString(_sb, wantblank: true);
+					_comments.PopulateString(_sb, true);
 				}
 			}
 

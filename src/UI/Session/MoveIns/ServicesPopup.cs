@@ -227,24 +227,24 @@ namespace Game.UI.Session.MoveIns
 
 			if (FeedbackUtil.PopulatePlacementRequirements(ctx.template, _reqs))
 			{
-				_reqs.PopulateString(_sb, leadingspaces: 1);
+				_reqs.PopulateString(_sb, 1);
 			}
 
 			// Additional comments
 
 			if (MoveInUtil.PopulateSatisfactionMods(u, _comments))
 			{
-				_comments.PopulateString(_sb, autospace: true);
+				_comments.PopulateString(_sb, true);
 			}
 
 			if (MoveInUtil.PopulateNeedTrash(u, _comments))
 			{
-				_comments.PopulateString(_sb, autospace: true);
+				_comments.PopulateString(_sb, true);
 			}
 
 			if (MoveInUtil.PopulateNeedServices(t, _comments))
 			{
-				_comments.PopulateString(_sb, autospace: true);
+				_comments.PopulateString(_sb, true);
 			}
 		}
 
@@ -253,7 +253,7 @@ namespace Game.UI.Session.MoveIns
 		{
 			_sb.AppendLine();
 			_sb.Append(Loc.Get("ui.services.mo.invalid"));
-			FeedbackUtil.PopulateGameStateRequirements(ctx.entry.reqs, _sb, leadingspaces: 2);
+			FeedbackUtil.PopulateGameStateRequirements(ctx.entry.reqs, _sb, 2);
 		}
 
 

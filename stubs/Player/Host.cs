@@ -1,0 +1,185 @@
+// Stand-in for the Unity player: makes the scene objects that the game looks up by name,
+// adds the game's entry component, runs frames and turns typed commands into input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class Host
+    {
+        public readonly TextWriter Out;
+        public bool Quit { get { return EngineLoop.QuitRequested; } }
+
+        public Host(string persistentDataPath, TextWriter output)
+        {
+            Out = output;
+            Directory.CreateDirectory(persistentDataPath);
+            EngineLoop.Reset();
+            EngineLoop.Output = output;
+            Application.persistentDataPath = persistentDataPath;
+        }
+
+        /// Makes the scene as the game's scene holds it, then adds the game.
+        public void Boot()
+        {
+            var camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>().orthographic = true;
+            new GameObject("Screenshot Camera").AddComponent<Camera>().gameObject.AddComponent<global::Game.Util.FullsizeScreenshot>();
+            new GameObject("MusicPlayer").AddComponent<global::Game.Services.MusicPlayer>();
+            new GameObject("UI FX All").AddComponent<Assets.Code.Music.UIEffectsMixer>();
+            new GameObject("Canvas").AddComponent<Canvas>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            new GameObject("Game").AddComponent<global::Game.Game>();
+            Frames(1);
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Quit; i++)
+                EngineLoop.Frame();
+        }
+
+        /// Runs one command; false once the host should stop.
+        public bool Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            string[] p = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string rest = line.Substring(p[0].Length).Trim();
+            switch (p[0]) {
+                case "frames": Frames(int.Parse(p[1])); break;
+                case "click": Click(rest); break;
+                case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true)); Frames(2); break;
+                case "tap": Tap(F(p[1]), F(p[2]), 0); break;
+                case "rtap": Tap(F(p[1]), F(p[2]), 1); break;
+                case "drag": Drag(F(p[1]), F(p[2]), F(p[3]), F(p[4])); break;
+                case "wheel": Input.SetScroll(F(p[1])); Frames(1); Input.SetScroll(0); Frames(1); break;
+                case "type": {
+                    int cut = rest.IndexOf(' ');
+                    Type(cut < 0 ? rest : rest.Substring(0, cut), cut < 0 ? "" : rest.Substring(cut + 1));
+                    break;
+                }
+                case "toggle": Widget<Toggle>(rest, t => t.isOn = !t.isOn); break;
+                case "slider": Widget<Slider>(Head(rest), s => s.value = F(p[p.Length - 1])); break;
+                case "dropdown": DropdownAt(Head(rest), int.Parse(p[p.Length - 1])); break;
+                case "dump": Out.Write(Dump()); break;
+                case "quit": return false;
+                default: Out.WriteLine("unknown command: " + p[0]); break;
+            }
+            return !Quit;
+        }
+
+        static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+        static string Head(string rest) { int cut = rest.LastIndexOf(' '); return rest.Substring(0, cut); }
+
+        static bool PathEndsWith(GameObject go, string path)
+        {
+            string full = go.transform.GetPath();
+            return full == path || full.EndsWith("/" + path);
+        }
+
+        /// The newest active object with a T whose path ends with the given path.
+        public T Find<T>(string path) where T : Component
+        {
+            return EngineLoop.AllGameObjects.Where(go => go != null && go.activeInHierarchy && PathEndsWith(go, path))
+                .Select(go => go.GetExistingComponent<T>()).LastOrDefault(c => c != null);
+        }
+
+        bool Missing(object found, string path)
+        {
+            if (found != null) return false;
+            Out.WriteLine("not found: " + path);
+            return true;
+        }
+
+        public void Click(string path)
+        {
+            var button = Find<Button>(path);
+            if (Missing(button, path)) return;
+            if (!button.interactable) { Out.WriteLine("not interactable: " + path); return; }
+            button.onClick.Invoke();
+            Frames(1);
+        }
+
+        void Widget<T>(string path, Action<T> act) where T : Component
+        {
+            var w = Find<T>(path);
+            if (Missing(w, path)) return;
+            act(w);
+            Frames(1);
+        }
+
+        void Type(string path, string text)
+        {
+            var field = Find<InputField>(path);
+            if (field != null) { field.text = text; field.onEndEdit.Invoke(text); Frames(1); return; }
+            var tmp = Find<TMPro.TMP_InputField>(path);
+            if (Missing(tmp, path)) return;
+            tmp.text = text;
+            tmp.onEndEdit.Invoke(text);
+            Frames(1);
+        }
+
+        void DropdownAt(string path, int index)
+        {
+            var dd = Find<Dropdown>(path);
+            if (dd != null) { dd.value = index; Frames(1); return; }
+            Widget<TMPro.TMP_Dropdown>(path, d => d.value = index);
+        }
+
+        void Tap(float x, float y, int button)
+        {
+            Input.SetMousePosition(new Vector3(x, y, 0));
+            Input.SetMouseButton(button, true);
+            Frames(1);
+            Input.SetMouseButton(button, false);
+            Frames(1);
+        }
+
+        void Drag(float x1, float y1, float x2, float y2)
+        {
+            const int steps = 10;
+            Input.SetMousePosition(new Vector3(x1, y1, 0));
+            Input.SetMouseButton(0, true);
+            Frames(1);
+            for (int i = 1; i <= steps; i++) {
+                Input.SetMousePosition(new Vector3(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, 0));
+                Frames(1);
+            }
+            Input.SetMouseButton(0, false);
+            Frames(1);
+        }
+
+        /// Each active object that shows a text or takes input, with its path.
+        public string Dump()
+        {
+            var sb = new StringBuilder();
+            foreach (var go in EngineLoop.AllGameObjects.ToList()) {
+                if (go == null || !go.activeInHierarchy) continue;
+                var parts = new List<string>();
+                var text = go.GetExistingComponent<Text>();
+                if (text != null && text.enabled) parts.Add("\"" + text.text + "\"");
+                var tmp = go.GetExistingComponent<TMPro.TMP_Text>();
+                if (tmp != null && tmp.enabled) parts.Add("\"" + tmp.text + "\"");
+                var button = go.GetExistingComponent<Button>();
+                if (button != null) parts.Add(button.interactable ? "[button]" : "[button, locked]");
+                var toggle = go.GetExistingComponent<Toggle>();
+                if (toggle != null) parts.Add("[toggle " + (toggle.isOn ? "on" : "off") + "]");
+                var slider = go.GetExistingComponent<Slider>();
+                if (slider != null) parts.Add("[slider " + slider.value.ToString(CultureInfo.InvariantCulture) + "]");
+                var dd = go.GetExistingComponent<Dropdown>();
+                if (dd != null) parts.Add("[dropdown " + dd.value + "]");
+                if (parts.Count > 0)
+                    sb.Append(go.transform.GetPath()).Append(' ').AppendLine(string.Join(" ", parts));
+            }
+            return sb.ToString();
+        }
+    }
+}

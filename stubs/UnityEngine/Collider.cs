@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine: Collider (and MeshCollider, which CreatePrimitive adds); no physics runs.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+    }
+
+    public class MeshCollider : Collider { }
+
+    public class BoxCollider : Collider { }
+}

@@ -1,0 +1,18 @@
+// Stand-in for Unity IAP billing: the store extensions. The Apple one restores purchases; with
+// billing unpaid there is nothing to restore and the restore reports failure.
+namespace UnityEngine.Purchasing
+{
+	public interface IStoreExtension
+	{
+	}
+
+	public interface IExtensionProvider
+	{
+		T GetExtension<T>() where T : IStoreExtension;
+	}
+
+	public interface IAppleExtensions : IStoreExtension
+	{
+		void RestoreTransactions(System.Action<bool> callback);
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: Shader, a blank named shader.
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        internal Shader() { }
+
+        public static Shader Find(string name) { return new Shader { name = name }; }
+
+        public static int PropertyToID(string name) { return name.GetHashCode(); }
+
+        public bool isSupported { get { return true; } }
+    }
+}

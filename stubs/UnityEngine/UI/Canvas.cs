@@ -1,0 +1,19 @@
+// Stand-in for the Unity engine's UI: Canvas, the root of a UI tree, as a screen-space overlay
+// covering the whole screen; nothing is drawn.
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+	public class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+
+		public Camera worldCamera { get; set; }
+
+		public float scaleFactor { get; set; } = 1f;
+
+		public int sortingOrder { get; set; }
+
+		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
+	}
+}

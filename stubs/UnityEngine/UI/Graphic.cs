@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine's UI: Graphic, the base of the drawn UI elements. Nothing is drawn;
+// the values are kept.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		private Color _color = Color.white;
+
+		public virtual Color color
+		{
+			get { return _color; }
+			set { _color = value; }
+		}
+
+		public virtual bool raycastTarget { get; set; } = true;
+
+		public virtual Material material { get; set; }
+
+		public virtual Texture mainTexture { get { return null; } }
+
+		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
+
+		public virtual void SetAllDirty() { }
+		public virtual void SetLayoutDirty() { }
+		public virtual void SetVerticesDirty() { }
+
+		// No frames are drawn, so a fade reaches its end at once.
+		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+		{
+			var c = color;
+			c.a = alpha;
+			color = c;
+		}
+
+		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+		{
+			var c = targetColor;
+			if (!useAlpha) { c.a = color.a; }
+			color = c;
+		}
+	}
+}

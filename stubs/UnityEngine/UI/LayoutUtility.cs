@@ -1,0 +1,37 @@
+// Stand-in for the Unity engine's UI: the preferred size of a rect. No layout is computed, so it
+// is the larger of the LayoutElement's min/preferred size and the rect's current size.
+namespace UnityEngine.UI
+{
+	public static class LayoutUtility
+	{
+		private static LayoutElement FindLayoutElement(RectTransform rect)
+		{
+			var all = rect.GetComponents<LayoutElement>();
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public static float GetPreferredHeight(RectTransform rect)
+		{
+			var le = FindLayoutElement(rect);
+			float h = rect.rect.height;
+			if (le != null && !le.ignoreLayout)
+			{
+				if (le.preferredHeight >= 0) { h = le.preferredHeight; }
+				if (le.minHeight >= 0) { h = Mathf.Max(h, le.minHeight); }
+			}
+			return h;
+		}
+
+		public static float GetPreferredWidth(RectTransform rect)
+		{
+			var le = FindLayoutElement(rect);
+			float w = rect.rect.width;
+			if (le != null && !le.ignoreLayout)
+			{
+				if (le.preferredWidth >= 0) { w = le.preferredWidth; }
+				if (le.minWidth >= 0) { w = Mathf.Max(w, le.minWidth); }
+			}
+			return w;
+		}
+	}
+}
