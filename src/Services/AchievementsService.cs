@@ -705,7 +705,7 @@ namespace Game.Services
             }
             else
             {
-                Logger.Logger.Warning($"Unexpected number of achievements for type {type} got {defcount}");
+                Logger.Warning($"Unexpected number of achievements for type {type} got {defcount}");
             }
         }
 

@@ -6,7 +6,6 @@
  * and the zoom. Release drops both references, which makes Update return early.
  */
 using UnityEngine;
-using Logger=Game.Util.Logger;
 using Assets.Code.Music;
 using Game.Services.Filesystem;
 using Game.Session.Entities;

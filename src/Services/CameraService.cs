@@ -7,7 +7,6 @@
  * before any other member, because every member reads main.
  */
 using UnityEngine;
-using Logger=Game.Util.Logger;
 
 using System;
 

@@ -5,7 +5,6 @@
  * null results. A save is the SION text of a SaveFile's hashtable, stored under its ID with a
  * screenshot.
  */
-using Logger=Game.Util.Logger;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@
  * sub-table is handed back to it by the same name. A single-key deserialize helper and autosave ID
  * generation share the same global services.
  */
-using Logger=Game.Util.Logger;
 using System;
 using System.Collections;
 using System.Collections.Generic;

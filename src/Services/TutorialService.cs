@@ -206,7 +206,7 @@ namespace Game.Services
             // Stop any running script (could've also been stopped manually via circuits)
             if (!_queue.IsEmpty)
             {
-                _queue.StopAllScripts(success);
+                _queue.StopAllScripts(success, null);
                 // Known Bug: calling this is not enough to stop the current running session!
                 // Actions will still try to run on the game ctx
             }

@@ -359,14 +359,14 @@ namespace Game.Session
         {
             if (!CanAutosaveGame)
             {
-                Logger.Logger.Warning("Autosave not available during the tutorial named " + Game.serv.tutorial.CurrentRunningId);
+                Logger.Warning("Autosave not available during the tutorial named " + Game.serv.tutorial.CurrentRunningId);
                 return;
             }
 
             string id = SaveLoadUtils.GenerateAutosaveID(scenario);
             if (id == null)
             {
-                Logger.Logger.Warning("Unable to find a valid autosave file name?!");
+                Logger.Warning("Unable to find a valid autosave file name?!");
                 // Falls back to a fixed name so the save still happens.
                 id = "autosave";
             }
@@ -413,7 +413,7 @@ namespace Game.Session
             }
             catch (Exception e)
             {
-                Logger.Logger.Error("Autosave helper exception: " + e);
+                Logger.Error("Autosave helper exception: " + e);
             }
             IsAutosaving = false;
 
@@ -434,7 +434,7 @@ namespace Game.Session
         {
             if (IsAutosaving)
             {
-                Logger.Logger.Error("Tried to quit game in the middle of saving");
+                Logger.Error("Tried to quit game in the middle of saving");
                 return;
             }
 

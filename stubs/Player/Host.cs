@@ -118,20 +118,12 @@ namespace Player
 
         void Type(string path, string text)
         {
-            var field = Find<InputField>(path);
-            if (field != null) { field.text = text; field.onEndEdit.Invoke(text); Frames(1); return; }
-            var tmp = Find<TMPro.TMP_InputField>(path);
-            if (Missing(tmp, path)) return;
-            tmp.text = text;
-            tmp.onEndEdit.Invoke(text);
-            Frames(1);
+            Widget<InputField>(path, f => { f.ActivateInputField(); f.text = text; f.DeactivateInputField(); });
         }
 
         void DropdownAt(string path, int index)
         {
-            var dd = Find<Dropdown>(path);
-            if (dd != null) { dd.value = index; Frames(1); return; }
-            Widget<TMPro.TMP_Dropdown>(path, d => d.value = index);
+            Widget<Dropdown>(path, d => d.value = index);
         }
 
         void Tap(float x, float y, int button)

@@ -6,7 +6,6 @@
  * both files are written back at once. The privacy-policy helpers keep their flag in the progress
  * file's one-time hints.
  */
-using Logger=Game.Util.Logger;
 using System.Collections;
 using System.Collections.Generic;
 using System;

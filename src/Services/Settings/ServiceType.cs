@@ -2,7 +2,6 @@
  * Names which kind of tenant a service serves: office, residential or hotel, with None at 0.
  */
 using UnityEngine;
-using Logger = Game.Loader.Logger;
 using Game.Services.Platform;
 using Game.Session.Assets;
 using Game.Session.Entities.Config;

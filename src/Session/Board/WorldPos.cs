@@ -24,7 +24,7 @@ namespace Game.Session.Board
 
         public static implicit operator Vector2(WorldPos pos) { return new Vector2(pos.x, pos.y); }
         public static implicit operator Vector3(WorldPos pos) { return new Vector3(pos.x, pos.y, 0f); }
-        public static implicit operator WorldPos(Vector2 v) { return new WorldPos(v.x, v.y); }
+        public static explicit operator WorldPos(Vector2 v) { return new WorldPos(v.x, v.y); }
         public static implicit operator WorldPos(Vector3 v) { return new WorldPos(v.x, v.y); }
 
         public override string ToString()

@@ -62,7 +62,7 @@ namespace Game.Session.Input
             {
                 if(!isstarted) { return; }
 
-                var l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
+                int l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
                 var t = l * h;
 
                 while(this.shown.Count > t)
@@ -93,7 +93,7 @@ namespace Game.Session.Input
             {
                 if(this.shown.Count == 0) { return CheckResult.None; }
 
-                var l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
+                int l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
                 var t = l * h;
                 var bx = Math.Min(start.x, end.x);
                 var by = Math.Min(start.y, end.y);
@@ -116,7 +116,7 @@ namespace Game.Session.Input
             {
                 if(this.shown.Count == 0) { return 0; }
 
-                var l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
+                int l = Math.Abs(end.x - start.x) + 1, h = Math.Abs(end.y - start.y) + 1;
                 var t = l * h;
                 var bx = Math.Min(start.x, end.x);
                 var by = Math.Min(start.y, end.y);

@@ -226,9 +226,9 @@ namespace Game.Session.Input
         protected virtual UIEffectType GetPaintSound(bool start, bool end)
         {
             return start
-                ? UIEffectType.ConstructionPlaceStart
+                ? UIEffectType.ConstructionStart
                 : end
-                    ? UIEffectType.ConstructionPlaceEnd
+                    ? UIEffectType.ConstructionEnd
                     : _rng.PickElement(UIEffects.CONSTRUCTION_SNAP);
         }
 

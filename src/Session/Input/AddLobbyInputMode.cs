@@ -4,7 +4,6 @@ using Game.Session.Entities.Components;
 using Game.Session.Entities.Config;
 using Game.Session.Sim;
 using Game.Util;
-using Logger = MideTra.Logger;
 
 namespace Game.Session.Input
 {

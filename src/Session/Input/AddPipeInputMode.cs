@@ -101,45 +101,45 @@ namespace Game.Session.Input
             {
                 case RangeType.UtilPower:
                     return start
-                        ? UIEffectType.UI_ADD_POWER_START
+                        ? UIEffectType.AddPowerStart
                         : end
-                            ? UIEffectType.UI_ADD_POWER_END
+                            ? UIEffectType.AddPowerEnd
                             : _rng.PickElement(UIEffects.ADDPOWER_SNAP);
                 case RangeType.UtilPhone:
                     return start
-                        ? UIEffectType.UI_ADD_PHONE_START
+                        ? UIEffectType.AddPhoneStart
                         : end
-                            ? UIEffectType.UI_ADD_PHONE_END
+                            ? UIEffectType.AddPhoneEnd
                             : _rng.PickElement(UIEffects.ADDPHONE_SNAP);
                 case RangeType.UtilCable:
                     return start
-                        ? UIEffectType.UI_ADD_CABLE_START
+                        ? UIEffectType.AddCableStart
                         : end
-                            ? UIEffectType.UI_ADD_CABLE_END
+                            ? UIEffectType.AddCableEnd
                             : _rng.PickElement(UIEffects.ADDCABLE_SNAP);
                 case RangeType.UtilGas:
                     return start
-                        ? UIEffectType.UI_ADD_GAS_START
+                        ? UIEffectType.AddGasStart
                         : end
-                            ? UIEffectType.UI_ADD_GAS_END
+                            ? UIEffectType.AddGasEnd
                             : _rng.PickElement(UIEffects.ADDGAS_SNAP);
                 case RangeType.UtilWater:
                     return start
-                        ? UIEffectType.UI_ADD_WATER_START
+                        ? UIEffectType.AddWaterStart
                         : end
-                            ? UIEffectType.UI_ADD_WATER_END
+                            ? UIEffectType.AddWaterEnd
                             : _rng.PickElement(UIEffects.ADDWATER_SNAP);
                 case RangeType.UtilHVAC:
                     return start
-                        ? UIEffectType.UI_ADD_HVAC_START
+                        ? UIEffectType.AddHVACStart
                         : end
-                            ? UIEffectType.UI_ADD_HVAC_END
+                            ? UIEffectType.AddHVACEnd
                             : _rng.PickElement(UIEffects.ADDHVAC_SNAP);
                 default:
                     return start
-                        ? UIEffectType.UI_ADD_GAS_START
+                        ? UIEffectType.AddGasStart
                         : end
-                            ? UIEffectType.UI_ADD_GAS_END
+                            ? UIEffectType.AddGasEnd
                             : _rng.PickElement(UIEffects.ADDGAS_SNAP);
             }
         }

@@ -12,6 +12,7 @@ using Game.Session.Entities.Components;
 using Game.Session.Sim;
 using Game.Systems.Events;
 using Game.Util;
+using MideTra.Utils;
 
 namespace Game.Session.Input
 {

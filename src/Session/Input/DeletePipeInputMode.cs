@@ -80,7 +80,7 @@ namespace Game.Session.Input
 		{ return "delete"; }
 
 		protected override UIEffectType GetPaintSound(bool start, bool end)
-		{ return (start ? UIEffectType.BULL_TWEEN : end ? UIEffectType.BULL_TWEEN_STOP : _rng.PickElement(UIEffects.BULLDOZER_SNAP)); }
+		{ return (start ? UIEffectType.BulldozerStart : end ? UIEffectType.BulldozerEnd : _rng.PickElement(UIEffects.BULLDOZER_SNAP)); }
 
 		protected override Money GetCostAt(GridPos gridpos)
 		{ return defaultcost; }

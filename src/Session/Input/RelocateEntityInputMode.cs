@@ -153,7 +153,7 @@ namespace Game.Session.Input
 			PlayPaintSound(true);
 
 			// Build FX
-			Game.Session.Entities.Components.VfxUtil.MaybeSpawnBuildFx(_cursor.config, _cursorpos);
+			global::Game.Session.Entities.Components.VfxUtil.MaybeSpawnBuildFx(_cursor.config, _cursorpos);
 
 			DefaultInputMode.Start(false);
 		}
@@ -162,11 +162,11 @@ namespace Game.Session.Input
 		{
 			// The end of a gesture plays the confirm sound. Otherwise a zero cash cost plays the
 			// free sound, and any other cost plays the connect sound.
-			if(end) { return UIEffectType.ui_place_build_confirm; }
+			if(end) { return UIEffectType.ConstructionEnd; }
 
-			if(GetCashCost() == 0) { return UIEffectType.price_free; }
+			if(GetCashCost() == 0) { return UIEffectType.ConstructionStart; }
 
-			return UIEffectType.ui_place_connect_icon;
+			return UIEffectType.Purchase;
 		}
 
 		protected override void OnFailedPaint(bool dragging)

@@ -57,7 +57,7 @@ namespace Game.Session.Input
 		/// Every paint in between plays a random pick from the bulldozer snap set.
 		/// </summary>
 		protected override UIEffectType GetPaintSound(bool start, bool end)
-		{ return (start ? UIEffectType.BULL_TWEEN : end ? UIEffectType.BULL_TWEEN_STOP : _rng.PickElement(UIEffects.BULLDOZER_SNAP)); }
+		{ return (start ? UIEffectType.BulldozerStart : end ? UIEffectType.BulldozerEnd : _rng.PickElement(UIEffects.BULLDOZER_SNAP)); }
 
 		protected override void DoMouseUp(Vector2 scrpos, bool wasDragging)
 		{

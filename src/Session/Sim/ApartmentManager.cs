@@ -1,4 +1,3 @@
-using Logger = Game.Util.Logger;
 using System.Collections.Generic;
 using System.Collections;
 using MideTra.Math;

@@ -1,4 +1,3 @@
-using Logger = Game.Util.Logger;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -90,7 +89,7 @@ namespace Game.Session.Sim {
         internal void Update () {
 
             // update rain decision timer
-            if (Game.ctx.clock.DidHourChangeOnLastFrame()) {
+            if (Game.ctx.clock.DidHourChangeOnLastFrame(0)) {
                 MakeRainDecision();
             }
 

@@ -270,7 +270,7 @@ namespace Game.Session.Sim {
 
     public float FindRentMultiplierForEntity(Session.Entities.Entity e) {
       var type = RentMultipliers.FindTypeForEntity(e);
-      if (type == RentMultipliers.Type.UNKNWON)
+      if (type == RentMultipliers.Type.None)
         return 1.0f;
       return _data.multipliers.Get(type);
     }

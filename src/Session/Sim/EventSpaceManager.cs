@@ -860,7 +860,7 @@ namespace Game.Session.Sim
                     bool eventguest = ScheduleManager.IsVisitor(e);
                     if (eventguest)
                     {
-                        e.components.script.queue.StopCurrentScript(true);
+                        e.components.script.queue.StopCurrentScript(true, null);
                     }
                     else
                     {

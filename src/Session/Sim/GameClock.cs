@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Game.Services;
 using Game.Util;
 using MideTra.Util;
-using Logger = Game.Util.Logger;
 using UnityEngine;
 using Game.Services.Settings;
 using Game.Session.Quests;

@@ -65,8 +65,8 @@ namespace Game.Session.Sim {
     
     public GoldenAgeStatus GetStatus() {
       if (IsAnyAgeActive()) return GoldenAgeStatus.Active;
-      if (CanPayForAny())   return GoldenAgeStatus.CanAffordNext;
-      return GoldenAgeStatus.Building;
+      if (CanPayForAny())   return GoldenAgeStatus.Available;
+      return GoldenAgeStatus.None;
     }
 
     public bool IsAgeActive(string id) {
@@ -147,7 +147,7 @@ namespace Game.Session.Sim {
     }
 
     public void ShowPopup() {
-      Game.serv.dialogs.AddPopup<GoldenAgePopup>();
+      Game.serv.dialogs.AddPopup(new GoldenAgePopup());
     }
 
     // EVENTS

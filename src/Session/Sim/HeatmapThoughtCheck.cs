@@ -3,7 +3,6 @@ using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Data;
 using Game.Services;
-using Logger=Game.Util.Logger;
 
 namespace Game.Session.Sim {
 

@@ -7,7 +7,6 @@ using Game.Systems.Events;
 using Game.Services.Settings;
 using Game.UI.Session.HUD;
 using Game.Util;
-using Logger=Game.Util.Logger;
 
 namespace Game.Session.Sim {
     

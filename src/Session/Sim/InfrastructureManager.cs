@@ -6,7 +6,6 @@ using Game.Session.Entities.Components;
 using Game.Session.Entities.Config;
 using Game.Systems.Events;
 using Game.Util;
-using Logger = MideTra.Util.Logger;
 using Assets.Code.Music;
 
 namespace Game.Session.Sim

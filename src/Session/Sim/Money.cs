@@ -35,6 +35,8 @@ namespace Game.Session.Sim
         public static Money operator *(float a, Money b) { return new Money(a * b.value); }
         public static Money operator /(Money a, int b) { return new Money(a.value / b); }
         public static Money operator /(Money a, float b) { return new Money(a.value / b); }
+        public static float operator /(float a, Money b) { return a / b.value; }
+        public static float operator /(Money a, Money b) { return (float)a.value / b.value; }
 
         public static bool operator ==(Money a, Money b) { return a.value == b.value; }
         public static bool operator !=(Money a, Money b) { return a.value != b.value; }

@@ -1,7 +1,6 @@
 using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Systems.Events;
-using Logger = MideTra.Util.Logger;
 using System;
 using System.Collections.Generic;
 using Game.Session.Entities.Components;

@@ -5,7 +5,6 @@ using Game.Session.Entities;
 using Game.Session.Entities.Config;
 using Game.Session.Entities.Data;
 using Game.Util;
-using Logger = MideTra.Util.Logger;
 using UnityEngine;
 
 namespace Game.Session.Sim

@@ -3,7 +3,6 @@ using System.Collections;
 using Game.Services;
 using Game.Session.Entities;
 using Game.Util;
-using Logger = MideTra.Util.Logger;
 using MideTra.Math;
 using MideTra.Util;
 using UnityEngine;

@@ -159,7 +159,7 @@ namespace Game.Session.Sim
             infra.DoMinuteUpdate();
             goldenage.DoMinuteUpdate();
             support.DoMinuteUpdate();
-            moveins.DoMinuteUpdate();
+            spawners.DoMinuteUpdate();
             hotel.DoMinuteUpdate();
             eventspaces.DoMinuteUpdate();
         }
@@ -168,7 +168,6 @@ namespace Game.Session.Sim
         {
             economy.DoHourlyUpdate();
             prestige.DoHourlyUpdate();
-            spawners.DoHourlyUpdate();
             apts.DoHourlyUpdate();
             moveins.DoHourlyUpdate();
             eventspaces.DoHourlyUpdate();

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Services;
 using Game.Services.Settings;
+using Game.Session.Entities;
 using Game.Systems.Events;
 using Game.Session.Sim;
 using Game.UI.Popups;
@@ -175,7 +176,7 @@ namespace Game.Session.Sim
 			_data.lastcost = cost;
 			onUpgradesChanged.Invoke();
 			Game.serv.achievements.OnAfterConsulantUpgrade(updef.id);
-			Game.serv.audio.PlayUISFX(Assets.Code.Music.UIEffectType.ConsultantUpgradeGained);
+			Game.serv.audio.PlayUISFX(global::Assets.Code.Music.UIEffectType.ConsultantUpgradeGained);
 			return true;
 		}
 

@@ -5,6 +5,7 @@ using Game.Session.Entities.Config;
 using Game.Session.Entities.Data;
 using Game.Session.Sim;
 using Game.Util;
+using MideTra.Math;
 using UnityEngine;
 
 namespace Game.Session.Sim

@@ -7,7 +7,6 @@ using Game.Session.Entities.Components;
 using Game.Session.Board;
 using UnityEngine;
 using Game.Services;
-using Logger = Game.Services.Logger;
 using System.Collections.Generic;
 
 namespace Game.Systems.Requirements

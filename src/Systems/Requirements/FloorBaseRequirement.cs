@@ -5,7 +5,6 @@ using Game.Session.Board;
 using UnityEngine;
 using Game.Session.Entities.Config;
 using Game.Services;
-using Logger = Game.Services.Logger;
 
 namespace Game.Systems.Requirements
 {

@@ -7,7 +7,6 @@ using Game.Systems;
 using Game.Session.Sim;
 using Game.Session.Entities.Components;
 using System.Collections.Generic;
-using Logger = Game.Services.Logger;
 using System.Text;
 using Game.Util;
 using UnityEngine;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using MideTra.Util;
-using Logger = Game.Session.SessionLogger;
 
 using Game.Session;
 using Game.Services;

@@ -10,7 +10,6 @@ using Game.Util;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Logger = Game.Services.Logger;
 
 namespace Game.UI.Session {
     public class ScenarioMapsPopup : BasePopup {

@@ -11,7 +11,6 @@ using Game.UI.Popups;
 using Game.UI.Session.HUD;
 using Game.UI.Session;
 using Game.Util;
-using Logger = MideTra.Logger;
 using MideTra.Math;
 
 namespace Game.Session.Entities.Components

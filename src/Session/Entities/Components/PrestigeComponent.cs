@@ -2,7 +2,6 @@ using Game.Session.Entities.Config;
 using Game.Session.Sim;
 using Game.Systems.Values;
 using Game.Util;
-using Logger = MideTra.Logger;
 
 namespace Game.Session.Entities.Components
 {

@@ -8,7 +8,6 @@ using Game.Session.Entities.Data;
 using Game.Session.Sim;
 
 using MideTra.Math;
-using Logger = MideTra.Logger;
 
 namespace Game.Session.Entities.Components
 {

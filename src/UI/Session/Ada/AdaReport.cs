@@ -16,7 +16,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Util;
 using Game.Services;
-using Logger = Game.Util.Logger;
 using TMPro;
 using UnityEngine.EventSystems;
 

@@ -11,7 +11,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
-using Logger = Game.Logger;
 
 namespace Game.UI.Session.HUD
 {

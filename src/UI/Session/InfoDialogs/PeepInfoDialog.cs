@@ -10,7 +10,6 @@ using Game.Services;
 using Game.Services.Input;
 using Game.Session.Entities.Data;
 using Game.Util;
-using Logger = MideTra.Logger;
 using UnityEngine.UI;
 using Vector2 = UnityEngine.Vector2;
 using Object = UnityEngine.Object;

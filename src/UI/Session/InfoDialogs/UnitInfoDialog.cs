@@ -16,6 +16,7 @@ using Game.UI.Popups;
 using Game.UI.Session.MoveIns;
 using Game.Util;
 using MideTra.Utils;
+using MideTra.Math;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -5,7 +5,6 @@ using Game.Util;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine;
-using Logger = Game.Services.Logger;
 
 namespace Game.UI.Session.Quests {
     public class QuestEntryContext : MonoBehaviour {

@@ -1,0 +1,10 @@
+/*
+ * A service that is also updated once per frame.
+ */
+namespace MideTra.Services
+{
+    public interface IUpdateService : IService
+    {
+        void Update();
+    }
+}
