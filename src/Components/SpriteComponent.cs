@@ -286,7 +286,7 @@ namespace Game.Components {
 			}
 		}
 
-		public void ForceBackdropPieceDepth(float z, bool includeLayerOffset) {
+		public void ForceBackdropPieceDepth(float z, bool includeLayerOffset = true) {
 			for (int i = 0, ilen = _layoutPieces.Count; i < ilen; i++) {
 				var piece = _layoutPieces[i];
 				var pieceZ = z + (includeLayerOffset ? piece.state.anim.layerdepth / 1000f : 0f);
@@ -626,7 +626,7 @@ namespace Game.Components {
 		/* WARNING: I expect this is a very expensive function, but I'm going to do things the obviously
 		 * slow way first for debugging, then optimize after we have a good idea of the system...
 		 */
-		internal void ReinitializeLayoutPieces(bool shutdown) {
+		internal void ReinitializeLayoutPieces(bool shutdown = false) {
 			this.EnsureBorderPieceCount(shutdown);
 			var entries = GetActiveLayoutEntries();			
 			var desiredCount = (!shutdown && entries != null) ? entries.Count : 0;

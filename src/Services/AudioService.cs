@@ -45,7 +45,7 @@ namespace Game.Services
 				}
 				
 				// Start all the tracks
-				Game.Util.TimerUtil.RunNextFrame(()=>{
+				global::Game.Util.TimerUtil.RunNextFrame(()=>{
 					// Runs one frame later rather than inside Initialize.
 					_player.StartAllTracks();
 				});

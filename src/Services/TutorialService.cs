@@ -264,7 +264,7 @@ namespace Game.Services
             // The flag is set before the screen is pushed, so the next Update that finds an
             // initialized session queues the script. This covers both a new game and a loaded
             // save.
-            Game.serv.screens.Push(new Screens.GSLoadGame(data));
+            Game.serv.screens.Push(new global::Game.Screens.GSLoadGame(data));
         }
         /// <summary>
         /// Clears the flag first, so each start queues its script only once. The script is built

@@ -80,7 +80,21 @@ namespace Game.Util
 			dict.Clear();
 		}
 
-		public static void Increment<K>(Dictionary<K, int> dict, K key, int amount)
+		/// <summary>
+		/// Returns the list under key, making and storing an empty one on first use.
+		/// </summary>
+		public static List<V> FindOrMakeSubList<K, V>(this Dictionary<K, List<V>> dict, K key)
+		{
+			List<V> list;
+			if (!dict.TryGetValue(key, out list))
+			{
+				list = new List<V>();
+				dict[key] = list;
+			}
+			return list;
+		}
+
+		public static void Increment<K>(this Dictionary<K, int> dict, K key, int amount = 1)
 		{
 			int value;
 			dict.TryGetValue(key, out value);

@@ -1,5 +1,5 @@
 /*
- * Small maths helpers: clamping, linear interpolation and its inverse, a modulus that is never
+ * Small maths helpers: clamping, linear interpolation and its inverse, an even test, a modulus that is never
  * negative, snapping to a step, counting period boundaries crossed, and hour-of-day intervals
  * that may wrap past midnight.
  */
@@ -9,12 +9,12 @@ namespace Game.Util
 {
 	public static class MathUtil
 	{
-		public static int Clamp(int value, int min, int max)
+		public static int Clamp(this int value, int min, int max)
 		{
 			return value < min ? min : (value > max ? max : value);
 		}
 
-		public static float Clamp(float value, float min, float max)
+		public static float Clamp(this float value, float min, float max)
 		{
 			return value < min ? min : (value > max ? max : value);
 		}
@@ -22,7 +22,7 @@ namespace Game.Util
 		/// <summary>
 		/// t = 0 gives from, t = 1 gives to; t is not clamped.
 		/// </summary>
-		public static float Interpolate(float t, float from, float to)
+		public static float Interpolate(this float t, float from, float to)
 		{
 			return from + (to - from) * t;
 		}
@@ -41,6 +41,11 @@ namespace Game.Util
 		public static float ConvertRange(this float value, float frommin, float frommax, float tomin, float tomax)
 		{
 			return Interpolate(Uninterpolate(value, frommin, frommax), tomin, tomax);
+		}
+
+		public static bool IsEven(this int value)
+		{
+			return (value & 1) == 0;
 		}
 
 		/// <summary>

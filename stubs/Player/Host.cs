@@ -32,12 +32,37 @@ namespace Player
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>().orthographic = true;
             new GameObject("Screenshot Camera").AddComponent<Camera>().gameObject.AddComponent<global::Game.Util.FullsizeScreenshot>();
-            new GameObject("MusicPlayer").AddComponent<global::Game.Services.MusicPlayer>();
-            new GameObject("UI FX All").AddComponent<Assets.Code.Music.UIEffectsMixer>();
+            var music = new GameObject("MusicPlayer");
+            new GameObject("Track 1").AddComponent<AudioSource>().transform.SetParent(music.transform);
+            music.AddComponent<global::Game.Services.MusicPlayer>();
+            MakeSoundChannels();
             new GameObject("Canvas").AddComponent<Canvas>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             new GameObject("Game").AddComponent<global::Game.Game>();
             Frames(1);
+        }
+
+        /// The sound channels of the scene: each is an audio source with its clip table (no clips: no art).
+        void MakeSoundChannels()
+        {
+            var all = new GameObject("UI FX All");
+            var mixer = all.AddComponent<Assets.Code.Music.UIEffectsMixer>();
+            AudioSource Channel(string name)
+            {
+                var go = new GameObject(name);
+                go.transform.SetParent(all.transform);
+                go.AddComponent<Assets.Code.Music.UIEffects>().Clips = new List<Assets.Code.Music.UIEffectClip>();
+                return go.AddComponent<AudioSource>();
+            }
+            mixer.ClickFX = Channel("ClickFX");
+            mixer.EventFX = Channel("EventFX");
+            mixer.BuildFX = Channel("BuildFX");
+            mixer.UIFX = Channel("UIFX");
+            mixer.CharacterFX = Channel("CharacterFX");
+            var voices = mixer.CharacterFX.gameObject.AddComponent<Assets.Code.Music.CharacterEffects>();
+            voices.ChildClick = new List<AudioClip>(); voices.ChildUnhappy = new List<AudioClip>();
+            voices.FemaleClick = new List<AudioClip>(); voices.FemaleUnhappy = new List<AudioClip>();
+            voices.MaleClick = new List<AudioClip>(); voices.MaleUnhappy = new List<AudioClip>();
         }
 
         public void Frames(int count)

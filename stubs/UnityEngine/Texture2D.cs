@@ -33,6 +33,7 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public byte[] EncodeToPNG() { return new byte[0]; }
         public byte[] EncodeToJPG() { return new byte[0]; }
+        public byte[] EncodeToJPG(int quality) { return new byte[0]; }
         public bool LoadImage(byte[] data) { return data != null; }
     }
 }

@@ -33,6 +33,11 @@ namespace Game.Session.Board
             return new GridPosF(x + other.x, y + other.y);
         }
 
+        public GridPosF Add(float dx, float dy)
+        {
+            return new GridPosF(x + dx, y + dy);
+        }
+
         public float DistanceTo(GridPos other)
         {
             float dx = other.x - x;

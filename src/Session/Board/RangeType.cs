@@ -8,6 +8,7 @@ namespace Game.Session.Board
 {
 	public enum RangeType
 	{
+		Invalid = -1,
 		Nav,
 		UtilWater,
 		UtilGas,

@@ -165,7 +165,7 @@ namespace Game.Session.Entities
             e => e.components.peep == null, // show everything except peeps
             e => {
                 var a = e.config.sprite.atlas;
-                return a == MaterialName.Backdrop || a == MaterialName.BackdropBuildings || a == MaterialName.Sky;
+                return a == MaterialName.Backdrop.ToString() || a == MaterialName.BackdropBuildings.ToString() || a == MaterialName.Sky.ToString();
             }, // only show backdrop
             e => {
                 if(e.config.floor == null) { return true; }
@@ -200,12 +200,12 @@ namespace Game.Session.Entities
         {
             private List<KeyInput> _handlers;
             private static bool wasCameraMovement => 
-                Input.GetKey(KeyCode.Q)
-                || Input.GetKey(KeyCode.W)
-                || Input.GetKey(KeyCode.E)
-                || Input.GetKey(KeyCode.A)
-                || Input.GetKey(KeyCode.S)
-                || Input.GetKey(KeyCode.D);
+                UnityEngine.Input.GetKey(KeyCode.Q)
+                || UnityEngine.Input.GetKey(KeyCode.W)
+                || UnityEngine.Input.GetKey(KeyCode.E)
+                || UnityEngine.Input.GetKey(KeyCode.A)
+                || UnityEngine.Input.GetKey(KeyCode.S)
+                || UnityEngine.Input.GetKey(KeyCode.D);
 
             public DebugKeyHandler(List<KeyInput> handlers)
             {

@@ -119,7 +119,8 @@ namespace Game.Session.Quests
 
         // actions .....................................
 
-        public bool StartQuest(string id)
+        // checkreqs false forces the start past the entry requirements and the active quest cap
+        public bool StartQuest(string id, bool checkreqs = true)
         {
             var def = settings.FindItem(id);
             if (def == null)
@@ -128,6 +129,8 @@ namespace Game.Session.Quests
                 return false;
             }
             if (IsQuestActive(id) || IsQuestCompleted(id))
+                return false;
+            if (checkreqs && (!IsQuestEntryAvailable(def) || isAtActiveQuestCap))
                 return false;
 
             var rec = new QuestActiveRecord(id, Game.ctx.clock.elapsedSimSeconds);
@@ -268,7 +271,7 @@ namespace Game.Session.Quests
             foreach (var def in settings.items)
             {
                 if (def.starter && IsQuestEntryAvailable(def))
-                    StartQuest(def.id);
+                    StartQuest(def.id, false);
             }
         }
 

@@ -698,7 +698,7 @@ namespace Game.Session.Sim
             if (reservedroom == null)
             {
 
-                string missingkey = (performer.gender == Gender.Male) ? "ui.performerticker.roommissing.m" : "ui.performerticker.roommissing.f";
+                string missingkey = (performer.gender == global::Game.Session.Entities.Data.Gender.M) ? "ui.performerticker.roommissing.m" : "ui.performerticker.roommissing.f";
                 Game.ctx.hud.tickers.Add(new TickerEntryText(Loc.Get(missingkey, "name", pronoun), 30f));
                 CancelPerformer(performer);
                 return;
@@ -708,7 +708,7 @@ namespace Game.Session.Sim
             performer.roomid = reservedroom.id;
             if (!preferred)
             {
-                string unprefkey = (performer.gender == Gender.Male) ? "ui.performerticker.roomnotideal.m" : "ui.performerticker.roomnotideal.f";
+                string unprefkey = (performer.gender == global::Game.Session.Entities.Data.Gender.M) ? "ui.performerticker.roomnotideal.m" : "ui.performerticker.roomnotideal.f";
                 Game.ctx.hud.tickers.Add(new TickerEntryText(Loc.Get(unprefkey, "name", pronoun), 30f));
             }
         }

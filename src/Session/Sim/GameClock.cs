@@ -192,7 +192,7 @@ namespace Game.Session.Sim {
     }
 
     /// <summary>Returns true if the game minute changed in the last frame.</summary>
-    public bool DidMinuteChangeOnLastFrame(float offset) {
+    public bool DidMinuteChangeOnLastFrame(float offset = 0f) {
       float minutes = elapsedSimSeconds - offset * SIM_SECONDS_PER_CALENDAR_MINUTE;
       float lastmin = minutes - deltaTimeSim;
       int i = (int)Math.Floor(minutes / SIM_SECONDS_PER_CALENDAR_MINUTE);

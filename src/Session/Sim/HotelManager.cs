@@ -691,7 +691,7 @@ namespace Game.Session.Sim
       {
          if (peep.data.peep == null) return;
          if (!peep.data.peep.IsPrimaryHotelRoomGuest) return;
-         if (thought == PeepThought.None || thought == PeepThought.GoingHome || thought == PeepThought.GoingToWork) return;
+         if (thought == PeepThought.Noop || thought == PeepThought.GoingHome || thought == PeepThought.GoingToWork) return;
 
          var room = FindGuestHotelRoom(peep);
          if (room == null) return;

@@ -2,6 +2,7 @@
  * A trash collector. Units drop their daily trash into storage collectors of the same kind;
  * storage passes it on to a destroyer with room, and a destroyer empties itself at its hour.
  */
+using System.Collections.Generic;
 using Game.Session.Entities.Config;
 using Game.Session.Entities.Data;
 
@@ -41,6 +42,17 @@ namespace Game.Session.Entities.Components
                 if (c != null && c.config.item == item && c.config.type == type && c.isAvailable) { return e; }
             }
             return null;
+        }
+
+        // true if a collector made from one of the templates is filled to capacity
+        public static bool DoesFullRoomExist(List<string> templates)
+        {
+            foreach (var e in Game.ctx.entityman.GetCachedUnitEntitiesUnsafe().Values)
+            {
+                var c = e.components.collector;
+                if (c != null && templates.Contains(e.config.template) && c.data.amount >= c.config.capacity) { return true; }
+            }
+            return false;
         }
 
         // a unit's daily trash: into storage, else straight into a destroyer

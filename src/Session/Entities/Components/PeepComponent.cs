@@ -517,7 +517,7 @@ namespace Game.Session.Entities.Components {
         }
 
         // return true if the animation is defined for this unit
-        public bool PlayAnimation(PeepAnim anim, bool forcerestart, bool randomizeFrameOnRestart = false) {
+        public bool PlayAnimation(PeepAnim anim, bool forcerestart = false, bool randomizeFrameOnRestart = false) {
             var name = FindAnimation(data.gender, anim);
             var didplay = _entity.components.sprite.SetAnimation(name, forcerestart, null);
             if (didplay && randomizeFrameOnRestart) {

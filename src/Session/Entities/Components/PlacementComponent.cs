@@ -383,7 +383,7 @@ namespace Game.Session.Entities.Components
 			switch (config.blockremove)
 			{
 				case BlockRemoveTest.Always:
-					OkPopup.Show(Game.Services.Loc.Get(config.blockremoveloc), null);
+					OkPopup.Show(global::Game.Services.Loc.Get(config.blockremoveloc), null);
 					return false;
 
 				case BlockRemoveTest.Elevator:
@@ -399,7 +399,7 @@ namespace Game.Session.Entities.Components
 					bool lobbyAndNotBoth = (GetGridPosition().y == 0 && (!aboveEmptyOrElevator || !belowEmptyOrElevator));
 					if (neitherEmptyOrElevator || lobbyAndNotBoth)
 					{
-						OkPopup.Show(Game.Services.Loc.Get(config.blockremoveloc), null);
+						OkPopup.Show(global::Game.Services.Loc.Get(config.blockremoveloc), null);
 						return false;
 					}
 					break;
@@ -556,7 +556,7 @@ namespace Game.Session.Entities.Components
 			UpdateBrokenVisuals();
 			
 			// sim event for pondering by artificial stupidity
-			Game.ctx.events.Send( broken ? GameEventType.EntityBreaks : GameEventType.EntityRepaired, _entity.id);
+			Game.ctx.events.Send( broken ? GameEventType.EntityBroken : GameEventType.EntityUnbroken, _entity.id);
 
 			if ( broken ) {				
 				_tryToRepairEnabled = true; // for this session, work around serialization issue
@@ -579,7 +579,7 @@ namespace Game.Session.Entities.Components
 						Game.serv.camera.SetPosition(vec, true, 1f);
 					};
 					OneTimeHintUtil.ShowHint("hints.broken.meters", entity);
-					Game.ctx.hud.tickers.Add(new TickerEntryText(TickerEntryText.ICON_INFO, Game.Services.Loc.Get("hints.broken.meters.ticker"), followme, 30f ));
+					Game.ctx.hud.tickers.Add(new TickerEntryText(TickerEntryText.ICON_INFO, global::Game.Services.Loc.Get("hints.broken.meters.ticker"), followme, 30f ));
 				}
 			}
 		}

@@ -69,7 +69,7 @@ namespace Game.Session.Entities.Components
                 var v = _waiting[0];
                 _waiting.RemoveAt(0);
                 data.today.customers++;
-                data.today.revs += config.revenue;
+                data.today.revs += (Money)config.revenue;
                 int servers = Math.Max(1, config.capacity);
                 _nextServe = now + config.servicehours * GameClock.SIM_SECONDS_PER_CALENDAR_HOUR / servers;
                 v.callback(false);
@@ -79,6 +79,13 @@ namespace Game.Session.Entities.Components
                 var v = _waiting[i];
                 if (now >= v.until) { _waiting.RemoveAt(i); v.callback(true); }
             }
+        }
+
+        // the service can't keep up: some unit's request for what it provides has timed out
+        public static bool IsServiceOverloaded(Entity e, SupportTaskType servicerole)
+        {
+            if (servicerole == SupportTaskType.None || !e.enabled) { return false; }
+            return Game.ctx.sim.support.IsServiceNeededAndTimedOut(servicerole, true, true, 0);
         }
 
         public void UpdateRegulars(int delta)
@@ -97,7 +104,7 @@ namespace Game.Session.Entities.Components
         // yesterday's sales against the rent the tenant pays: -1 (all loss) .. 1 (all profit)
         public float CalculateProfitabilityFraction()
         {
-            float revs = data.yesterday.revs;
+            float revs = (float)data.yesterday.revs;
             float costs = 0f;
             if (_entity.components.unit != null)
             {

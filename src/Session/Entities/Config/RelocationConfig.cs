@@ -1,6 +1,6 @@
 /*
- * How a unit may be relocated: what it costs in cash and favors, and whether the unit is
- * disabled while its cursor is out.
+ * How a unit may be relocated: what it costs in cash and favors, its own requirements, and whether
+ * the unit is disabled while its cursor is out.
  */
 using Game.Session.Sim;
 using Game.Systems.Requirements;
@@ -14,6 +14,7 @@ namespace Game.Session.Entities.Config
         public SmartValueConfig cashcost;
         public SmartValueConfig favorscost;
         public bool singletondisable;
+        public GameStateRequirements reqs = new GameStateRequirements();   // this unit's own, besides the global ones
 
         public Money GetCashCost(Entity e)
         {
@@ -37,7 +38,8 @@ namespace Game.Session.Entities.Config
         {
             if (!CanBuy(e)) { return false; }
             var reqs = Game.serv.globals.settings.economy.relocation.reqs;
-            return reqs == null || reqs.AllSatisfied(e);
+            var ownreqs = e.config.unit.relocation.reqs;
+            return (reqs == null || reqs.AllSatisfied(e)) && (ownreqs == null || ownreqs.AllSatisfied(e));
         }
     }
 }

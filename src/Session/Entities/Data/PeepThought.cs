@@ -17,6 +17,11 @@ namespace Game.Session.Entities.Data
         GoingToWork = 1,
         GoingHome = 2,
 
+        // Bounds of the good and bad bands, on unused numbers so each value keeps one name:
+        // thoughts >= Pos_Thought are good, thoughts <= Neg_Thought are bad, the rest neutral.
+        Pos_Thought = 9,
+        Neg_Thought = -9,
+
         // Good Thoughts (min reward)
         FindBreakfastOK = 10,
         FindCoffeeOK = 11,

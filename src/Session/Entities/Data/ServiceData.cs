@@ -2,6 +2,8 @@
  * Saved state of a service: customers, sales and regulars (people with it as favourite) for today,
  * yesterday and the day before.
  */
+using Game.Session.Sim;
+
 namespace Game.Session.Entities.Data
 {
     public class ServiceData
@@ -9,7 +11,7 @@ namespace Game.Session.Entities.Data
         public class DayLog
         {
             public int customers;
-            public float revs;
+            public Money revs;
             public int favoritedby;
         }
 
