@@ -87,8 +87,11 @@ namespace Player
                 case "drag": Drag(F(p[1]), F(p[2]), F(p[3]), F(p[4])); break;
                 case "wheel": Input.SetScroll(F(p[1])); Frames(1); Input.SetScroll(0); Frames(1); break;
                 case "type": {
-                    int cut = rest.IndexOf(' ');
-                    Type(cut < 0 ? rest : rest.Substring(0, cut), cut < 0 ? "" : rest.Substring(cut + 1));
+                    // the path may hold spaces: the longest leading words that name an input field
+                    int cut = rest.Length;
+                    while (cut > 0 && Find<InputField>(rest.Substring(0, cut)) == null) cut = rest.LastIndexOf(' ', cut - 1);
+                    if (cut <= 0) cut = rest.IndexOf(' ') < 0 ? rest.Length : rest.IndexOf(' ');
+                    Type(rest.Substring(0, cut), cut < rest.Length ? rest.Substring(cut + 1) : "");
                     break;
                 }
                 case "toggle": Widget<Toggle>(rest, t => t.isOn = !t.isOn); break;

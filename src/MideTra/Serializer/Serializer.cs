@@ -162,8 +162,10 @@ namespace MideTra.Serializer
             return result == null ? default(T) : (T) result;
         }
 
+        // a null type reads the value as the class its table names (or as its generic form)
         public object Deserialize(object data, Type type)
         {
+            if (type == null) { type = typeof(object); }
             if (data == null)
             {
                 return type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;

@@ -54,7 +54,7 @@ namespace Game.Session.Sim
             goldenage = new GoldenAgeManager();
             consultants = new ConsultantManager();
             prestige = new PrestigeManager();
-            infra = new InfrastructureManager();
+            var inframan = new InfrastructureManager();   // sim.infra stays null while it starts (its display checks)
             peeps = new PeepManager();
             spawners = new SpawnerManager();
             support = new SupportTaskManager();
@@ -69,7 +69,8 @@ namespace Game.Session.Sim
             goldenage.Initialize(this);
             consultants.Initialize(this);
             prestige.Initialize(this);
-            infra.Initialize(this);
+            inframan.Initialize(this);
+            infra = inframan;
             peeps.Initialize(this);
             spawners.Initialize(this);
             support.Initialize(this);

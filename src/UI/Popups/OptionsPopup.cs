@@ -169,6 +169,7 @@ public class OptionsPopup : BasePopup {
 	private void ResetHints() {
 		OkCancelPopup.Show(Loc.Get("ui.options.game.resethints.conf"), () => {
 			serv.saveload.player.progress.onetimehints.Clear();
+			serv.saveload.player.SaveProgress();
 			_prefsChanged = true;
 			if (ctx != null && ctx.hud != null) ctx.hud.onetimehints.ClearHistory();
 		});

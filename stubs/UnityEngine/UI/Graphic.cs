@@ -16,7 +16,10 @@ namespace UnityEngine.UI
 
 		public virtual bool raycastTarget { get; set; } = true;
 
-		public virtual Material material { get; set; }
+		private Material _material;
+
+		// with none set, a shared default (as the engine does)
+		public virtual Material material { get { return _material ?? (_material = Material.Blank("Default UI Material")); } set { _material = value; } }
 
 		public virtual Texture mainTexture { get { return null; } }
 

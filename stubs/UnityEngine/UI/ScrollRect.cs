@@ -13,7 +13,13 @@ namespace UnityEngine.UI
 
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
-		public RectTransform content { get; set; }
+		private RectTransform _content;
+		// a placeholder's scroll view scrolls the child of Unity's default layout
+		public RectTransform content
+		{
+			get { if (_content == null && gameObject.isPlaceholder) { _content = (RectTransform)transform.Find("Viewport/Content"); } return _content; }
+			set { _content = value; }
+		}
 		public RectTransform viewport { get; set; }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
