@@ -27,7 +27,7 @@ namespace Game.Session.Entities.Config
 
         public bool buildsite;              // built by construction workers
         public float buildhours;
-        public SmartValueConfig breakage;   // daily chance to break
+        public SmartValueConfig breakage = new SmartValueConfig();   // daily chance to break (none by default)
         public float repairhours = 1f;
 
         public RemoveType onremove;
