@@ -22,6 +22,23 @@ namespace Game.Tests
             return Host;
         }
 
+        /// The main menu's way to the new game summary: startup card 1, standard lot.
+        public Host ToNewGameSummary()
+        {
+            var host = Start(30);
+            Run("click Main Ribbon/Buttons/Start", "frames 5", "click New Game/Button", "frames 5",
+                "click 1/Button", "frames 5", "click Standard/Button", "frames 5");
+            return host;
+        }
+
+        /// A new game named MyTower, a few game minutes in.
+        public Host StartSession()
+        {
+            var host = ToNewGameSummary();
+            Run("type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button", "frames 300");
+            return host;
+        }
+
         public void Run(params string[] commands)
         {
             foreach (var c in commands) Host.Execute(c);

@@ -8,13 +8,6 @@ namespace Game.Tests
 
         static float Now { get { return Game.ctx.clock.elapsedSimSeconds; } }
 
-        void StartSession()
-        {
-            Start(30);
-            Run("click Main Ribbon/Buttons/Start", "frames 5", "click New Game/Button", "frames 5", "click 1/Button", "frames 5",
-                "click Standard/Button", "frames 5", "type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button", "frames 300");
-        }
-
         float Advance(params string[] commands)
         {
             Run(commands);

@@ -12,14 +12,6 @@ namespace Game.Tests
     {
         const string Cancel = "OKCancelPopup/Panel/Cancel Button";
 
-        Player.Host StartSession()
-        {
-            var host = Start(30);
-            Run("click Main Ribbon/Buttons/Start", "frames 5", "click New Game/Button", "frames 5", "click 1/Button", "frames 5",
-                "click Standard/Button", "frames 5", "type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button", "frames 300");
-            return host;
-        }
-
         [Fact]
         public void KeysPanZoomAndPick()
         {

@@ -7,17 +7,10 @@ namespace Game.Tests
 {
     public class NewGameTests : Booted
     {
-        void ToSummary()
-        {
-            Start(30);
-            Run("click Main Ribbon/Buttons/Start", "frames 5", "click New Game/Button", "frames 5",
-                "click 1/Button", "frames 5", "click Standard/Button", "frames 5");
-        }
-
         [Fact]
         public void NewGameStartsASessionWithTheStartingBoardAndHUD()
         {
-            ToSummary();
+            ToNewGameSummary();
             Run("type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button", "frames 300");
 
             Assert.Equal("MyTower", G.ctx.scenario.bldgname);
@@ -41,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void ANameThatIsAlreadyASaveIsRefused()
         {
-            ToSummary();
+            ToNewGameSummary();
             File.WriteAllText(Path.Combine(Data, "Saves", "Old Tower.sion"), "{}");
             Run("type Name Panel/Name Text Old Tower", "frames 5");
             Assert.Contains("A tower with this name exists already.", Host.Dump());
