@@ -102,7 +102,26 @@ namespace UnityEngine
             Scene.ApplyActivity(before);
         }
 
-        public Transform GetChild(int index) { return children[index]; }
+        // a placeholder makes the children asked by number (the count of its art's children is unknown:
+        // asked for one of none, it makes the first)
+        public Transform GetChild(int index)
+        {
+            if (go.placeholder)
+            {
+                if (index < 0 && children.Count == 0) index = 0;
+                while (children.Count <= index) MakePlaceholderChild(children.Count.ToString());
+            }
+            return children[index];
+        }
+
+        Transform MakePlaceholderChild(string part)
+        {
+            var g = new GameObject(part, go.asset) { placeholder = true };
+            g.transform.parentInternal = this;
+            children.Add(g.transform);
+            if (!g.asset) Scene.ApplyActivity(new List<KeyValuePair<GameObject, bool>> { new KeyValuePair<GameObject, bool>(g, false) });
+            return g.transform;
+        }
 
         // the child at the end of a '/' separated path; a placeholder makes the missing ones
         public Transform Find(string n)
@@ -116,11 +135,7 @@ namespace UnityEngine
                 if (next == null)
                 {
                     if (!t.go.placeholder) return null;
-                    var g = new GameObject(part, t.go.asset) { placeholder = true };
-                    g.transform.parentInternal = t;
-                    t.children.Add(g.transform);
-                    if (!g.asset) Scene.ApplyActivity(new List<KeyValuePair<GameObject, bool>> { new KeyValuePair<GameObject, bool>(g, false) });
-                    next = g.transform;
+                    next = t.MakePlaceholderChild(part);
                 }
                 t = next;
             }

@@ -105,7 +105,7 @@ namespace Game.Session.Entities
         {
             ForEachComponent(c => c.OnBeforeDestroyed());
             events.Clear();
-            if (go != null) { UnityEngine.Object.Destroy(go); }
+            if (go != null) { go.SetActive(false); UnityEngine.Object.Destroy(go); }
             go = null;
         }
 

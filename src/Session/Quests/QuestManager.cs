@@ -159,7 +159,7 @@ namespace Game.Session.Quests
                 return;
             var def = settings.FindItem(id);
             Money penalty = GetAbandonCost(def);
-            string message = Loc.Get("ui.quests.cancelconfirm", "amt", Loc.Money(penalty));
+            string message = Loc.Get("ui.quests.cancelconfirm", "amt", Loc.Money(-penalty));
             OkCancelPopup.Show(message, () =>
             {
                 if (!IsQuestActive(id))

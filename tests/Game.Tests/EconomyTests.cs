@@ -1,0 +1,43 @@
+using Game.Session.Sim;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EconomyTests : Booted
+    {
+        static global::Game.Session.Sim.Player Player { get { return Game.ctx.sim.player; } }
+
+        [Fact]
+        public void LoanTakenAndRepaidThenTheDaysCostsReachTheLedgerAndBudgetPopups()
+        {
+            StartSession();
+            var cash = (int)Player.cash;
+            Run("click Canvas/HUDClock/Financials/LoanButton", "frames 5", "click LoanCard/Accept Button", "frames 5");
+            Assert.Equal(cash + 500000, (int)Player.cash);
+            Run("click LoanCard/Accept Button", "frames 5", "click OKCancelPopup/Panel/Ok Button", "frames 5");
+            Assert.Equal(cash - 50000, (int)Player.cash);
+
+            Run("click LoansPopup/Panel/Close Button", "click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820");
+            var dump = Host.Dump();
+            Assert.Contains("Revenues: $500,000", dump);
+            Assert.Contains("Expenses: $-550,000", dump);
+            int costs = (int)Player.history.today.SumByReason(Reason.OtherOpx);
+            Assert.True(costs < 0);
+            Run("click BudgetPopup/Panel/Close Button", "click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
+            Assert.Contains("Costs: $" + costs, Host.Dump());
+        }
+
+        [Fact]
+        public void RentChangeAsksFirstAndCancelKeepsTheOldRent()
+        {
+            StartSession();
+            var rents = Game.ctx.sim.economy.GetRentMultipliersUnsafe();
+            Run("click Canvas/HUDClock/Financials/MoneyButton", "click CashflowTodayPopup/Panel/More Button",
+                "slider RentPopup/Panel/Sliders/0/Slider 0.75", "click RentPopup/Panel/Close Button");
+            Assert.Contains("OKCancelPopup/Panel/Body \"Apply the new rents?", Host.Dump());
+            Run("click OKCancelPopup/Panel/Cancel Button");
+            Assert.Equal(1f, rents.Get(RentMultipliers.Type.Offices));
+            Assert.DoesNotContain("RentPopup", Host.Dump());
+        }
+    }
+}

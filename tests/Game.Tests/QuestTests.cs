@@ -1,0 +1,39 @@
+// Contracts: the quest popup from the dialog drawer, signing, completion with its grants, cancelling.
+using Game.Session.Sim;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class QuestTests : Booted
+    {
+        const string SignOrCancel = "click Card/Description/Contents/Button"; // the last card: q2-cash, then q1-floors
+        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
+
+        [Fact]
+        public void SignedQuestCompletesAndPaysCashAndTokens()
+        {
+            StartSession();
+            int before = Cash;
+            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignOrCancel, "frames 10");
+            Assert.True(Game.ctx.quest.IsQuestCompleted("q2-cash"));
+            Assert.Equal(before + 10000 + 50000, Cash);
+            Assert.Equal(2, Game.ctx.sim.player.GetTokens(TokenType.Buzz));
+            Assert.Contains("Buzz/Text \"2 buzz\"", Host.Dump());
+        }
+
+        [Fact]
+        public void CancelAsksFirstThenDropsTheQuestAndTakesBackItsStartCash()
+        {
+            StartSession();
+            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignOrCancel, "frames 10", SignOrCancel, "frames 10");
+            Assert.True(Game.ctx.quest.IsQuestActive("q1-floors"));
+            int signed = Cash;
+            Run(SignOrCancel, "frames 10");
+            Assert.True(Game.ctx.quest.IsQuestActive("q1-floors"));
+            Assert.Contains("Cancel this contract? It costs $25,000.", Host.Dump());
+            Run("click Panel/Ok Button", "frames 10");
+            Assert.False(Game.ctx.quest.IsQuestActive("q1-floors"));
+            Assert.Equal(signed - 25000, Cash);
+        }
+    }
+}
