@@ -93,6 +93,8 @@ namespace Game.Util
 		/// </summary>
 		public static Transform FindChild(Transform root, string name, bool recurse)
 		{
+			int slash = name.IndexOf('/'); // a path such as "Back Button/Button": its head, then the rest below it
+			if (slash > 0) { var head = FindChild(root, name.Substring(0, slash), recurse); return head != null ? FindChild(head, name.Substring(slash + 1), false) : null; }
 			for (int i = 0; i < root.childCount; i++)
 			{
 				var child = root.GetChild(i);

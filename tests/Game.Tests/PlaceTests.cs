@@ -1,0 +1,81 @@
+// Build ribbon units, pipes and the bulldozer: placing an office, laying and removing power lines, bulldozing.
+using System;
+using System.Linq;
+using Game.Session.Board;
+using Game.Session.Entities;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlaceTests : Booted
+    {
+        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
+        static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
+        static bool Power(int x) { return Game.ctx.sim.infra.DoesHavePipe(RangeType.UtilPower, new GridPos(x, 0)); }
+
+        static string At(int x, int y)
+        {
+            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
+            return FormattableString.Invariant($"{a.x} {a.y}");
+        }
+
+        void Pick(string ribbon, string button)
+        {
+            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
+        }
+
+        // the small office centred on x, on the ground floor (cells x-1..x+1)
+        void PlaceOffice(int x)
+        {
+            Pick("offices", "office-small");
+            Run("tap " + At(x, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+        }
+
+        [Fact]
+        public void OfficeIsRefusedWithoutFloorAndInTheBasementThenPlacedOnTheGroundFloorForItsCost()
+        {
+            StartSession();
+            int before = Cash;
+            Pick("offices", "office-small");
+            Run("tap " + At(-4, 1), "frames 5");
+            Assert.Contains("Text Panel/Text \"Needs a floor here.", Host.Dump());
+            Run("drag " + At(-4, 1) + " " + At(-1, -1), "frames 5");
+            Assert.Contains("Text Panel/Text \"[ ] Floor: above ground, street level", Host.Dump());
+            Assert.Equal(before, Cash);
+            Run("drag " + At(-1, -1) + " " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Assert.Equal(before - 20000, Cash);
+            var office = Game.ctx.entityman.Find(Cell(-4, 0).unitId);
+            Assert.Equal("office-small", office.config.template);
+            Assert.True(new[] { -5, -4, -3 }.All(x => Cell(x, 0).unitId == office.id) && !Cell(-2, 0).hasUnit && !Cell(-1, -1).hasUnit);
+        }
+
+        [Fact]
+        public void PowerLineIsLaidAcrossTheDraggedCellsForItsCostAndRemoved()
+        {
+            StartSession();
+            int before = Cash;
+            Pick("utilities", "pipe-power");
+            Run("drag " + At(-3, 0) + " " + At(2, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Assert.Equal(before - 6 * 100, Cash);
+            Assert.True(Enumerable.Range(-3, 6).All(Power) && !Power(-4) && !Power(3));
+            Pick("utilities", "pipe-power-remove");
+            Run("drag " + At(-1, 0) + " " + At(2, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Assert.True(Power(-3) && Power(-2) && !Enumerable.Range(-1, 4).Any(Power));
+            Assert.Equal(before - 6 * 100, Cash);
+        }
+
+        [Fact]
+        public void BulldozingTheOfficeRemovesItWithoutTrashOrRefund()
+        {
+            StartSession();
+            PlaceOffice(-4);
+            int before = Cash;
+            Pick("tools", "bulldoze");
+            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Assert.Equal(before, Cash);
+            Assert.True(new[] { -5, -4, -3 }.All(x => !Cell(x, 0).hasUnit && Cell(x, 0).hasFloor));
+            Assert.Contains(Game.ctx.sim.moveins.stats.records, r => r.type == Session.Sim.MoveOutType.DeletedNoTrash);
+        }
+    }
+}

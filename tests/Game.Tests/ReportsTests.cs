@@ -1,0 +1,93 @@
+// Ada reports and their header sort; the vending and services popups of the tools ribbon.
+using System;
+using System.Linq;
+using Game.Session.Board;
+using Game.Session.Entities;
+using Game.Session.Input;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using G = global::Game.Game;
+
+namespace Game.Tests
+{
+    public class ReportsTests : Booted
+    {
+        const string Ada = "AdaReport/Panel/";
+        static int Cash { get { return (int)G.ctx.sim.player.cash; } }
+
+        string Text(string path) { return Host.Find<TextMeshProUGUI>(path).text; }
+        string[] Rows() { return Text(Ada + "Printout/ScrollView/Content/Text").Split('\n'); }
+
+        // a tap on the header text over the given column's link
+        void TapHeader(int column)
+        {
+            var header = Host.Find<TextMeshProUGUI>(Ada + "Printout/Header Text");
+            var c = new Vector3[4];
+            header.rectTransform.GetWorldCorners(c);
+            float at = (header.textInfo.linkInfo[column].linkTextfirstCharacterIndex + 0.5f) / header.textInfo.characterCount;
+            Input.SetMousePosition(new Vector3(c[0].x + (c[2].x - c[0].x) * at, (c[0].y + c[2].y) / 2, 0));
+            ExecuteEvents.Execute(header.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Run("frames 1");
+        }
+
+        // taps the middle of a board cell, then confirms the placement
+        void PlaceAt(int x, int y)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(G.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
+            Run(FormattableString.Invariant($"tap {p.x} {p.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+        }
+
+        static Entity UnitAt(int x, int y) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
+
+        [Fact]
+        public void EachReportButtonShowsItsReportAndAHeaderTapSortsIt()
+        {
+            var host = StartSession();
+            Run("click DialogDrawer/Shelf/Contents/ADA", "frames 5");
+            var buttons = host.Find<RectTransform>(Ada + "Selections/Reports").Cast<Transform>().Select(t => t.Find("Button").GetComponent<Button>()).ToList();
+            var titles = buttons.Select(b => { b.onClick.Invoke(); Run("frames 1"); return Text(Ada + "Printout/Title"); }).ToList();
+            Assert.Equal(12, titles.Distinct().Count());
+            Assert.DoesNotContain("Error", Log.ToString());
+
+            buttons[6].onClick.Invoke();    // utilities: one row per utility, then the closets (the board's electrical closet)
+            Run("frames 1");
+            Assert.Equal("adarep.utils", Text(Ada + "Printout/Title"));
+            Assert.Matches(@"^adarep\.utils\.cl +1 +1 ", Rows()[6]);
+            var names = Rows().Select(r => r.Substring(0, 15).Trim()).ToList();
+            TapHeader(0);
+            Assert.Equal(names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase), Rows().Select(r => r.Substring(0, 15).Trim()));
+            TapHeader(0);
+            Assert.Equal(names.OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase), Rows().Select(r => r.Substring(0, 15).Trim()));
+        }
+
+        [Fact]
+        public void VendingPopupSelectPlacesAVendingMachine()
+        {
+            StartSession();
+            int before = Cash;
+            Run("click Back Button/Button", "frames 30", "click Contents/tools", "frames 30", "click Contents/vending", "frames 10",
+                "click VendingPopupCard/Explanation/Contents/Select", "frames 5");
+            Assert.IsType<BuyEntityInputMode>(G.serv.input.Peek());
+            PlaceAt(0, 0);
+            Assert.Equal("vending-snacks", UnitAt(0, 0).config.template);
+            Assert.NotNull(UnitAt(0, 0).components.vending);
+            Assert.Equal(before - 1000, Cash);
+        }
+
+        [Fact]
+        public void ServicesPopupSelectMovesTheServiceIn()
+        {
+            StartSession();
+            Run("click Back Button/Button", "frames 30", "click Contents/tools", "frames 30", "click Contents/services-office", "frames 10",
+                "click MoveInsServicesDialogEntry/Explanation/Contents/Select", "frames 5");
+            Assert.IsType<MoveInUnitInputMode>(G.serv.input.Peek());
+            PlaceAt(2, 0);
+            var placed = UnitAt(2, 0);
+            Assert.Equal("service-security", placed.config.template);
+            Assert.False(string.IsNullOrEmpty(placed.data.unit.instance.name));
+        }
+    }
+}
