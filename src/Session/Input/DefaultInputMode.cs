@@ -67,6 +67,11 @@ namespace Game.Session.Input
                 hud.unitinfo.Hide();
                 hud.peepinfo.Show(e);
             }
+            else if (e.components.emptyspace != null)
+            {
+                hud.unitinfo.Hide();
+                hud.addialog.Show(e);
+            }
             else if (e.components.unit != null)
             {
                 hud.peepinfo.Hide();

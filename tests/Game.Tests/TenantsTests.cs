@@ -1,0 +1,87 @@
+// Tenants move into an empty office through the ad and tenants dialogs, pay rent and are evicted;
+// the power they need is claimed only over a pipe from the meter.
+using System;
+using Game.Session.Board;
+using Game.Session.Entities;
+using Game.Session.Sim;
+using UnityEngine;
+using Xunit;
+using G = global::Game.Game;
+
+namespace Game.Tests
+{
+    public class TenantsTests : Booted
+    {
+        static int Cash { get { return (int)G.ctx.sim.player.cash; } }
+        static Entity UnitAt(int x) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 0)).unitId); }
+
+        static string At(int x, int y)
+        {
+            Vector3 a = Camera.main.WorldToScreenPoint(G.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
+            return FormattableString.Invariant($"{a.x} {a.y}");
+        }
+
+        void Pick(string ribbon, string button)
+        {
+            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
+        }
+
+        // empty offices centred on each x; then each one's ad is started, its one candidate shown and maybe moved in
+        void Advertise(bool moveIn, params int[] xs)
+        {
+            foreach (int x in xs)
+            {
+                Pick("offices", "office-empty");
+                Run("tap " + At(x, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            }
+            Run("key Escape", "frames 5");
+            foreach (int x in xs) Run("tap " + At(x, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click Contents/MoveInsAdEntry", "frames 10", moveIn ? "click " + Select : "frames 1", "frames 30");
+        }
+
+        const string Select = "MoveInsTenantEntry/Explanation/Contents/Select";
+
+        [Fact]
+        public void TenantChosenInTheDialogMovesInPaysRentLosesSatisfactionWithoutPowerAndIsEvictedForTheFee()
+        {
+            StartSession();
+            Advertise(false, -4);
+            string dump = Host.Dump();
+            Assert.Contains("MoveInsTenantsDialog/Title \"A candidate for the Empty office: Office tenants", dump);
+            Assert.Contains("MoveInsTenantEntry/Cost \"Pays $800/day", dump);
+            int cash = Cash;
+            Run("click " + Select, "frames 30");
+            var law = UnitAt(-4);
+            Assert.Equal("Law firm", law.data.unit.instance.name);
+            Assert.Equal(cash - 5000, Cash);
+            Assert.DoesNotContain("MoveInsTenantsDialog", Host.Dump());
+
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Assert.Equal(800, (int)G.ctx.sim.player.history.today.SumByReason(Reason.RentIncome));
+            Assert.Equal(0.25f, law.data.unit.satvalue.goal);
+            Run("tap " + At(-4, 0), "frames 10");
+            Assert.Contains("No power line", Host.Dump());
+
+            cash = Cash;
+            Run("click Epilogue/Panel/Evict Button", "frames 10");
+            Assert.Equal(cash - 2000, Cash);
+            Assert.Equal("trash-moveout", UnitAt(-4).config.template);
+            Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.Evicted && r.name == "Law firm");
+        }
+
+        [Fact]
+        public void OnlyTheTenantOnAPowerLineFromTheMeterClaimsItsPower()
+        {
+            StartSession();
+            Pick("utilities", "pipe-power");
+            Run("drag " + At(1, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Advertise(true, -4, 2);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Assert.Equal(0f, UnitAt(-4).components.unit.GetUtilityClaimed(RangeType.UtilPower));
+            Assert.Equal(5f, UnitAt(2).components.unit.GetUtilityClaimed(RangeType.UtilPower));
+            Run("tap " + At(2, 0), "frames 10");
+            Assert.DoesNotContain("No power line", Host.Dump());
+            Run("tap " + At(-4, 0), "frames 10");
+            Assert.Contains("No power line", Host.Dump());
+        }
+    }
+}
