@@ -39,6 +39,22 @@ namespace Game.Tests
             return host;
         }
 
+        public static int Cash { get { return (int)global::Game.Game.ctx.sim.player.cash; } }
+
+        /// The screen point at the middle of a board cell.
+        public static string At(int x, int y)
+        {
+            UnityEngine.Vector3 a = UnityEngine.Camera.main.WorldToScreenPoint(global::Game.Game.ctx.board.grid.GridPosFToWorldPos(
+                new global::Game.Session.Entities.GridPosF(x + 0.5f, y + 0.5f)));
+            return FormattableString.Invariant($"{a.x} {a.y}");
+        }
+
+        /// A button of a sub-ribbon of the build ribbon.
+        public void Pick(string ribbon, string button)
+        {
+            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
+        }
+
         public void Run(params string[] commands)
         {
             foreach (var c in commands) Host.Execute(c);

@@ -10,7 +10,6 @@ namespace Game.Tests
 {
     public class BuildTests : Booted
     {
-        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
         static GridCell Cell(int x) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 1)); }
 
         // opens the floors ribbon and drags over floor 1 from column x1 to x2

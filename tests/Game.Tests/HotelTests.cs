@@ -12,11 +12,6 @@ namespace Game.Tests
 {
     public class HotelTests : Booted
     {
-        static string At(int x, int y)
-        {
-            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
-            return FormattableString.Invariant($"{a.x} {a.y}");
-        }
 
         [Fact]
         public void UnpaidHotelsRibbonIsLockedAndOpensNothing()

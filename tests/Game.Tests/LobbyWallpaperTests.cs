@@ -10,20 +10,10 @@ namespace Game.Tests
 {
     public class LobbyWallpaperTests : Booted
     {
-        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
         static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
         static string Paper(int x, int y) { return Game.ctx.entityman.Find(Cell(x, y).wallId).data.floor.wallpaperid; }
 
-        static string At(int x, int y)
-        {
-            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
-            return FormattableString.Invariant($"{a.x} {a.y}");
-        }
 
-        void Pick(string ribbon, string button)
-        {
-            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
-        }
 
         void Paint(string button, int x1, int x2, int y)
         {

@@ -10,20 +10,10 @@ namespace Game.Tests
 {
     public class PlaceTests : Booted
     {
-        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
         static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
         static bool Power(int x) { return Game.ctx.sim.infra.DoesHavePipe(RangeType.UtilPower, new GridPos(x, 0)); }
 
-        static string At(int x, int y)
-        {
-            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
-            return FormattableString.Invariant($"{a.x} {a.y}");
-        }
 
-        void Pick(string ribbon, string button)
-        {
-            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
-        }
 
         // the small office centred on x, on the ground floor (cells x-1..x+1)
         void PlaceOffice(int x)

@@ -7,7 +7,6 @@ namespace Game.Tests
     public class QuestTests : Booted
     {
         const string SignOrCancel = "click Card/Description/Contents/Button"; // the last card: q2-cash, then q1-floors
-        static int Cash { get { return (int)Game.ctx.sim.player.cash; } }
 
         [Fact]
         public void SignedQuestCompletesAndPaysCashAndTokens()

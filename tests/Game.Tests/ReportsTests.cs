@@ -16,7 +16,6 @@ namespace Game.Tests
     public class ReportsTests : Booted
     {
         const string Ada = "AdaReport/Panel/";
-        static int Cash { get { return (int)G.ctx.sim.player.cash; } }
 
         string Text(string path) { return Host.Find<TextMeshProUGUI>(path).text; }
         string[] Rows() { return Text(Ada + "Printout/ScrollView/Content/Text").Split('\n'); }

@@ -12,19 +12,9 @@ namespace Game.Tests
 {
     public class TenantsTests : Booted
     {
-        static int Cash { get { return (int)G.ctx.sim.player.cash; } }
         static Entity UnitAt(int x) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 0)).unitId); }
 
-        static string At(int x, int y)
-        {
-            Vector3 a = Camera.main.WorldToScreenPoint(G.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
-            return FormattableString.Invariant($"{a.x} {a.y}");
-        }
 
-        void Pick(string ribbon, string button)
-        {
-            Run("click Back Button/Button", "frames 30", "click Contents/" + ribbon, "frames 30", "click Contents/" + button, "frames 10");
-        }
 
         // empty offices centred on each x; then each one's ad is started, its one candidate shown and maybe moved in
         void Advertise(bool moveIn, params int[] xs)
