@@ -49,10 +49,7 @@ namespace Game
 		/// </summary>
 		public static void SetWithAutofill<T>(this List<T> list, int index, T value, T fill)
 		{
-			while (list.Count <= index)
-			{
-				list.Add(fill);
-			}
+			list.GetWithAutofill(index, fill);
 			list[index] = value;
 		}
 
