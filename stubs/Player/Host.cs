@@ -113,11 +113,15 @@ namespace Player
             return full == path || full.EndsWith("/" + path);
         }
 
-        /// The newest active object with a T whose path ends with the given path.
+        /// The newest active object with a T whose path ends with the given path; with "#N" after the
+        /// path, the N-th of them (from 1) in the order they were made.
         public T Find<T>(string path) where T : Component
         {
-            return EngineLoop.AllGameObjects.Where(go => go != null && go.activeInHierarchy && PathEndsWith(go, path))
-                .Select(go => go.GetExistingComponent<T>()).LastOrDefault(c => c != null);
+            int n = 0, hash = path.LastIndexOf(" #");
+            if (hash > 0 && int.TryParse(path.Substring(hash + 2), out n)) path = path.Substring(0, hash);
+            var all = EngineLoop.AllGameObjects.Where(go => go != null && go.activeInHierarchy && PathEndsWith(go, path))
+                .Select(go => go.GetExistingComponent<T>()).Where(c => c != null).ToList();
+            return n > 0 ? all.ElementAtOrDefault(n - 1) : all.LastOrDefault();
         }
 
         bool Missing(object found, string path)
@@ -194,6 +198,8 @@ namespace Player
                 if (toggle != null) parts.Add("[toggle " + (toggle.isOn ? "on" : "off") + "]");
                 var slider = go.GetExistingComponent<Slider>();
                 if (slider != null) parts.Add("[slider " + slider.value.ToString(CultureInfo.InvariantCulture) + "]");
+                var field = go.GetExistingComponent<InputField>();
+                if (field != null) parts.Add("[input \"" + field.text + "\"]");
                 var dd = go.GetExistingComponent<Dropdown>();
                 if (dd != null) parts.Add("[dropdown " + dd.value + "]");
                 if (parts.Count > 0)
