@@ -38,7 +38,8 @@ namespace Game.AI.Actions
             base.OnStarted();
             _legs = null;
             _next = 0;
-            if (context.targetpos == null) {
+            if (context.targetpos == null)
+            {
                 Stop(false);
                 return;
             }
@@ -52,11 +53,13 @@ namespace Game.AI.Actions
         // the result's links go back to the navigator's pool after this call: copy what we need
         private void OnPathFound(NavResult result)
         {
-            if (!IsActive) {
+            if (!IsActive)
+            {
                 return;
             }
             var goal = context.targetpos.Value;
-            if (result.status != NavResult.Status.SUCCESS) {
+            if (result.status != NavResult.Status.SUCCESS)
+            {
                 var target = new GridPos(Mathf.FloorToInt(goal.x), Mathf.RoundToInt(goal.y));
                 agent.components.peep.OnNavigationFail(Game.ctx.board.grid.FindGridCellOrNull(target), goal);
                 Stop(false);
@@ -64,10 +67,12 @@ namespace Game.AI.Actions
             }
             _legs = new List<Leg>();
             float y = _pos.y;
-            for (int i = 1, count = result.path.Count; i < count; i++) {
+            for (int i = 1, count = result.path.Count; i < count; i++)
+            {
                 var link = result.path[i];
                 PathModType? via = null;
-                if (link.conn != null) {
+                if (link.conn != null)
+                {
                     var e = SearchLink.GetPathingEntityOrNull(link.conn);
                     via = e != null && e.config.path != null ? e.config.path.type : PathModType.Stairs;
                 }
@@ -80,26 +85,32 @@ namespace Game.AI.Actions
         internal override void OnUpdate()
         {
             base.OnUpdate();
-            if (_legs == null) {
+            if (_legs == null)
+            {
                 return; // still searching
             }
             float step = Game.ctx.clock.deltaTimeSim;
-            while (step > 0 && _next < _legs.Count) {
+            while (step > 0 && _next < _legs.Count)
+            {
                 var leg = _legs[_next];
                 float dx = leg.to.x - _pos.x, dy = leg.to.y - _pos.y;
                 float dist = Mathf.Sqrt(dx * dx + dy * dy);
                 float reach = step * leg.speed;
-                if (reach >= dist) {
+                if (reach >= dist)
+                {
                     _pos = leg.to;
                     step -= leg.speed > 0 ? dist / leg.speed : step;
                     _next++;
-                } else {
+                }
+                else
+                {
                     _pos = new GridPosF(_pos.x + dx / dist * reach, _pos.y + dy / dist * reach);
                     step = 0;
                 }
                 agent.components.peep.UpdateWalkingPosition(Game.ctx.board.grid.GridPosFToWorldPos(_pos), FindAnim(leg.via, dx >= 0));
             }
-            if (_next >= _legs.Count) {
+            if (_next >= _legs.Count)
+            {
                 agent.components.peep.PlayAnimation(PeepAnim.PeepStandR);
                 Stop(true);
             }
@@ -107,10 +118,12 @@ namespace Game.AI.Actions
 
         private static PeepAnim FindAnim(PathModType? via, bool right)
         {
-            if (via == null) {
+            if (via == null)
+            {
                 return right ? PeepAnim.PeepWalkR : PeepAnim.PeepWalkL;
             }
-            switch (via.Value) {
+            switch (via.Value)
+            {
                 case PathModType.Stairs: return right ? PeepAnim.PeepStairsR : PeepAnim.PeepStairsL;
                 case PathModType.Escalator: return right ? PeepAnim.PeepEscalatorR : PeepAnim.PeepEscalatorL;
                 default: return PeepAnim.PeepStandR;
