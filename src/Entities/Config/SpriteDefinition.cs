@@ -4,19 +4,19 @@
  */
 namespace Game.Entities.Config
 {
-    public class SpriteDefinition
-    {
-        public class Box
-        {
-            public float x;
-            public float y;
-            public float w;
-            public float h;
-        }
+	public class SpriteDefinition
+	{
+		public class Box
+		{
+			public float x;
+			public float y;
+			public float w;
+			public float h;
+		}
 
-        public Box frame = new Box();
-        public Box sourceSize;
-        public bool rotated;
-        public bool trimmed;
-    }
+		public Box frame = new Box();
+		public Box sourceSize;
+		public bool rotated;
+		public bool trimmed;
+	}
 }
