@@ -4,8 +4,6 @@
  * so a hidden dialog has no object. Initialize and Release bracket the dialog's whole lifetime.
  */
 using Assets.Code.Music;
-using Game.Services;
-using Game.Session;
 using UnityEngine;
 
 namespace Game.UI
@@ -23,10 +21,6 @@ namespace Game.UI
 		private bool _releasing;
 
 		public bool showing { get; private set; }
-
-		protected static ServiceContext serv => Game.serv;
-		protected static SessionContext ctx => Game.ctx;
-		protected static GameSettings settings => Game.settings;
 
 		public BaseDialog(bool silent)
 		{

@@ -87,15 +87,6 @@ namespace Game.Session.Board
             }
         }
 
-        public void RemoveRange(Range range)
-        {
-            for (int i = range.nodes.Count - 1; i >= 0; i--)
-            {
-                RemoveNodeAndAllItsConnections(range.nodes[i]);
-            }
-            _ranges[(int)range.type].Remove(range);
-        }
-
         public void RemoveNodeAndAllItsConnections(RangeNode node)
         {
             for (int i = node.connectors.Count - 1; i >= 0; i--)

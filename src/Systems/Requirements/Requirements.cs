@@ -52,6 +52,7 @@ public struct RequirementExplanation {
 
 public abstract class BaseGameStateRequirement : IPlacementRequirement, IUnitRequirement, IGameStateRequirement {
 	public float sathit = 0f;
+	protected static global::Game.Session.SessionContext G => Game.ctx;
 
 	// entity based, not placer based
 	public abstract bool IsSatisfied(Entity caller);
@@ -79,7 +80,7 @@ public class PeepCountRequirement : BaseGameStateRequirement {
 	public int count = 0;
 
 	public override bool IsSatisfied(Entity caller) {
-		int actual = total ? Game.ctx.board.peeppos.GetCountTotal() : Game.ctx.board.peeppos.GetCountByType(type);
+		int actual = total ? G.board.peeppos.GetCountTotal() : G.board.peeppos.GetCountByType(type);
 		return actual >= count;
 	}
 
@@ -94,7 +95,7 @@ public class PrestigeRequirement : BaseGameStateRequirement {
 	public float value = 0f;
 
 	public override bool IsSatisfied(Entity caller) {
-		float prestige = caller == null ? Game.ctx.sim.prestige.GetPrestigeWatermark() : Game.ctx.sim.prestige.GetPrestigeCurrent();
+		float prestige = caller == null ? G.sim.prestige.GetPrestigeWatermark() : G.sim.prestige.GetPrestigeCurrent();
 		return prestige >= value;
 	}
 
@@ -109,7 +110,7 @@ public class TokenRequirement : BaseGameStateRequirement {
 	public int value = 0;
 
 	public override bool IsSatisfied(Entity caller) {
-		int tokens = Game.ctx.sim.player.GetTokens(type);
+		int tokens = G.sim.player.GetTokens(type);
 		return tokens >= value;
 	}
 
@@ -122,7 +123,7 @@ public class CashRequirement : BaseGameStateRequirement {
 	public int value = 0;
 
 	public override bool IsSatisfied(Entity caller) {
-		int cash = (int)Game.ctx.sim.player.cash;
+		int cash = (int)G.sim.player.cash;
 		return cash >= value;
 	}
 
@@ -135,8 +136,8 @@ public class FloorCountRequirement : BaseGameStateRequirement {
 	public int atleast;
 
 	public override bool IsSatisfied(Entity caller) {
-		if(atleast >= 0) { return Game.ctx.board.space.stats.maxFloor >= atleast; }
-		return Game.ctx.board.space.stats.minFloor <= atleast;
+		if(atleast >= 0) { return G.board.space.stats.maxFloor >= atleast; }
+		return G.board.space.stats.minFloor <= atleast;
 	}
 
 	public override RequirementExplanation Explain()  {
@@ -149,7 +150,7 @@ public class FloorTilesRequirement : BaseGameStateRequirement {
 	public int atleast;
 
 	public override bool IsSatisfied(Entity caller) {
-		return Game.ctx.board.space.stats.floorTiles >= atleast;
+		return G.board.space.stats.floorTiles >= atleast;
 	}
 
 	public override RequirementExplanation Explain()  {
@@ -161,11 +162,11 @@ public class ConsultantUpgradeRequirement : BaseGameStateRequirement {
 	public string id;
 
 	public override bool IsSatisfied(Entity caller) {
-		return Game.ctx.sim.consultants.IsUpgradeActive(id);
+		return G.sim.consultants.IsUpgradeActive(id);
 	}
 
 	public override RequirementExplanation Explain() {
-		var def = Game.ctx.sim.consultants.FindUpgradeById(id);
+		var def = G.sim.consultants.FindUpgradeById(id);
 		string name = Loc.Get(def.locname);
 		return Loc.Get("reqs.consultant", "name", name);
 	}
@@ -175,7 +176,7 @@ public class GoldenAgeActiveRequirement : BaseGameStateRequirement {
 	public string id;
 
 	public override bool IsSatisfied(Entity caller) {
-		return id == Game.ctx.sim.goldenage.GetActiveAgeIdOrNull();
+		return id == G.sim.goldenage.GetActiveAgeIdOrNull();
 	}
 
 	public override RequirementExplanation Explain() {
@@ -190,7 +191,7 @@ public class ScoreRequirement : BaseGameStateRequirement {
 	public float minscore;
 
 	public override bool IsSatisfied(Entity caller) {
-		float score = Game.ctx.sim.biz.score.GetScore(name);
+		float score = G.sim.biz.score.GetScore(name);
 		return score >= minscore;
 	}
 
@@ -224,7 +225,7 @@ public class EventSpaceRelocationRequirement : BaseGameStateRequirement {
 		if(caller.components.eventspace.GetCurrentState() != EventSpaceComponent.State.Ready) {
 			return false;
 		}
-		var rec = Game.ctx.sim.eventspaces.FindRecordForEventSpace(caller);
+		var rec = G.sim.eventspaces.FindRecordForEventSpace(caller);
         // Should we move the attractions?
 		return rec == null;
 	}
@@ -244,13 +245,13 @@ public abstract class AbstractEntityCountRequirement : BaseGameStateRequirement 
 	protected int CountCurrent() {
 		int cur = 0;
 		if(template != null) {
-			var set = Game.ctx.entityman.GetCachedEntitiesByTemplateUnsafe(template);
+			var set = G.entityman.GetCachedEntitiesByTemplateUnsafe(template);
 			if(set != null) {
 				cur += onlyenabled ? set.Where(e => e.enabled).Count() : set.Count;
 			}
 		}
 		for(int i=0; i < tags.Count; i++) {
-			var set = Game.ctx.entityman.GetCachedUnitsByTagUnsafe(tags[i]);
+			var set = G.entityman.GetCachedUnitsByTagUnsafe(tags[i]);
 			if(set != null) {
 				cur += onlyenabled ? set.Where(e => e.enabled).Count() : set.Count;
 			}
@@ -263,7 +264,7 @@ public abstract class AbstractEntityCountRequirement : BaseGameStateRequirement 
 		if(tags.Count > 0) {
 			name = Loc.Get(lockey);
 		} else if(template != null) {
-			var tpl = Game.ctx.entityman.FindTemplate(template);
+			var tpl = G.entityman.FindTemplate(template);
 			if(tpl != null) { name = tpl.unit.GetLocalizedCategoryOrName(); }
 		} else {
 			Logger.Warning("This should be unreachable");
@@ -324,7 +325,7 @@ public class EntityCountPerPrestigeLevelRequirement : AbstractEntityCountRequire
 	}
 
 	private PrestigeAllowance FindAllowance() {
-		float p = Game.ctx.sim.prestige.GetPrestigeCurrent();
+		float p = G.sim.prestige.GetPrestigeCurrent();
 		if(p < prestigestart) {
 			return new PrestigeAllowance {
 				maxCount = 0,
@@ -363,7 +364,7 @@ public class DockBayRequirement : BaseGameStateRequirement {
 		bool canchecksrc = caller != null;
 		bool issrcdock = caller != null && caller.config.dock != null;
 		
-		if(!canchecksrc || !issrcdock) { return Game.ctx.sim.biz.docks.AreBaysAvailable(type); }
+		if(!canchecksrc || !issrcdock) { return G.sim.biz.docks.AreBaysAvailable(type); }
 
 		// We have a src that is a dock. If we're a consumer then check if this consumer has stuff
 		// If we're a store, just say ok, pass
@@ -386,13 +387,13 @@ public class DockBayRequirement : BaseGameStateRequirement {
 public class PlazaUpgradeRequirement : BaseGameStateRequirement {
 
 	public override bool IsSatisfied(Entity caller) {
-		int cur = Game.ctx.board.space.plazaCurrentTiles;
-		int upg = Game.ctx.board.space.plazaUpgradeTiles;
+		int cur = G.board.space.plazaCurrentTiles;
+		int upg = G.board.space.plazaUpgradeTiles;
 		return cur >= upg;
 	}
 
 	public override RequirementExplanation Explain() {
-		int upg = Game.ctx.board.space.plazaUpgradeTiles;
+		int upg = G.board.space.plazaUpgradeTiles;
 		return Loc.Get("reqs.plaza", "area", Loc.Area(upg));
 	}
 }
@@ -403,7 +404,7 @@ public class GoldenAges : BaseGameStateRequirement {
 	public int mincount = 1;
 
 	public override bool IsSatisfied(Entity caller) {
-		return Game.ctx.sim.goldenage.GetTotalActivations(id) >= mincount;
+		return G.sim.goldenage.GetTotalActivations(id) >= mincount;
 	}
 
 	public override RequirementExplanation Explain() {
@@ -420,11 +421,11 @@ public class QuestCompleteRequirement : BaseGameStateRequirement {
 	public string id;
 
 	public override bool IsSatisfied(Entity caller) {
-		return Game.ctx.quest.IsQuestCompleted(id);
+		return G.quest.IsQuestCompleted(id);
 	}
 
 	public override RequirementExplanation Explain() {
-		var quest = Game.ctx.quest.settings.FindItem(id);
+		var quest = G.quest.settings.FindItem(id);
 		return Loc.Get("reqs.questcompleted", "name", quest != null ? Loc.Get(quest.locname) : "?");
 	}
 }

@@ -35,8 +35,6 @@ namespace Game.UI.Popups
         internal GameObject go => _go;
         
         protected GameObject _go;
-        protected static global::Game.Services.ServiceContext serv => Game.serv;
-        protected static global::Game.Session.SessionContext ctx => Game.ctx;
         
         protected virtual GameObject DestroyGameObject()
         {
