@@ -21,6 +21,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            Scene.ProcessDestroys(); // what the host's input destroyed goes at the end of that input's frame, before this one
             Time.Advance();
             Input.BeginFrame();
             var list = Scene.behaviours.ToArray();

@@ -246,7 +246,6 @@ namespace Game.UI.Session {
         }
 
         void OnDragUpdate(Vector2 drag) {
-            if(_current == null) return; // released this frame; the detector goes at the frame's end
             if(LeanTween.isTweening(_current)) {
                 return;
             }
