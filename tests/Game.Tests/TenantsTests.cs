@@ -59,6 +59,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TwoTenantsRentsShowAsDailyRentsAndFollowTheOfficeRentSetting()
+        {
+            StartSession();
+            Advertise(true, -4, 2);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Run("click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
+            Assert.Contains("Rents: $1,600", Host.Dump());
+            Run("click CashflowTodayPopup/Panel/More Button", "slider RentPopup/Panel/Sliders/0/Slider 0.75",
+                "click RentPopup/Panel/Close Button", "click OKCancelPopup/Panel/Ok Button", "click CashflowTodayPopup/Panel/Close Button");
+            Run("frames 8100", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Assert.Equal(2400, (int)G.ctx.sim.player.history.today.SumByReason(Reason.RentIncome));
+        }
+
+        [Fact]
         public void OnlyTheTenantOnAPowerLineFromTheMeterClaimsItsPower()
         {
             StartSession();

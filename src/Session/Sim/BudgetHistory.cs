@@ -23,9 +23,9 @@ public class DailyLedger
 	public Money current = 0;
 	public List<LedgerEntry> entries = new List<LedgerEntry>(1024);
 
-	public static bool IsRevenue (Reason r) { return r == Reason.Default || r == Reason.HotelRevenues || r == Reason.EventRevenues || r == Reason.OtherOneTimeRevenue; }
+	public static bool IsRevenue (Reason r) { return r == Reason.RentIncome || r == Reason.HotelRevenues || r == Reason.EventRevenues || r == Reason.OtherOneTimeRevenue; }
 
-    public static bool IsRecurringReason (Reason r) { return r == Reason.Default || r == Reason.OtherOpx || r == Reason.Utilities || r == Reason.LoanPayments; }
+    public static bool IsRecurringReason (Reason r) { return r == Reason.RentIncome || r == Reason.OtherOpx || r == Reason.Utilities || r == Reason.LoanPayments; }
 
     public void RecordChange(int amount, Reason reason, int eid)
 	{

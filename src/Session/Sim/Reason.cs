@@ -18,7 +18,6 @@ namespace Game.Session.Sim
         HotelRevenues,
         EventRevenues,
         EventBookingExpense,
-        Default,
         kDebugAdd,
         kDebugRemove
     }

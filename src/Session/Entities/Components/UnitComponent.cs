@@ -110,10 +110,10 @@ namespace Game.Session.Entities.Components
             return new Money(data.rentbase);
         }
 
-        // agreed rent times the player's rent setting
+        // agreed rent times the unit's and the player's rent settings
         public Money GetRentContractualActuallyPaid()
         {
-            return new Money((float)Math.Round(data.rentbase * data.rentmod));
+            return new Money((float)Math.Round(data.rentbase * data.rentmod * Game.ctx.sim.economy.FindRentMultiplierForEntity(_entity)));
         }
 
         public void SetRentMultiplier(float mult)
