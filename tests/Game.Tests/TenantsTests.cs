@@ -52,7 +52,9 @@ namespace Game.Tests
             Assert.Contains("No power line", Host.Dump());
 
             cash = Cash;
-            Run("click Epilogue/Panel/Evict Button", "frames 10");
+            Run("click Epilogue/Panel/Evict Button", "frames 60");
+            Assert.DoesNotContain("InfoUnit", Host.Dump());
+            Assert.DoesNotContain("Exception", Log.ToString());
             Assert.Equal(cash - 2000, Cash);
             Assert.Equal("trash-moveout", UnitAt(-4).config.template);
             Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.Evicted && r.name == "Law firm");

@@ -187,6 +187,9 @@ namespace Game.Session.Board
             {
                 DoDeselectAll();
             }
+            // the info dialogs that show the entity close with it
+            if (Game.ctx.hud.unitinfo.GetEid() == e.id) Game.ctx.hud.unitinfo.Hide();
+            if (Game.ctx.hud.peepinfo.GetEid() == e.id) Game.ctx.hud.peepinfo.Hide();
 
             int eid = e.id;
             string template = e.config.template;
