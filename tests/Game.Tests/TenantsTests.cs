@@ -52,10 +52,26 @@ namespace Game.Tests
             Assert.Contains("No power line", Host.Dump());
 
             cash = Cash;
-            Run("click Epilogue/Panel/Evict Button", "frames 10");
+            Run("click Epilogue/Panel/Evict Button", "frames 60");
+            Assert.DoesNotContain("InfoUnit", Host.Dump());
+            Assert.DoesNotContain("Exception", Log.ToString());
             Assert.Equal(cash - 2000, Cash);
             Assert.Equal("trash-moveout", UnitAt(-4).config.template);
             Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.Evicted && r.name == "Law firm");
+        }
+
+        [Fact]
+        public void TwoTenantsRentsShowAsDailyRentsAndFollowTheOfficeRentSetting()
+        {
+            StartSession();
+            Advertise(true, -4, 2);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Run("click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
+            Assert.Contains("Rents: $1,600", Host.Dump());
+            Run("click CashflowTodayPopup/Panel/More Button", "slider RentPopup/Panel/Sliders/0/Slider 0.75",
+                "click RentPopup/Panel/Close Button", "click OKCancelPopup/Panel/Ok Button", "click CashflowTodayPopup/Panel/Close Button");
+            Run("frames 8100", "click BudgetPopup/Panel/Close Button", "frames 600");
+            Assert.Equal(2400, (int)G.ctx.sim.player.history.today.SumByReason(Reason.RentIncome));
         }
 
         [Fact]
