@@ -4,8 +4,8 @@
  * strings are in Localization/<id>.sion: a table of key to string, or to a list of variants from
  * which a random one is picked (nested tables are read as dotted keys). "{name}" in a string is
  * replaced by the value given for name; in patterns, "#key" words are replaced by a random
- * variant of that key. Initialize loads the player's saved language (or the first one) and sends
- * when it has arrived.
+ * variant of that key. Initialize loads the English strings, then the player's saved language (or
+ * the first one), and sends when it has arrived; a key that the language lacks shows its English text.
  */
 using System;
 using System.Collections;
@@ -29,6 +29,7 @@ namespace Game.Services
 		public static List<string> allLanguages { get; private set; } = new List<string>();
 
 		private Dictionary<string, List<string>> _strings = new Dictionary<string, List<string>>();
+		private Dictionary<string, List<string>> _english = new Dictionary<string, List<string>>();
 		private bool _ready;
 
 		public string currentLanguage { get; private set; }
@@ -72,7 +73,14 @@ namespace Game.Services
 			}
 
 			var saved = Game.serv.saveload.player.prefs.game.langid;
-			SwitchAndLoadLanguage(saved != null && allLanguages.Contains(saved) ? saved : allLanguages[0]);
+			SteamingAssetsUtil.LoadAndParseSION(FOLDER + "en", en =>
+			{
+				if (en != null)
+				{
+					AddStrings(_english, null, en);
+				}
+				SwitchAndLoadLanguage(saved != null && allLanguages.Contains(saved) ? saved : allLanguages[0]);
+			});
 		}
 
 		/// <summary>
@@ -86,7 +94,7 @@ namespace Game.Services
 
 		private void OnLanguageLoaded(string lang, Hashtable data)
 		{
-			var strings = new Dictionary<string, List<string>>();
+			var strings = new Dictionary<string, List<string>>(_english);
 			if (data != null)
 			{
 				AddStrings(strings, null, data);
@@ -144,7 +152,8 @@ namespace Game.Services
 		}
 
 		/// <summary>
-		/// The string for key (its first variant), or the key itself when there is none.
+		/// The string for key (its first variant), or the key itself when neither the language nor
+		/// English has it.
 		/// </summary>
 		public string GetValue(string key)
 		{
