@@ -37,7 +37,7 @@ namespace Game.Tests
             ToNewGameSummary();
             File.WriteAllText(Path.Combine(Data, "Saves", "Old Tower.sion"), "{}");
             Run("type Name Panel/Name Text Old Tower", "frames 5");
-            Assert.Contains("A tower with this name exists already.", Host.Dump());
+            Assert.Contains("A tower named Old Tower exists already.", Host.Dump());
         }
     }
 }

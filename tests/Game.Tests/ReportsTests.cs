@@ -53,8 +53,8 @@ namespace Game.Tests
 
             buttons[6].onClick.Invoke();    // utilities: one row per utility, then the closets (the board's electrical closet)
             Run("frames 1");
-            Assert.Equal("adarep.utils", Text(Ada + "Printout/Title"));
-            Assert.Matches(@"^adarep\.utils\.cl +1 +1 ", Rows()[6]);
+            Assert.Equal("Utilities", Text(Ada + "Printout/Title"));
+            Assert.Matches(@"^Wiring +1 +1 ", Rows()[6]);
             var names = Rows().Select(r => r.Substring(0, 15).Trim()).ToList();
             TapHeader(0);
             Assert.Equal(names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase), Rows().Select(r => r.Substring(0, 15).Trim()));
