@@ -1,6 +1,8 @@
 // Scenarios from the main menu's maps popup, and their medals kept across games.
 using System.IO;
+using Game.Session.Board;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests
@@ -18,8 +20,13 @@ namespace Game.Tests
         public void ScenarioStartsFromItsPinWithItsSettingsAndAPackScenarioOffersItsPack()
         {
             var host = Start();
-            Run("click Main Ribbon/Buttons/Start", "frames 5", "click Scenarios/Button", "frames 10",
-                "click Current Map/Right Button", "frames 30", "click Pending Map/Pins/ScenarioPin/Button", "frames 5");
+            Run("click Main Ribbon/Buttons/Start", "frames 5", "click Scenarios/Button", "frames 10");
+            Assert.Contains("Current Map/Title/Text \"Harbor district\nTowers by the water, open to every builder.\"", host.Dump());
+            Assert.DoesNotContain("Title/Button", host.Dump());
+            Run("click Current Map/Right Button", "frames 30");
+            Assert.Contains("Pending Map/Title/Text \"Hotel district\nNeeds the Hotels pack.\"", host.Dump());
+            Assert.Contains("Pending Map/Title/Button/Text \"Buy\"", host.Dump());
+            Run("click Pending Map/Pins/ScenarioPin/Button", "frames 5");
             Assert.Contains("Title \"Grand Hotel\"", host.Dump());
             Assert.Contains("Buy Button/Text \"Buy\"", host.Dump());
             Assert.DoesNotContain("Restart Button", host.Dump());
@@ -32,17 +39,62 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MedalWonShowsTheMedalsPopupAndIsKeptOnTheNextStart()
+        public void PaidHotelScenarioStartsWithItsBuilding()
+        {
+            StandInBilling.Paid = true;
+            try
+            {
+                var host = Start();
+                Run("click Main Ribbon/Buttons/Start", "frames 5", "click Scenarios/Button", "frames 10",
+                    "click Current Map/Right Button", "frames 30");
+                Assert.DoesNotContain("Title/Button", host.Dump());
+                Run("click Pending Map/Pins/ScenarioPin/Button", "frames 5", "click Buttons/Restart Button", "frames 300");
+                Assert.Equal("s2-hotel", Game.ctx.scenario.scenarioid);
+                Assert.Equal("Grand Hotel", Game.ctx.scenario.bldgname);
+                Assert.Contains("MoneyButton/Text \"500,000\"", host.Dump());
+                var cell = Game.ctx.board.grid.FindGridCellOrNull(new GridPos(0, 1));
+                Assert.True(cell.hasFloor && !Game.ctx.entityman.Find(cell.wallId).components.placement.NeedsToBeBuilt());
+                Assert.Equal("path-stairs", Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-9, 0)).unitId).config.template);
+                Assert.False(Won("s2-bronze") || Won("s2-silver") || Won("s2-gold"));
+                BuildFloorRow(2);
+                Assert.True(Won("s2-bronze"));
+            }
+            finally { StandInBilling.Paid = false; }
+        }
+
+        void BuildFloorRow(int y)
+        {
+            Pick("floors", "floor");
+            Run("drag " + At(-3, y) + " " + At(2, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+        }
+
+        static bool Won(string medal) { return Game.serv.scenarios.GetGlobalMedalAchieved(Game.ctx.medals.GetCurrentScenarioMedalDefinition(medal)); }
+
+        [Fact]
+        public void MedalsAreWonOneByOneThroughPlayAndKeptOnTheNextStart()
         {
             var host = Start();
             OpenInfo();
             Run("click Buttons/Restart Button", "frames 300");
+            Assert.DoesNotContain("MedalsPopup", host.Dump());
+            BuildFloorRow(0);
+            Assert.False(Won("s1-bronze"));
+            BuildFloorRow(1);
             Assert.Contains("MedalsPopup/Panel/Title \"Medals: Harbor Tower\"", host.Dump());
-            Assert.Contains("\"s1-bronze\": true", File.ReadAllText(Path.Combine(Data, "gameplay.sion")));
+            Assert.True(Won("s1-bronze") && !Won("s1-silver"));
+            Run("click MedalsPopup/Panel/Close Button", "frames 5");
+            BuildFloorRow(2);
+            Assert.True(Won("s1-silver") && !Won("s1-gold"));
+            Run("click MedalsPopup/Panel/Close Button", "frames 5");
+            BuildFloorRow(3);
+            Assert.True(Won("s1-gold"));
+            Assert.Contains("[stats] achievement id=ach-gold-1", Log.ToString());
+            Assert.Contains("\"s1-gold\": true", File.ReadAllText(Path.Combine(Data, "gameplay.sion")));
 
             host = Start();
             OpenInfo();
-            Assert.NotNull(host.Find<Transform>("ScenarioInfoPopup/Panel/Medals/0"));
+            for (int i = 0; i < 3; i++)
+                Assert.NotNull(host.Find<Transform>("ScenarioInfoPopup/Panel/Medals/" + i));
         }
 
         [Fact]
