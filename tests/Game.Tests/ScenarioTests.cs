@@ -77,7 +77,6 @@ namespace Game.Tests
             OpenInfo();
             Run("click Buttons/Restart Button", "frames 300");
             Assert.DoesNotContain("MedalsPopup", host.Dump());
-            BuildFloorRow(0);
             Assert.False(Won("s1-bronze"));
             BuildFloorRow(1);
             Assert.Contains("MedalsPopup/Panel/Title \"Medals: Harbor Tower\"", host.Dump());
@@ -102,8 +101,7 @@ namespace Game.Tests
         {
             var host = Start();
             OpenInfo();
-            Run("click Buttons/Restart Button", "frames 300", "click MedalsPopup/Panel/Close Button", "frames 5",
-                "click HUDClock/Quit", "frames 5", "click Panel/Ok Button", "frames 120");
+            Run("click Buttons/Restart Button", "frames 300", "click HUDClock/Quit", "frames 5", "click Panel/Ok Button", "frames 120");
             OpenInfo();
             Assert.Contains("Load Button/Text \"Continue\"", host.Dump());
             Run("click Buttons/Restart Button", "frames 5");
