@@ -41,6 +41,7 @@ namespace Game.Tests
             Paint("wallpaper-white", -3, 0, 0);
             Assert.Equal(before - 4 * 100, Cash);
             Assert.True(Enumerable.Range(-3, 4).All(x => Paper(x, 0) == "wallpaper-white") && Paper(-4, 0) != "wallpaper-white");
+            Assert.Contains("[stats] achievement id=ach-wallpaper", Log.ToString());
             Paint("none", -3, -2, 0);
             Assert.True(Paper(-3, 0) == "none" && Paper(-2, 0) == "none" && Paper(-1, 0) == "wallpaper-white");
             Assert.Equal(before - 4 * 100, Cash);
