@@ -170,6 +170,7 @@ namespace Game.Session.Sim
             economy.DoHourlyUpdate();
             prestige.DoHourlyUpdate();
             apts.DoHourlyUpdate();
+            spawners.DoHourlyUpdate();
             moveins.DoHourlyUpdate();
             eventspaces.DoHourlyUpdate();
         }

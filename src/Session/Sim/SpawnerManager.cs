@@ -118,6 +118,27 @@ namespace Game.Session.Sim
             }
         }
 
+        // visitors come from the street to the open units that the spawner's visitors ask for
+        internal void DoHourlyUpdate()
+        {
+            var spawner = FindSpawnerOrNull();
+            if (spawner == null || spawner.config.spawner.visitors == null)
+                return;
+            foreach (var v in spawner.config.spawner.visitors)
+            {
+                var units = Game.ctx.entityman.GetCachedUnitsByTagUnsafe(v.tag);
+                if (units == null)
+                    continue;
+                foreach (var unit in new List<Entity>(units))
+                {
+                    bool open = unit.enabled && !unit.components.placement.NeedsToBeBuilt() && unit.components.unit.AreAllUtilityNeedsSatisfied() &&
+                        (unit.components.workplace == null || unit.components.workplace.IsDuringBusinessHoursNow());
+                    if (open && spawner.data.ident.rng.GenerateFloat() < v.perhour)
+                        RequestVisitor(new VisitorSpawnRequest(unit.id, v.template));
+                }
+            }
+        }
+
         internal void DoDailyUpdate()
         {
             data.yesterday = data.today;

@@ -29,12 +29,12 @@ namespace Game.Session.Entities.Components
 
         public override void OnBeforeEntityRemoved(bool shutdown)
         {
-            // everyone waiting or sitting gives up
-            var all = new List<Visit>(_waiting);
-            all.AddRange(_sitting);
+            // everyone waiting or sitting gives up (a line's callback takes "timed out", a seat's "sat the time out")
+            var waiting = new List<Visit>(_waiting);
+            var sitting = new List<Visit>(_sitting);
             _waiting.Clear();
             _sitting.Clear();
-            if (!shutdown) { foreach (var v in all) { v.callback(true); } }
+            if (!shutdown) { foreach (var v in waiting) { v.callback(true); } foreach (var v in sitting) { v.callback(false); } }
             base.OnBeforeEntityRemoved(shutdown);
         }
 
@@ -60,7 +60,7 @@ namespace Game.Session.Entities.Components
             for (int i = _sitting.Count - 1; i >= 0; i--)
             {
                 var v = _sitting[i];
-                if (now >= v.until) { _sitting.RemoveAt(i); v.callback(false); }
+                if (now >= v.until) { _sitting.RemoveAt(i); v.callback(true); }
             }
 
             // serve the head of the line, drop those who waited too long
