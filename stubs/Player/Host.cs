@@ -20,9 +20,41 @@ namespace Player
         {
             Out = output;
             Directory.CreateDirectory(persistentDataPath);
+            ResetStatics(typeof(global::Game.Game).Assembly);
             EngineLoop.Reset();
             EngineLoop.Output = output;
             Application.persistentDataPath = persistentDataPath;
+        }
+
+        static Dictionary<System.Reflection.FieldInfo, object> firstValues;
+
+        /// A fresh start of the program, as the engine's domain reload gives: each static field of the game's
+        /// code back to its first value (no session, services or trackers' state of an earlier game). A first
+        /// value that is an object can't be made again: a list or builder is cleared, another kind made anew.
+        static void ResetStatics(System.Reflection.Assembly game)
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            var fields = game.GetTypes().Where(t => !t.ContainsGenericParameters).SelectMany(t => t.GetFields(all))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).ToList();
+            if (firstValues == null) {
+                foreach (var f in fields) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(f.DeclaringType.TypeHandle);
+                firstValues = fields.ToDictionary(f => f, f => f.GetValue(null));
+                return;
+            }
+            foreach (var f in fields) {
+                object first = firstValues[f], now = f.GetValue(null);
+                if (first == null || first is string || first.GetType().IsValueType || now == null) { f.SetValue(null, first); continue; }
+                var clear = now.GetType().GetMethod("Clear", System.Type.EmptyTypes);
+                if (clear != null) clear.Invoke(now, null);
+                else if (now.GetType().GetConstructor(System.Type.EmptyTypes) != null) f.SetValue(null, Activator.CreateInstance(now.GetType()));
+            }
+        }
+
+        /// Ends a running game as its own quit does (the session and the services are released).
+        public void End()
+        {
+            if (global::Game.Game.serv != null) global::Game.Game.instance.Stop();
         }
 
         /// Makes the scene as the game's scene holds it, then adds the game.

@@ -1,4 +1,4 @@
-// Boots the game the way the Player does, in a fresh folder of its own, for each test.
+// Boots the game the way the Player does, in a fresh folder of its own, for each test; ends it as its own quit does.
 using System;
 using System.IO;
 using Player;
@@ -16,6 +16,7 @@ namespace Game.Tests
 
         public Host Start(int frames = 60)
         {
+            Host?.End();
             Host = new Host(Data, Log);
             Host.Boot();
             Host.Frames(frames);
@@ -62,6 +63,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            Host?.End();
             try { Directory.Delete(Data, true); } catch (IOException) { }
         }
     }

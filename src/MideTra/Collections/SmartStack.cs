@@ -49,17 +49,17 @@ namespace MideTra.Collections
             return top;
         }
 
-        // pops every element, top first, without activating the ones below
+        // pops every element, top first, without activating the ones below (only the top one is active)
         public void Clear()
         {
-            while (!IsEmpty) { RemoveTop(); }
+            for (bool active = true; !IsEmpty; active = false) { RemoveTop(active); }
         }
 
-        private T RemoveTop()
+        private T RemoveTop(bool active = true)
         {
             if (IsEmpty) { return default(T); }
             T top = Top;
-            top.OnDeactivated();
+            if (active) { top.OnDeactivated(); }
             _items.RemoveAt(_items.Count - 1);
             top.OnPopped();
             return top;
