@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QualityChangeAsksAndThenQuits()
+        public void QualityChangeAsksThenQuitsAndAppliesAtTheNextStart()
         {
             var host = Start();
             Run(Open, "frames 10", "dropdown Graphics/Quality Dropdown 2", "frames 3");
@@ -35,6 +35,9 @@ namespace Game.Tests
             Assert.False(host.Quit);
             Run("click Panel/Ok Button", "frames 5");
             Assert.True(host.Quit);
+
+            Start();
+            Assert.Equal(2, UnityEngine.QualitySettings.GetQualityLevel());
         }
 
         [Fact]
