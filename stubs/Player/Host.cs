@@ -126,6 +126,7 @@ namespace Player
                     Type(rest.Substring(0, cut), cut < rest.Length ? rest.Substring(cut + 1) : "");
                     break;
                 }
+                case "link": Link(Head(rest), int.Parse(p[p.Length - 1])); break;
                 case "toggle": Widget<Toggle>(rest, t => t.isOn = !t.isOn); break;
                 case "slider": Widget<Slider>(Head(rest), s => s.value = F(p[p.Length - 1])); break;
                 case "dropdown": DropdownAt(Head(rest), int.Parse(p[p.Length - 1])); break;
@@ -188,6 +189,26 @@ namespace Player
         void DropdownAt(string path, int index)
         {
             Widget<Dropdown>(path, d => d.value = index);
+        }
+
+        /// A click on the N-th link (from 1) of the text at the path: the mouse over the middle of the link's
+        /// first character, then a pointer click on the text.
+        void Link(string path, int n)
+        {
+            var text = Find<TMPro.TMP_Text>(path);
+            if (Missing(text, path)) return;
+            if (n < 1 || n > text.textInfo.linkCount) { Out.WriteLine("no link " + n + ": " + path); return; }
+            string[] lines = text.GetParsedText().Split('\n');
+            int index = text.textInfo.linkInfo[n - 1].linkTextfirstCharacterIndex, row = 0;
+            while (index > lines[row].Length) { index -= lines[row].Length + 1; row++; }
+            float longest = Math.Max(1, lines.Max(l => l.Length));
+            var c = new Vector3[4];
+            text.rectTransform.GetWorldCorners(c);
+            var at = new Vector3(c[0].x + (c[2].x - c[0].x) * (index + 0.5f) / longest, c[2].y - (c[2].y - c[0].y) * (row + 0.5f) / lines.Length, 0);
+            Input.SetMousePosition(at);
+            var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = at };
+            UnityEngine.EventSystems.ExecuteEvents.Execute(text.gameObject, click, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Frames(1);
         }
 
         void Tap(float x, float y, int button)

@@ -6,7 +6,6 @@ using Game.Session.Entities;
 using Game.Session.Input;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using G = global::Game.Game;
@@ -20,18 +19,6 @@ namespace Game.Tests
         string Text(string path) { return Host.Find<TextMeshProUGUI>(path).text; }
         string[] Rows() { return Text(Ada + "Printout/ScrollView/Content/Text").Split('\n'); }
 
-        // a tap on the header text over the given column's link
-        void TapHeader(int column)
-        {
-            var header = Host.Find<TextMeshProUGUI>(Ada + "Printout/Header Text");
-            var c = new Vector3[4];
-            header.rectTransform.GetWorldCorners(c);
-            float at = (header.textInfo.linkInfo[column].linkTextfirstCharacterIndex + 0.5f) / header.textInfo.characterCount;
-            Input.SetMousePosition(new Vector3(c[0].x + (c[2].x - c[0].x) * at, (c[0].y + c[2].y) / 2, 0));
-            ExecuteEvents.Execute(header.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Run("frames 1");
-        }
-
         // taps the middle of a board cell, then confirms the placement
         void PlaceAt(int x, int y)
         {
@@ -42,7 +29,7 @@ namespace Game.Tests
         static Entity UnitAt(int x, int y) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
 
         [Fact]
-        public void EachReportButtonShowsItsReportAndAHeaderTapSortsIt()
+        public void EachReportButtonShowsItsReportAndAHeaderLinkClickSortsIt()
         {
             var host = StartSession();
             Run("click DialogDrawer/Shelf/Contents/ADA", "frames 5");
@@ -56,9 +43,9 @@ namespace Game.Tests
             Assert.Equal("adarep.utils", Text(Ada + "Printout/Title"));
             Assert.Matches(@"^adarep\.utils\.cl +1 +1 ", Rows()[6]);
             var names = Rows().Select(r => r.Substring(0, 15).Trim()).ToList();
-            TapHeader(0);
+            Run("link " + Ada + "Printout/Header Text 1");
             Assert.Equal(names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase), Rows().Select(r => r.Substring(0, 15).Trim()));
-            TapHeader(0);
+            Run("link " + Ada + "Printout/Header Text 1");
             Assert.Equal(names.OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase), Rows().Select(r => r.Substring(0, 15).Trim()));
         }
 

@@ -34,6 +34,12 @@ namespace TMPro
 			}
 		}
 
+		// the visible text, without its rich-text tags
+		public string GetParsedText()
+		{
+			return string.Join("\n", textInfo.lines);
+		}
+
 		public void ForceMeshUpdate()
 		{
 			_textInfo = null;
