@@ -20,9 +20,41 @@ namespace Player
         {
             Out = output;
             Directory.CreateDirectory(persistentDataPath);
+            ResetStatics(typeof(global::Game.Game).Assembly);
             EngineLoop.Reset();
             EngineLoop.Output = output;
             Application.persistentDataPath = persistentDataPath;
+        }
+
+        static Dictionary<System.Reflection.FieldInfo, object> firstValues;
+
+        /// A fresh start of the program, as the engine's domain reload gives: each static field of the game's
+        /// code back to its first value (no session, services or trackers' state of an earlier game). A first
+        /// value that is an object can't be made again: a list or builder is cleared, another kind made anew.
+        static void ResetStatics(System.Reflection.Assembly game)
+        {
+            const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            var fields = game.GetTypes().Where(t => !t.ContainsGenericParameters).SelectMany(t => t.GetFields(all))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).ToList();
+            if (firstValues == null) {
+                foreach (var f in fields) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(f.DeclaringType.TypeHandle);
+                firstValues = fields.ToDictionary(f => f, f => f.GetValue(null));
+                return;
+            }
+            foreach (var f in fields) {
+                object first = firstValues[f], now = f.GetValue(null);
+                if (first == null || first is string || first.GetType().IsValueType || now == null) { f.SetValue(null, first); continue; }
+                var clear = now.GetType().GetMethod("Clear", System.Type.EmptyTypes);
+                if (clear != null) clear.Invoke(now, null);
+                else if (now.GetType().GetConstructor(System.Type.EmptyTypes) != null) f.SetValue(null, Activator.CreateInstance(now.GetType()));
+            }
+        }
+
+        /// Ends a running game as its own quit does (the session and the services are released).
+        public void End()
+        {
+            if (global::Game.Game.serv != null) global::Game.Game.instance.Stop();
         }
 
         /// Makes the scene as the game's scene holds it, then adds the game.
@@ -94,6 +126,7 @@ namespace Player
                     Type(rest.Substring(0, cut), cut < rest.Length ? rest.Substring(cut + 1) : "");
                     break;
                 }
+                case "link": Link(Head(rest), int.Parse(p[p.Length - 1])); break;
                 case "toggle": Widget<Toggle>(rest, t => t.isOn = !t.isOn); break;
                 case "slider": Widget<Slider>(Head(rest), s => s.value = F(p[p.Length - 1])); break;
                 case "dropdown": DropdownAt(Head(rest), int.Parse(p[p.Length - 1])); break;
@@ -156,6 +189,26 @@ namespace Player
         void DropdownAt(string path, int index)
         {
             Widget<Dropdown>(path, d => d.value = index);
+        }
+
+        /// A click on the N-th link (from 1) of the text at the path: the mouse over the middle of the link's
+        /// first character, then a pointer click on the text.
+        void Link(string path, int n)
+        {
+            var text = Find<TMPro.TMP_Text>(path);
+            if (Missing(text, path)) return;
+            if (n < 1 || n > text.textInfo.linkCount) { Out.WriteLine("no link " + n + ": " + path); return; }
+            string[] lines = text.GetParsedText().Split('\n');
+            int index = text.textInfo.linkInfo[n - 1].linkTextfirstCharacterIndex, row = 0;
+            while (index > lines[row].Length) { index -= lines[row].Length + 1; row++; }
+            float longest = Math.Max(1, lines.Max(l => l.Length));
+            var c = new Vector3[4];
+            text.rectTransform.GetWorldCorners(c);
+            var at = new Vector3(c[0].x + (c[2].x - c[0].x) * (index + 0.5f) / longest, c[2].y - (c[2].y - c[0].y) * (row + 0.5f) / lines.Length, 0);
+            Input.SetMousePosition(at);
+            var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = at };
+            UnityEngine.EventSystems.ExecuteEvents.Execute(text.gameObject, click, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Frames(1);
         }
 
         void Tap(float x, float y, int button)
