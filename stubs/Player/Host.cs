@@ -51,9 +51,14 @@ namespace Player
             }
         }
 
-        /// Ends a running game as its own quit does (the session and the services are released).
+        /// Ends a running game as a player does: the session's popups closed, the HUD's quit, the main menu's quit.
         public void End()
         {
+            var serv = global::Game.Game.serv;
+            if (global::Game.Game.ctx != null) {
+                while (serv.dialogs.PopupCount > 0) serv.dialogs.RemoveTopPopup();
+                global::Game.Game.ctx.QuitGame();
+            }
             if (global::Game.Game.serv != null) global::Game.Game.instance.Stop();
         }
 
