@@ -12,9 +12,9 @@ namespace Game.Tests
         {
             StartSession();
             var cash = (int)Player.cash;
-            Run("click Canvas/HUDClock/Financials/LoanButton", "frames 5", "click LoanCard/Accept Button", "frames 5");
+            Run("click Canvas/HUDClock/Financials/LoanButton", "frames 5", "click LoanCard/Accept Button #3", "frames 5"); // the large loan
             Assert.Equal(cash + 500000, (int)Player.cash);
-            Run("click LoanCard/Accept Button", "frames 5", "click OKCancelPopup/Panel/Ok Button", "frames 5");
+            Run("click LoanCard/Accept Button #3", "frames 5", "click OKCancelPopup/Panel/Ok Button", "frames 5");
             Assert.Equal(cash - 50000, (int)Player.cash);
 
             Run("click LoansPopup/Panel/Close Button", "click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820");

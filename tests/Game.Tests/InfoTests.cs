@@ -1,9 +1,7 @@
 // Tickers, one-time hints and the unit info dialog in a session.
 using System.IO;
-using System.Linq;
-using Game.Session.Entities.Data;
+using Game.Session.Board;
 using Game.Session.Sim;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using G = global::Game.Game;
@@ -15,7 +13,7 @@ namespace Game.Tests
         const string Ticker = "TickerPanel/TickerEntryText";
         const string Hint = "OneTimeHintPanel/Panel/";
 
-        // no spending path in the Player yet: the cash drops below zero as a day's costs would
+        // the cash below zero at once, where the Player would need many days of costs or builds to take it
         static void GoBroke() { G.ctx.sim.player.DoAdd(new Money(-3000000), Reason.OtherOpx); }
 
         [Fact]
@@ -40,14 +38,15 @@ namespace Game.Tests
         public void TapOnATenantUnitOpensItsInfoAndRenamesIt()
         {
             var host = StartSession();
-            var office = G.ctx.entityman.GetAllEntities().First(e => e.config.template == "support-construction");
-            // only a tenant's unit has a name of its own: the one a move-in gives
-            office.components.unit.PopulateFromRecipe(new UnitInstanceData { template = office.config.template, name = "Acme" });
-            Vector3 at = Camera.main.WorldToScreenPoint(office.go.transform.position);
-            Run($"tap {at.x} {at.y}", "frames 10");
+            Pick("offices", "office-empty"); // an office, its ad and its tenant's move-in, as TenantsTests takes them
+            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5",
+                "tap " + At(-4, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click Contents/MoveInsAdEntry", "frames 10",
+                "click MoveInsTenantEntry/Explanation/Contents/Select", "frames 30");
+            var office = G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, 0)).unitId);
+            Run("tap " + At(-4, 0), "frames 10");
             const string field = "InfoUnit/Scroll View/Contents/NameAndInfo/Custom Name/Input Field";
-            Assert.Equal("Acme", host.Find<InputField>(field).text);
-            Assert.Contains("Operating cost", host.Dump());
+            Assert.Equal("Law firm", host.Find<InputField>(field).text);
+            Assert.Contains("Satisfaction: very happy", host.Dump());
             Run($"type {field} Tower Co", "click InfoUnit/Close Button", "frames 10");
             Assert.Equal("Tower Co", office.data.unit.instance.name);
             Assert.Null(host.Find<Button>("InfoUnit/Close Button"));

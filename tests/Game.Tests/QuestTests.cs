@@ -6,14 +6,15 @@ namespace Game.Tests
 {
     public class QuestTests : Booted
     {
-        const string SignOrCancel = "click Card/Description/Contents/Button"; // the last card: q2-cash, then q1-floors
+        const string SignOrCancel = "click Card/Description/Contents/Button #1"; // q1-floors, the first card
+        const string SignCash = "click Card/Description/Contents/Button #2"; // q2-cash, the second card
 
         [Fact]
         public void SignedQuestCompletesAndPaysCashAndTokens()
         {
             StartSession();
             int before = Cash;
-            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignOrCancel, "frames 10");
+            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignCash, "frames 10");
             Assert.True(Game.ctx.quest.IsQuestCompleted("q2-cash"));
             Assert.Equal(before + 10000 + 50000, Cash);
             Assert.Equal(2, Game.ctx.sim.player.GetTokens(TokenType.Buzz));
@@ -24,7 +25,7 @@ namespace Game.Tests
         public void CancelAsksFirstThenDropsTheQuestAndTakesBackItsStartCash()
         {
             StartSession();
-            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignOrCancel, "frames 10", SignOrCancel, "frames 10");
+            Run("click DialogDrawer/Shelf/Contents/Contracts", "frames 10", SignCash, "frames 10", SignOrCancel, "frames 10");
             Assert.True(Game.ctx.quest.IsQuestActive("q1-floors"));
             int signed = Cash;
             Run(SignOrCancel, "frames 10");

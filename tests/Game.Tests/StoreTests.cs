@@ -10,14 +10,14 @@ namespace Game.Tests
     {
         static bool Owned => Game.serv.iap.handler.IsOwned(PackID.EPHotels);
 
-        // the last card is the hotels expansion; the Demo card is not shown outside a demo build
+        // the second card is the hotels expansion; the Demo card is not shown outside a demo build
         void OpenHotels()
         {
             Run("click Main Ribbon/Buttons/DLC", "frames 40");
             var dump = Host.Dump();
             Assert.Equal(2, Regex.Matches(dump, "PurchaseCard/Card/Title").Count);
             Assert.Contains("\"Furniture\"", dump);
-            Run("click Cards/PurchaseCard/Card/Button", "frames 10");
+            Run("click Cards/PurchaseCard/Card/Button #2", "frames 10");
             Assert.Contains("PurchasePopup/Panel/Title \"Hotels\"", Host.Dump());
         }
 
@@ -68,7 +68,7 @@ namespace Game.Tests
         {
             Start();
             Run("click Version Panel/Social/Email");
-            Assert.Contains("OpenURL: http://www.studio.example/highrise/", Log.ToString());
+            Assert.Contains("OpenURL: " + GameSettings.SOCIAL_WWW_URL, Log.ToString());
         }
     }
 }
