@@ -29,9 +29,16 @@ namespace Game.Tests
             Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
         }
 
+        // runs the game, closing the daily budget popup that pauses it at midnight
+        void Frames(int n)
+        {
+            Run("frames " + n);
+            if (Host.Find<UnityEngine.UI.Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button", "frames 2");
+        }
+
         void Until(System.Func<bool> done, int max)
         {
-            for (int i = 0; i < max && !done(); i += 100) Run("frames 100");
+            for (int i = 0; i < max && !done(); i += 100) Frames(100);
             Assert.True(done());
         }
 
@@ -46,9 +53,33 @@ namespace Game.Tests
             var stairs = Unit(1, 0);
             Assert.Equal("path-stairs", stairs.config.template);
             Assert.Equal(before - 5 * 500 - 5000, Cash);
-            System.Console.WriteLine("t0 " + Game.ctx.clock.elapsedSimSeconds);
             Until(() => Enumerable.Range(-3, 5).All(x => Built(x, 1)), 20000);
-            System.Console.WriteLine("t1 " + Game.ctx.clock.elapsedSimSeconds);
+            Floor(-3, 0, 2);
+            Place("transport", "path-stairs", 0, 1);
+            Until(() => Enumerable.Range(-3, 4).All(x => Built(x, 2)), 20000);
+
+            before = Cash;
+            for (int y = 0; y <= 2; y++) Place("transport", "path-elevator", -1, y);
+            Assert.Equal(before - 3 * 8000, Cash);
+            var car = Unit(-1, 1);
+            Assert.Equal("path-elevator", car.config.template);
+            Until(() => !Unit(-1, 2).components.placement.NeedsToBeBuilt() && !car.components.placement.NeedsToBeBuilt(), 20000);
+
+            // the builder's next job is on the third floor: it rides the elevator there
+            Place("residences", "residence-level-one-studio-med", -3, 2);
+            var builder = Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().First(e => e.config.template == "peep-builder");
+            bool waited = false, rode = false, opened = false;
+            for (int i = 0; i < 4000 && Unit(-3, 2).components.placement.NeedsToBeBuilt(); i++)
+            {
+                Frames(1);
+                var script = builder.components.script.queue.Head;
+                waited |= script != null && script.CurrentAction is global::Game.AI.Actions.ActionWaitForElevator;
+                opened |= Enumerable.Range(0, 3).Any(y => Unit(-1, y).data.path.open);
+                var p = Game.ctx.board.grid.WorldPosToGridPosFNotSnapping(builder.data.placement.worldpos);
+                rode |= p.x > -1.5f && p.x < 0 && p.y > 0.2f && p.y < 1.8f;
+            }
+            Assert.True(waited && opened && rode);
+            Assert.False(Unit(-3, 2).components.placement.NeedsToBeBuilt());
         }
     }
 }

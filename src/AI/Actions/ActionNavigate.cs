@@ -1,12 +1,14 @@
 /*
  * Script step that walks the agent to the target set by ActionSetTarget: asks the board's navigator
  * for a path over the nav ranges, then walks it at the path's speed, taking stairs, escalators and
- * elevators between floors. Without a path it shows the peep's path failure and fails.
+ * elevators between floors; at an elevator it waits for the car to open before getting in and
+ * before getting out (ActionWaitForElevator). Without a path it shows the peep's path failure and fails.
  */
 using System.Collections.Generic;
 using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Config;
+using MideTra.AI;
 using UnityEngine;
 
 namespace Game.AI.Actions
@@ -23,6 +25,7 @@ namespace Game.AI.Actions
         private List<Leg> _legs;
         private int _next;
         private GridPosF _pos;
+        private int _waitedAt;  // the leg before which the elevator was last waited for
 
         public ActionNavigate()
         {
@@ -38,6 +41,7 @@ namespace Game.AI.Actions
             base.OnStarted();
             _legs = null;
             _next = 0;
+            _waitedAt = -1;
             if (context.targetpos == null)
             {
                 Stop(false);
@@ -93,6 +97,14 @@ namespace Game.AI.Actions
             while (step > 0 && _next < _legs.Count)
             {
                 var leg = _legs[_next];
+                bool prevElevator = _next > 0 && IsElevator(_legs[_next - 1].via);
+                if (IsElevator(leg.via) != prevElevator && _waitedAt != _next)
+                {
+                    // getting in or out of an elevator: wait for its car at this floor
+                    _waitedAt = _next;
+                    gamescript.InterruptWithActions(new List<Action> { new ActionWaitForElevator(!prevElevator) });
+                    return;
+                }
                 float dx = leg.to.x - _pos.x, dy = leg.to.y - _pos.y;
                 float dist = Mathf.Sqrt(dx * dx + dy * dy);
                 float reach = step * leg.speed;
@@ -114,6 +126,11 @@ namespace Game.AI.Actions
                 agent.components.peep.PlayAnimation(PeepAnim.PeepStandR);
                 Stop(true);
             }
+        }
+
+        private static bool IsElevator(PathModType? via)
+        {
+            return via == PathModType.Elevator || via == PathModType.ElevatorWide;
         }
 
         private static PeepAnim FindAnim(PathModType? via, bool right)
