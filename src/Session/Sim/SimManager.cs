@@ -98,21 +98,7 @@ namespace Game.Session.Sim
             economy.Release();
             player.Release();
             biz.Release();
-
-            eventspaces = null;
-            hotel = null;
-            moveins = null;
-            apts = null;
-            support = null;
-            spawners = null;
-            peeps = null;
-            infra = null;
-            prestige = null;
-            consultants = null;
-            goldenage = null;
-            economy = null;
-            player = null;
-            biz = null;
+            // the sub-managers stay reachable: the entities are removed after this, when the entity manager is released
 
             base.Release();
         }
