@@ -1,0 +1,54 @@
+// Units from the build ribbon: a shop, restaurants, an apartment and decorations, each placed for its
+// cost, and a bad spot of each refused with its requirement's hint.
+using Game.Session.Board;
+using Game.Session.Entities;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class UnitsTests : Booted
+    {
+        static Entity Unit(int x, int y) { return Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
+        static string Hint(string template) { return Game.ctx.entityman.FindTemplate(template).placement.reqs[0].Explain().text; }
+
+        // places the template by tapping the cell (x, y); a refused spot leaves the hint shown and nothing to confirm
+        bool Place(string ribbon, string template, int x, int y)
+        {
+            Pick(ribbon, template);
+            Run("tap " + At(x, y), "frames 5");
+            if (Host.Find<UnityEngine.UI.Button>("HUDPlacementConfirmation/Ok Button") == null) return false;
+            Run("click HUDPlacementConfirmation/Ok Button", "frames 5");
+            return true;
+        }
+
+        [Fact]
+        public void ShopRestaurantsApartmentAndDecorationsArePlacedForTheirCostAndBadSpotsRefusedWithTheirHints()
+        {
+            StartSession();
+            for (int x = -8; x <= 4; x++) Game.ctx.board.grid.AddFloor(new GridPos(x, 1), true);
+            int before = Cash;
+
+            Assert.False(Place("shops", "retail-level-one-a", -6, -1));
+            Assert.Contains(Hint("retail-level-one-a"), Host.Dump());
+            Assert.True(Place("shops", "retail-level-one-a", -6, 0));
+            Assert.True(Place("shops", "restaurant-level-one-a", -3, 0));
+            Assert.True(Place("shops", "restaurant-level-one-b", 1, 0));
+            Assert.False(Place("residences", "residence-level-one-low", 1, -1));
+            Assert.Contains(Hint("residence-level-one-low"), Host.Dump());
+            Assert.True(Place("residences", "residence-level-one-low", -4, 1));
+            Assert.False(Place("deco", "deco-plaza-tree-medium", 4, 0));
+            Assert.Contains(Hint("deco-plaza-tree-medium"), Host.Dump());
+            Assert.True(Place("deco", "deco-plaza-tree-medium", 12, 0));
+            Assert.True(Place("deco", "deco-seating-blue", 3, 1));
+
+            Assert.Equal("retail-level-one-a", Unit(-6, 0).config.template);
+            Assert.Equal("restaurant-level-one-a", Unit(-3, 0).config.template);
+            Assert.Equal("restaurant-level-one-b", Unit(1, 0).config.template);
+            Assert.Equal("residence-level-one-low", Unit(-4, 1).config.template);
+            Assert.Equal("deco-plaza-tree-medium", Unit(12, 0).config.template);
+            Assert.Equal("deco-seating-blue", Unit(3, 1).config.template);
+            Assert.Equal(before - 15000 - 12000 - 25000 - 20000 - 2000 - 1000, Cash);
+            Assert.NotEqual(Unit(-3, 0).config.unit.tags[0], Unit(1, 0).config.unit.tags[0]);
+        }
+    }
+}
