@@ -38,6 +38,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void VendingAndServicesButtonsOpenTheirPopupsWithoutThePlacementPanel()
+        {
+            StartSession();
+            Pick("tools", "vending");
+            var dump = Host.Dump();
+            Assert.Contains("VendingPopupCard/Explanation/Contents/Select", dump);
+            Assert.DoesNotContain("HUDInfoPlacement", dump);
+            Run("key Escape", "frames 10");
+            Pick("tools", "services-office");
+            dump = Host.Dump();
+            Assert.Contains("MoveInsServicesDialogEntry/Explanation/Contents/Select", dump);
+            Assert.DoesNotContain("HUDInfoPlacement", dump);
+        }
+
+        [Fact]
         public void CancellingThePlacementCostsNothingAndLeavesNoFloor()
         {
             StartSession();
