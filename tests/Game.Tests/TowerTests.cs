@@ -58,6 +58,9 @@ namespace Game.Tests
             Place("transport", "path-stairs", 0, 1);
             Until(() => Enumerable.Range(-3, 4).All(x => Built(x, 2)), 20000);
 
+            Pick("transport", "path-elevator");
+            Run("tap " + At(-1, 3), "frames 5");
+            Assert.Contains(global::Game.Services.Loc.Get("ui.mohint.floorneeded"), Host.Dump());
             before = Cash;
             for (int y = 0; y <= 2; y++) Place("transport", "path-elevator", -1, y);
             Assert.Equal(before - 3 * 8000, Cash);
