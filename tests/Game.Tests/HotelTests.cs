@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using Game.Session.Board;
 using Game.Session.Entities;
+using Game.Session.Sim;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -44,6 +45,69 @@ namespace Game.Tests
                 Run("click Left Panel Details/More Button", "frames 5", "slider HotelRoomsCard/Panel Slider/Slider/Slider 0.75", "frames 5");
                 Assert.Contains("HotelRoomsCard/Rate \"$150 a night\"", Host.Dump());
                 Assert.Equal(150, (int)Game.ctx.sim.hotel.ComputeRoomRate("hotel-room"));
+            }
+            finally { StandInBilling.Paid = false; }
+        }
+
+        static Entity UnitAt(int x, int y) { return Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
+
+        void Place(string template, int x, int y)
+        {
+            Pick("hotels", template);
+            Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+        }
+
+        /// Runs the clock (closing each day's budget popup) until done holds.
+        void RunUntil(Func<bool> done, int maxframes = 30000)
+        {
+            for (int f = 0; f < maxframes && !done(); f += 60)
+            {
+                if (Host.Find<Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button");
+                Run("frames 60");
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void PaidGuestsBookCheckInStayCheckOutAndPayThenHousekeepingCleansAndTheReviewAdvancesTheHotelGoal()
+        {
+            StandInBilling.Paid = true;
+            try
+            {
+                StartSession();
+                Place("hotel-front-desk", -7, 0);
+                Place("hotel-room", -5, 0);
+                Place("hotel-room", -3, 0);
+                Place("support-housekeeping", 0, -1);
+                var rooms = new[] { UnitAt(-5, 0), UnitAt(-3, 0) };
+                Assert.All(rooms, r => Assert.Equal("hotel-room", r.config.template));
+                Assert.Equal("hotel-front-desk", UnitAt(-7, 0).config.template);
+                Assert.True(Game.ctx.goal.HasRegisteredGoal("hotel-goal-reviews"));
+                Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+
+                var hotel = Game.ctx.sim.hotel;
+                RunUntil(() => rooms.Any(r => hotel.GetRoomReservationUnsafe(r).hasReservation));
+                var room = rooms.First(r => hotel.GetRoomReservationUnsafe(r).hasReservation);
+                var entry = hotel.GetRoomReservationUnsafe(room);
+                Assert.Equal("tourists", entry.guestdefid);
+                RunUntil(() => entry.guestids.Count > 0);
+                var guest = Game.ctx.entityman.Find(entry.guestids.Last());
+                var spawned = guest.data.placement.gridpos;
+                RunUntil(() => guest.data.peep.homeid == room.id);
+                Assert.NotEqual(spawned, guest.data.placement.gridpos);
+                int night = Game.ctx.clock.currentDayNumber;
+
+                RunUntil(() => guest.data.peep.homeid == 0);
+                Assert.Equal(night + 1, Game.ctx.clock.currentDayNumber);
+                Assert.True((int)Game.ctx.sim.player.history.today.SumByReason(Reason.HotelRevenues) >= 100);
+                Assert.True(hotel.IsRoomDirty(room));
+                Assert.True(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
+                Assert.True(hotel.data.allratings.overall.total >= 1);
+                RunUntil(() => Game.ctx.sim.prestige.data.fromhotels == 1, 600);
+                Assert.False(Game.ctx.goal.HasRegisteredGoal("hotel-goal-reviews"));
+
+                RunUntil(() => !hotel.IsRoomDirty(room), 8000);
+                Assert.False(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
             }
             finally { StandInBilling.Paid = false; }
         }
