@@ -3,6 +3,8 @@ using System;
 using System.Linq;
 using Game.Session.Board;
 using Game.Session.Entities;
+using Game.Session.Entities.Components;
+using Game.UI.Session.Hotels;
 using Game.Session.Sim;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -23,6 +25,8 @@ namespace Game.Tests
             Assert.Contains("Contents/hotels/Text \"<color=#808080FF>Hotels</color>\"", dump);
             Assert.Contains("Ribbon/Header/Text \"Rent rooms to hotel guests (Hotels pack).", dump);
             Assert.Null(Host.Find<Button>("Contents/hotel-room"));
+            Assert.Null(Host.Find<Button>("Contents/hotel-front-desk"));
+            Assert.False(UI.Session.FeedbackUtil.CanPlace(Game.ctx.entityman.FindTemplate("hotel-front-desk")));
             Assert.False(UI.Session.FeedbackUtil.CanPlace(Game.ctx.entityman.FindTemplate("hotel-room")));
             Assert.False(Host.Find<Button>("DialogDrawer/Shelf/Contents/Hotels")?.gameObject.activeInHierarchy ?? false);
         }
@@ -108,6 +112,52 @@ namespace Game.Tests
 
                 RunUntil(() => !hotel.IsRoomDirty(room), 8000);
                 Assert.False(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
+            }
+            finally { StandInBilling.Paid = false; }
+        }
+
+        [Fact]
+        public void PaidEventSpaceBooksAPerformerWhoseVisitorsAttendThenTheCrewPreparesTheSpace()
+        {
+            StandInBilling.Paid = true;
+            try
+            {
+                StartSession();
+                Place("hotel-front-desk", -7, 0);
+                Place("hotel-room", -5, 0);
+                Place("hotel-eventspace", 0, 0);
+                Place("service-hotel-eventprep", 0, -1);
+                var space = UnitAt(0, 0);
+                var events = Game.ctx.sim.eventspaces;
+                Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+                RunUntil(() => events.data.performers.Count > 0);
+                // the list's filter toggles, as the popup's prefab carries them: one per group, on
+                var filters = Resources.Load<GameObject>("UI/HotelPerformerListPopup").transform.Find("Panel/Filters");
+                foreach (var f in new[] { new { group = PerformerListFilterContext.Group.Type, tag = "entertainment" }, new { group = PerformerListFilterContext.Group.Size, tag = "small" } })
+                {
+                    var go = new GameObject(f.tag);
+                    go.transform.SetParent(filters, false);
+                    go.AddComponent<Toggle>().isOn = true;
+                    var filter = go.AddComponent<PerformerListFilterContext>();
+                    filter.group = f.group;
+                    filter.tagname = f.tag;
+                }
+                Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
+                    "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5",
+                    "click HotelPerformerListPopup/Panel/Close Button", "frames 5");
+                var rec = events.FindRecordForEventSpace(space);
+                Assert.True(rec.isBooked);
+                Assert.Equal(Game.ctx.clock.currentDayNumber + 1, rec.eventday);
+
+                RunUntil(() => rec.peepid != 0 && Game.ctx.entityman.Find(rec.peepid).data.peep.homeid == UnitAt(-5, 0).id);
+                RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Active);
+                RunUntil(() => rec.attendeespaid == 3);
+                Assert.Equal(60, (int)Game.ctx.sim.player.history.today.SumByReason(Reason.EventRevenues));
+                Assert.Equal(3, Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().Count(e => e.config.template == "peep-event-visitor" && e.data.peep.eventstate.atevent));
+
+                RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Dirty);
+                Assert.Null(events.FindRecordForEventSpace(space));
+                RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Ready);
             }
             finally { StandInBilling.Paid = false; }
         }
