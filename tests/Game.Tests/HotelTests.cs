@@ -100,6 +100,11 @@ namespace Game.Tests
                 RunUntil(() => guest.data.peep.homeid == room.id);
                 Assert.NotEqual(spawned, guest.data.placement.gridpos);
                 int night = Game.ctx.clock.currentDayNumber;
+                Run("tap " + At(room.data.placement.gridpos.x, 0), "frames 10");
+                var info = Host.Dump();
+                Assert.Contains("HotelRoomInfo/Title \"Hotel room\"", info);
+                Assert.Contains("HotelRoomInfo/Occupancy \"Booked for 1 more day\"", info);
+                Run("click InfoUnit/Close Button", "frames 5");
 
                 RunUntil(() => guest.data.peep.homeid == 0);
                 Assert.Equal(night + 1, Game.ctx.clock.currentDayNumber);
