@@ -38,6 +38,36 @@ namespace Game.Tests
             Assert.DoesNotContain("Error", Log.ToString());
         }
 
+        // what a save keeps: the placed entities and the people, by id and template
+        static string[] Saved()
+        {
+            return G.ctx.entityman.GetAllEntities().Where(e => e.components.peep != null || e.data.placement != null && e.data.placement.inserted)
+                .Select(e => e.id + " " + e.config.template).OrderBy(s => s).ToArray();
+        }
+
+        void SetQuality(int level)
+        {
+            Run("click Main Ribbon/Buttons/Options", "frames 10", "dropdown Graphics/Quality Dropdown " + level, "frames 3", "click Panel/Ok Button", "frames 5");
+        }
+
+        [Fact]
+        public void LoadInANewRunKeepsEverySavedEntity()
+        {
+            Start(30);
+            SetQuality(0);
+            StartSession();
+            Pick("floors", "floor");
+            Run("drag " + At(-3, 1) + " " + At(2, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            var saved = Saved();
+            QuitWithSave();
+            SetQuality(5);
+
+            Start(30);
+            Run("click Main Ribbon/Buttons/Continue", "frames 120");
+            Assert.Equal(saved, Saved());
+            Assert.DoesNotContain("Error", Log.ToString());
+        }
+
         [Fact]
         public void TheLoadListDeletesASave()
         {

@@ -46,6 +46,8 @@ namespace Game.Session.Entities
 
         public override string ToString() { return GetUniqueName(); }
 
+        internal void Renumber(int id) { this.id = data.id = id; }
+
         /*
             Makes the entity and one component per config of the template. data is the saved data
             when loading, or null for a new entity (then a fresh data set is made for its configs).

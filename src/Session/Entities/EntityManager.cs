@@ -314,6 +314,13 @@ namespace Game.Session.Entities
         public void Load(Hashtable data)
         {
             SaveLoadUtils.DeserializeSingleKey<int>(data, "nextid", id => { _nextid = Math.Max(_nextid, id); });
+            // entities made before the load (backdrop, clouds) move to ids after the saved ones, which keep theirs
+            foreach (var e in new List<Entity>(_entities.Values))
+            {
+                Unregister(e);
+                e.Renumber(_nextid++);
+                Register(e);
+            }
             var list = data["entities"] as ArrayList;
             if (list == null)
                 return;
