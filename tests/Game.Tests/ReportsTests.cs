@@ -68,7 +68,7 @@ namespace Game.Tests
         {
             StartSession();
             Run("click Back Button/Button", "frames 30", "click Contents/tools", "frames 30", "click Contents/services-office", "frames 10",
-                "click MoveInsServicesDialogEntry/Explanation/Contents/Select", "frames 5");
+                "click MoveInsServicesDialogEntry/Explanation/Contents/Select #1", "frames 5");
             Assert.IsType<MoveInUnitInputMode>(G.serv.input.Peek());
             PlaceAt(2, 0);
             var placed = UnitAt(2, 0);

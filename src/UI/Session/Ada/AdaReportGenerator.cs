@@ -363,7 +363,7 @@ namespace Game.UI.Session.Ada {
             if (template == null) {
                 Logger.Warning("Missing service for task type " + type);
             }
-            var servicename = template == null ? type.ToString() : template.service.servicecat ?? template.unit.loccat ?? template.unit.locname;
+            var servicename = template.service.servicecat ?? template.unit.loccat ?? template.unit.locname;
             return new ReportCell[] {
                 new ReportCell(25, Loc.Get(servicename), ReportCell.Alignment.Left),
                 new ReportCell(8, supporters != null? supporters.Count : 0),
