@@ -55,6 +55,9 @@ namespace Game.Tests
             var def = Game.serv.globals.settings.platform.achievements.Single(a => a.id == "ach-floor-1");
             Run("click Back Button/Button", "frames 30", "click Contents/floors", "frames 30", "click Contents/floor", "frames 10",
                 "drag " + At(-2, 1) + " " + At(1, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+            // the floor counts once built; no stairs reach it here, so its construction is finished directly
+            Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(0, 1)).wallId).components.placement.FinishBuilding();
+            Run("frames 10");
             Assert.Single(Log.ToString().Split('\n'), l => l.Trim() == "[stats] achievement id=ach-floor-1");
             Assert.False(Game.serv.platform.handler.GetAchievement(def));
         }

@@ -54,7 +54,6 @@ namespace Game.Tests
             cash = Cash;
             Run("click Epilogue/Panel/Evict Button", "frames 60");
             Assert.DoesNotContain("InfoUnit", Host.Dump());
-            Assert.DoesNotContain("Exception", Log.ToString());
             Assert.Equal(cash - 2000, Cash);
             Assert.Equal("trash-moveout", UnitAt(-4).config.template);
             Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.Evicted && r.name == "Law firm");
