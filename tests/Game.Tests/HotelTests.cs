@@ -148,8 +148,8 @@ namespace Game.Tests
                     filter.tagname = f.tag;
                 }
                 Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
-                    "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5",
-                    "click HotelPerformerListPopup/Panel/Close Button", "frames 5");
+                    "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
+                Assert.Null(Host.Find<Button>("HotelPerformerListPopup/Panel/Close Button"));
                 var rec = events.FindRecordForEventSpace(space);
                 Assert.True(rec.isBooked);
                 Assert.Equal(Game.ctx.clock.currentDayNumber + 1, rec.eventday);

@@ -105,7 +105,9 @@ public class PerformerRoomPopup : BasePopup {
 
 	private void OnConfirm() {
 		if( _lastcard == null ) { return; }
-		_successFn(_lastcard.room);
+		var room = _lastcard.room; var successFn = _successFn;
+		Close(); // closing releases the fields; the caller then closes the details and the list beneath
+		successFn(room);
 	}
 
 }}
