@@ -68,6 +68,7 @@ namespace Player
             var camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>().orthographic = true;
+            camera.AddComponent<global::Game.CameraUtil.CameraCallback>();
             new GameObject("Screenshot Camera").AddComponent<Camera>().gameObject.AddComponent<global::Game.Util.FullsizeScreenshot>();
             var music = new GameObject("MusicPlayer");
             new GameObject("Track 1").AddComponent<AudioSource>().transform.SetParent(music.transform);

@@ -36,6 +36,12 @@ namespace Game.Tests
             StartSession();
             Run("click LayersDrawer/Toggle/Button", "click LayersDrawer/Shelf/Contents/BMaps", "toggle Maps/Scroll View/Contents/Noise", "frames 5");
             Assert.Equal(HeatmapType.noiseHeatmap, Game.ctx.board.debug.heatmaps.currentHeatmap);
+            float[] noise = Game.ctx.board.heatmaps.GetHeatmap(HeatmapType.noiseHeatmap).data.values;
+            int loud = System.Array.IndexOf(noise, System.Linq.Enumerable.Max(noise));
+            Assert.Equal(UnityEngine.Color.Lerp(UnityEngine.Color.red, UnityEngine.Color.green, noise[loud]), Game.ctx.board.debug.heatmaps.colors[loud]);
+            Game.serv.saveload.player.prefs.game.overlaycolors = global::Game.Services.Filesystem.GamePreferences.OverlayColors.ColorBlind;
+            Run("frames 2");
+            Assert.Equal(UnityEngine.Color.Lerp(UnityEngine.Color.blue, UnityEngine.Color.yellow, noise[loud]), Game.ctx.board.debug.heatmaps.colors[loud]);
             Run("click LayersDrawer/Shelf/Contents/BPipes", "frames 5");
             Assert.Equal(HeatmapType.DISABLED, Game.ctx.board.debug.heatmaps.currentHeatmap);
             Assert.True(Game.ctx.sim.infra.display.ShowingOverlay(Game.ctx.hud.layers));

@@ -24,6 +24,7 @@ namespace Game.Session.Board
 
         public void Draw(BoardManager board)
         {
+            heatmaps.Draw(board);
             if (!shownav)
                 return;
 
