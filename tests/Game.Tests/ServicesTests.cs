@@ -1,5 +1,5 @@
 // Service units: the Ada services report names each service, and a storage room placed from the
-// services popup serves an office's request for storage.
+// services popup serves the law firm's request for storage.
 using System;
 using System.Linq;
 using Game.Session.Sim;
@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StorageRoomFromTheServicesPopupServesAnOfficesRequest()
+        public void StorageRoomFromTheServicesPopupServesTheLawFirmsRequest()
         {
             StartSession();
             Place("tools", "dock-loading", -3, 0);
@@ -35,8 +35,20 @@ namespace Game.Tests
             Run("click MoveInsServicesDialogEntry/Explanation/Contents/Select #10", "frames 5",
                 "tap " + At(-6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5", "click Back Button/Button", "frames 30");
             Assert.Equal("service-storage", UnitAt(-6, 0).config.template);
-            MoveInOfficeAt(2);
-            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            // the law firm asks for storage; the ad's candidates come at random, so others are declined until it answers
+            Place("offices", "office-empty", 2, 0);
+            Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click MoveInsAdDialog/Close Button", "frames 5",
+                "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            var status = G.ctx.sim.moveins.FindSavedStatus("office-tenants");
+            Func<int> law = () => status.candidates.FindIndex(c => c.template == "office-law");
+            for (int h = 0; h < 48 && law() < 0; h++)
+            {
+                if (status.candidates.Count == MoveInsManager.MAX_CANDIDATES)
+                    Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click MoveInsTenantsDialog/Decline Button", "frames 5");
+                RunUntil(() => law() >= 0, 1);
+            }
+            Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 10", "click MoveInsTenantEntry/Explanation/Contents/Select #" + (law() + 1), "frames 30");
+            Assert.Equal("office-law", UnitAt(2, 0).config.template);
             var data = G.ctx.sim.support.data;
             Assert.True(RunUntil(() => data.today.GetCount(SupportTaskHistory.TaskStatus.Completed, SupportTaskType.ServiceStorage)
                 + data.yesterday.GetCount(SupportTaskHistory.TaskStatus.Completed, SupportTaskType.ServiceStorage) > 0, 48));
