@@ -55,6 +55,14 @@ namespace Game.Tests
             var def = Game.serv.globals.settings.platform.achievements.Single(a => a.id == "ach-floor-1");
             Run("click Back Button/Button", "frames 30", "click Contents/floors", "frames 30", "click Contents/floor", "frames 10",
                 "drag " + At(-2, 1) + " " + At(1, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+            // the height counts built floors: stairs up, then the game runs until the builder has built one
+            Pick("transport", "path-stairs");
+            Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            for (int i = 0; i < 300 && Enumerable.Range(-2, 4).All(x => Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 1)).wallId).components.placement.NeedsToBeBuilt()); i++)
+            {
+                Run("frames 100");
+                if (Host.Find<Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button", "frames 2");
+            }
             Assert.Single(Log.ToString().Split('\n'), l => l.Trim() == "[stats] achievement id=ach-floor-1");
             Assert.False(Game.serv.platform.handler.GetAchievement(def));
         }
