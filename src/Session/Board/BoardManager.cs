@@ -188,8 +188,10 @@ namespace Game.Session.Board
                 DoDeselectAll();
             }
             // the info dialogs that show the entity close with it
-            if (Game.ctx.hud.unitinfo.GetEid() == e.id) Game.ctx.hud.unitinfo.Hide();
-            if (Game.ctx.hud.peepinfo.GetEid() == e.id) Game.ctx.hud.peepinfo.Hide();
+            // (not at shutdown, once the HUD is released)
+            var hud = Game.ctx.hud;
+            if (hud != null && hud.unitinfo != null && hud.unitinfo.GetEid() == e.id) hud.unitinfo.Hide();
+            if (hud != null && hud.peepinfo != null && hud.peepinfo.GetEid() == e.id) hud.peepinfo.Hide();
 
             int eid = e.id;
             string template = e.config.template;
