@@ -190,8 +190,11 @@ namespace Game.Session.Board
             // the info dialogs that show the entity close with it
             // (not at shutdown, once the HUD is released)
             var hud = Game.ctx.hud;
-            if (hud != null && hud.unitinfo != null && hud.unitinfo.GetEid() == e.id) hud.unitinfo.Hide();
-            if (hud != null && hud.peepinfo != null && hud.peepinfo.GetEid() == e.id) hud.peepinfo.Hide();
+            if (hud != null)
+            {
+                if (hud.unitinfo != null && hud.unitinfo.GetEid() == e.id) hud.unitinfo.Hide();
+                if (hud.peepinfo != null && hud.peepinfo.GetEid() == e.id) hud.peepinfo.Hide();
+            }
 
             int eid = e.id;
             string template = e.config.template;
