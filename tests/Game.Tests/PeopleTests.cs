@@ -1,5 +1,5 @@
 // People and support: the construction office's worker comes from the bus stop, walks down the stairs to
-// its office, and builds what the player placed.
+// its office, and builds what the player placed; a floor that no path reaches doesn't hold it up.
 using System;
 using System.Linq;
 using Game.Session.Board;
@@ -46,6 +46,24 @@ namespace Game.Tests
             Run("frames 1800");
             Assert.False(office.components.placement.NeedsToBeBuilt());
             Assert.Empty(Game.ctx.sim.support.data.tasks);
+        }
+
+        [Fact]
+        public void AFloorThatNoPathReachesIsHandedBackAndTheOfficeBelowIsBuilt()
+        {
+            StartSession();
+            Run("click Back Button/Button", "frames 30", "click Contents/floors", "frames 30", "click Contents/floor", "frames 10");
+            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(-2.5f, 1.5f)));
+            Run(FormattableString.Invariant($"tap {a.x} {a.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            var floor = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-3, 1)).wallId);
+            Run("click Back Button/Button", "frames 30", "click Contents/offices", "frames 30", "click Contents/office-small", "frames 10");
+            a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(-3.5f, 0.5f)));
+            Run(FormattableString.Invariant($"tap {a.x} {a.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            var office = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, 0)).unitId);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 3600");
+            Assert.False(office.components.placement.NeedsToBeBuilt());
+            Assert.True(floor.components.placement.NeedsToBeBuilt());
+            Assert.True(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.TaskBuildWall, floor.id));
         }
     }
 }

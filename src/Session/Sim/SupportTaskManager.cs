@@ -134,7 +134,7 @@ namespace Game.Session.Sim
                 AddNewTask(type, targetid, hours);
         }
 
-        // Gives the worker the oldest waiting task of a kind it handles
+        // Gives the worker the oldest waiting task of a kind it handles, those handed back last after the others
         public bool AssignWaitingTask(List<SupportTaskType> types, int workerid)
         {
             if (HasAssignedTask(workerid))
@@ -142,7 +142,8 @@ namespace Game.Session.Sim
             SupportTask best = null;
             foreach (var task in data.tasks)
             {
-                if (!task.isAssigned && types.Contains(task.type) && (best == null || task.added < best.added))
+                if (!task.isAssigned && types.Contains(task.type) && (best == null || task.assigned < best.assigned ||
+                    (task.assigned == best.assigned && task.added < best.added)))
                     best = task;
             }
             if (best == null)

@@ -20,10 +20,12 @@ namespace Game.Session.Entities.Components
             base.OnAfterCreated(entity, config);
             queue = new GameScriptQueue();
             queue.Initialize(entity);
+            queue.OnScriptStopped.Add(OnScriptStopped);
         }
 
         public override void OnBeforeEntityRemoved(bool shutdown)
         {
+            queue.OnScriptStopped.Remove(OnScriptStopped);
             if (IsScriptRunning) { queue.StopAllScripts(false, null); }
             base.OnBeforeEntityRemoved(shutdown);
         }
@@ -49,6 +51,17 @@ namespace Game.Session.Entities.Components
         public void Abort(bool success)
         {
             if (IsScriptRunning) { queue.StopAllScripts(success, null); }
+        }
+
+        // a failed script hands its worker's support task back and runs the failure handler that it named
+        // (ActionSetOnFailure); the handler holds for the running script only
+        private void OnScriptStopped(GameScript script, bool success, object context)
+        {
+            string onfail = queue.context.onfail;
+            queue.context.onfail = null;
+            if (success || script == null) { return; }
+            Game.ctx.sim.support.UnassignTask(_entity.id);
+            if (onfail != null) { AddScript(ScheduleManager.MakeScriptInstance(onfail, script.task)); }
         }
 
         public void Update()
