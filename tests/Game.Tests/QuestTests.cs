@@ -22,6 +22,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTowerContractWaitsForTenBuiltFloorsNotDraggedOnes()
+        {
+            StartSession();
+            int before = Cash;
+            Pick("floors", "floor");
+            for (int y = 1; y <= 10; y++) Run("drag " + At(0, y) + " " + At(0, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Run("frames 60");
+            Assert.True(Game.ctx.board.grid.FindGridCellOrNull(new Session.Board.GridPos(0, 10)).hasFloor);
+            Assert.False(Game.ctx.quest.IsQuestCompleted("q0-tower"));
+            Assert.Equal(before - 10 * 500, Cash);
+        }
+
+        [Fact]
         public void CancelAsksFirstThenDropsTheQuestAndTakesBackItsStartCash()
         {
             StartSession();

@@ -5,6 +5,7 @@
  */
 using System;
 using Game.Services.Settings;
+using Game.Session.Entities;
 using MideTra.Util;
 
 namespace Game.Session.Board
@@ -131,12 +132,16 @@ namespace Game.Session.Board
                     }
                     if (first)
                     {
-                        s.maxFloor = s.minFloor = pos.y;
                         s.leftCap = s.rightCap = pos.x;
                         first = false;
                     }
-                    s.maxFloor = Math.Max(s.maxFloor, pos.y);
-                    s.minFloor = Math.Min(s.minFloor, pos.y);
+                    // only finished floors make the building's height (floor goals count them)
+                    Entity wall = Game.ctx.entityman.Find(cell.wallId);
+                    if (wall == null || !wall.components.placement.NeedsToBeBuilt())
+                    {
+                        s.maxFloor = Math.Max(s.maxFloor, pos.y);
+                        s.minFloor = Math.Min(s.minFloor, pos.y);
+                    }
                     s.leftCap = Math.Min(s.leftCap, pos.x);
                     s.rightCap = Math.Max(s.rightCap, pos.x);
                 }
