@@ -1,5 +1,6 @@
 // Scenarios from the main menu's maps popup, and their medals kept across games.
 using System.IO;
+using System.Linq;
 using Game.Session.Board;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -56,16 +57,34 @@ namespace Game.Tests
                 Assert.True(cell.hasFloor && !Game.ctx.entityman.Find(cell.wallId).components.placement.NeedsToBeBuilt());
                 Assert.Equal("path-stairs", Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-9, 0)).unitId).config.template);
                 Assert.False(Won("s2-bronze") || Won("s2-silver") || Won("s2-gold"));
+                Pick("transport", "path-stairs");
+                Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
                 BuildFloorRow(2);
                 Assert.True(Won("s2-bronze"));
             }
             finally { StandInBilling.Paid = false; }
         }
 
-        void BuildFloorRow(int y)
+        // a row of floor with stairs up to it from the row below, run fast until the builder has finished the floor;
+        // what the screen showed when a medals popup opened meanwhile (closed then), or null
+        string BuildFloorRow(int y)
         {
             Pick("floors", "floor");
             Run("drag " + At(-3, y) + " " + At(2, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+            Pick("transport", "path-stairs");
+            Run("tap " + At(y % 2, y - 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            string medals = null;
+            for (int i = 0; i < 100 && Enumerable.Range(-3, 6).Any(x => Game.ctx.entityman.Find(
+                Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).wallId).components.placement.NeedsToBeBuilt()); i++)
+            {
+                Run("frames 100");
+                if (Host.Find<UnityEngine.UI.Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button");
+                if (Host.Find<UnityEngine.UI.Button>("MedalsPopup/Panel/Close Button") == null) continue;
+                medals = medals ?? Host.Dump();
+                Run("click MedalsPopup/Panel/Close Button", "frames 5");
+            }
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "frames 2");
+            return medals;
         }
 
         static bool Won(string medal) { return Game.serv.scenarios.GetGlobalMedalAchieved(Game.ctx.medals.GetCurrentScenarioMedalDefinition(medal)); }
@@ -78,13 +97,10 @@ namespace Game.Tests
             Run("click Buttons/Restart Button", "frames 300");
             Assert.DoesNotContain("MedalsPopup", host.Dump());
             Assert.False(Won("s1-bronze"));
-            BuildFloorRow(1);
-            Assert.Contains("MedalsPopup/Panel/Title \"Medals: Harbor Tower\"", host.Dump());
+            Assert.Contains("MedalsPopup/Panel/Title \"Medals: Harbor Tower\"", BuildFloorRow(1));
             Assert.True(Won("s1-bronze") && !Won("s1-silver"));
-            Run("click MedalsPopup/Panel/Close Button", "frames 5");
-            BuildFloorRow(2);
+            Assert.NotNull(BuildFloorRow(2));
             Assert.True(Won("s1-silver") && !Won("s1-gold"));
-            Run("click MedalsPopup/Panel/Close Button", "frames 5");
             BuildFloorRow(3);
             Assert.True(Won("s1-gold"));
             Assert.Contains("[stats] achievement id=ach-gold-1", Log.ToString());
