@@ -50,6 +50,11 @@ namespace Game.Tests
             return FormattableString.Invariant($"{a.x} {a.y}");
         }
 
+        public static global::Game.Session.Board.GridCell Cell(int x, int y) { return global::Game.Game.ctx.board.grid.FindGridCellOrNull(new global::Game.Session.Board.GridPos(x, y)); }
+
+        /// The unit on a board cell, or null.
+        public static global::Game.Session.Entities.Entity UnitAt(int x, int y) { return global::Game.Game.ctx.entityman.Find(Cell(x, y).unitId); }
+
         /// A button of a sub-ribbon of the build ribbon.
         public void Pick(string ribbon, string button)
         {

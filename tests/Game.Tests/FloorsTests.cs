@@ -9,7 +9,6 @@ namespace Game.Tests
 {
     public class FloorsTests : Booted
     {
-        static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
 
         // drags over row y with a floors ribbon button; false when nothing is there to confirm
         bool Drag(string button, int x1, int x2, int y)

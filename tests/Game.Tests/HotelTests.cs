@@ -53,7 +53,6 @@ namespace Game.Tests
             finally { StandInBilling.Paid = false; }
         }
 
-        static Entity UnitAt(int x, int y) { return Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
 
         void Place(string template, int x, int y)
         {

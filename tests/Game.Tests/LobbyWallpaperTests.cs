@@ -10,7 +10,6 @@ namespace Game.Tests
 {
     public class LobbyWallpaperTests : Booted
     {
-        static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
         static string Paper(int x, int y) { return Game.ctx.entityman.Find(Cell(x, y).wallId).data.floor.wallpaperid; }
 
 

@@ -10,7 +10,6 @@ namespace Game.Tests
 {
     public class PlaceTests : Booted
     {
-        static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
         static bool Power(int x) { return Game.ctx.sim.infra.DoesHavePipe(RangeType.UtilPower, new GridPos(x, 0)); }
 
 

@@ -26,7 +26,6 @@ namespace Game.Tests
             Run(FormattableString.Invariant($"tap {p.x} {p.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
         }
 
-        static Entity UnitAt(int x, int y) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
 
         [Fact]
         public void EachReportButtonShowsItsReportAndAHeaderLinkClickSortsIt()

@@ -9,8 +9,6 @@ namespace Game.Tests
 {
     public class TowerTests : Booted
     {
-        static GridCell Cell(int x, int y) { return Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)); }
-        static Entity Unit(int x, int y) { return Game.ctx.entityman.Find(Cell(x, y).unitId); }
         static bool Built(int x, int y)
         {
             var c = Cell(x, y);
@@ -50,7 +48,7 @@ namespace Game.Tests
             int before = Cash;
             Floor(-3, 1, 1);
             Place("transport", "path-stairs", 1, 0);
-            var stairs = Unit(1, 0);
+            var stairs = UnitAt(1, 0);
             Assert.Equal("path-stairs", stairs.config.template);
             Assert.Equal(before - 5 * 500 - 5000, Cash);
             Until(() => Enumerable.Range(-3, 5).All(x => Built(x, 1)), 20000);
@@ -64,25 +62,25 @@ namespace Game.Tests
             before = Cash;
             for (int y = 0; y <= 2; y++) Place("transport", "path-elevator", -1, y);
             Assert.Equal(before - 3 * 8000, Cash);
-            var car = Unit(-1, 1);
+            var car = UnitAt(-1, 1);
             Assert.Equal("path-elevator", car.config.template);
-            Until(() => !Unit(-1, 2).components.placement.NeedsToBeBuilt() && !car.components.placement.NeedsToBeBuilt(), 20000);
+            Until(() => !UnitAt(-1, 2).components.placement.NeedsToBeBuilt() && !car.components.placement.NeedsToBeBuilt(), 20000);
 
             // the builder's next job is on the third floor: it rides the elevator there
             Place("residences", "residence-level-one-studio-med", -3, 2);
             var builder = Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().First(e => e.config.template == "peep-builder");
             bool waited = false, rode = false, opened = false;
-            for (int i = 0; i < 4000 && Unit(-3, 2).components.placement.NeedsToBeBuilt(); i++)
+            for (int i = 0; i < 4000 && UnitAt(-3, 2).components.placement.NeedsToBeBuilt(); i++)
             {
                 Frames(1);
                 var script = builder.components.script.queue.Head;
                 waited |= script != null && script.CurrentAction is global::Game.AI.Actions.ActionWaitForElevator;
-                opened |= Enumerable.Range(0, 3).Any(y => Unit(-1, y).data.path.open);
+                opened |= Enumerable.Range(0, 3).Any(y => UnitAt(-1, y).data.path.open);
                 var p = Game.ctx.board.grid.WorldPosToGridPosFNotSnapping(builder.data.placement.worldpos);
                 rode |= p.x > -1.5f && p.x < 0 && p.y > 0.2f && p.y < 1.8f;
             }
             Assert.True(waited && opened && rode);
-            Assert.False(Unit(-3, 2).components.placement.NeedsToBeBuilt());
+            Assert.False(UnitAt(-3, 2).components.placement.NeedsToBeBuilt());
         }
     }
 }

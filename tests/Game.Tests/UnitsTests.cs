@@ -8,7 +8,6 @@ namespace Game.Tests
 {
     public class UnitsTests : Booted
     {
-        static Entity Unit(int x, int y) { return Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
         static string Hint(string template) { return Game.ctx.entityman.FindTemplate(template).placement.reqs[0].Explain().text; }
 
         // places the template by tapping the cell (x, y); a refused spot leaves the hint shown and nothing to confirm
@@ -41,14 +40,14 @@ namespace Game.Tests
             Assert.True(Place("deco", "deco-plaza-tree-medium", 12, 0));
             Assert.True(Place("deco", "deco-seating-blue", 3, 1));
 
-            Assert.Equal("retail-level-one-a", Unit(-6, 0).config.template);
-            Assert.Equal("restaurant-level-one-a", Unit(-3, 0).config.template);
-            Assert.Equal("restaurant-level-one-b", Unit(1, 0).config.template);
-            Assert.Equal("residence-level-one-low", Unit(-4, 1).config.template);
-            Assert.Equal("deco-plaza-tree-medium", Unit(12, 0).config.template);
-            Assert.Equal("deco-seating-blue", Unit(3, 1).config.template);
+            Assert.Equal("retail-level-one-a", UnitAt(-6, 0).config.template);
+            Assert.Equal("restaurant-level-one-a", UnitAt(-3, 0).config.template);
+            Assert.Equal("restaurant-level-one-b", UnitAt(1, 0).config.template);
+            Assert.Equal("residence-level-one-low", UnitAt(-4, 1).config.template);
+            Assert.Equal("deco-plaza-tree-medium", UnitAt(12, 0).config.template);
+            Assert.Equal("deco-seating-blue", UnitAt(3, 1).config.template);
             Assert.Equal(before - 15000 - 12000 - 25000 - 20000 - 2000 - 1000, Cash);
-            Assert.NotEqual(Unit(-3, 0).config.unit.tags[0], Unit(1, 0).config.unit.tags[0]);
+            Assert.NotEqual(UnitAt(-3, 0).config.unit.tags[0], UnitAt(1, 0).config.unit.tags[0]);
         }
     }
 }
