@@ -26,13 +26,15 @@ namespace Game.Tests
             Assert.DoesNotContain("Missing service", Log.ToString());
         }
 
-        [Fact(Skip = "passes on its own branch, fails in the merged game: to be reworked")]
+        [Fact]
         public void StorageRoomFromTheServicesPopupServesTheLawFirmsRequest()
         {
             StartSession();
             Place("tools", "dock-loading", -3, 0);
             Pick("tools", "services-office");
-            Run("click MoveInsServicesDialogEntry/Explanation/Contents/Select #10", "frames 5",
+            // the storage room's Select among the entries that can be placed (a locked entry's name is coloured and has none)
+            var entries = Host.Dump().Split('\n').Where(l => l.Contains("MoveInsServicesDialogEntry/Text ") && !l.Contains("<color")).ToList();
+            Run("click MoveInsServicesDialogEntry/Explanation/Contents/Select #" + (entries.FindIndex(l => l.EndsWith("\"Storage room\"")) + 1), "frames 5",
                 "tap " + At(-6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5", "click Back Button/Button", "frames 30");
             Assert.Equal("service-storage", UnitAt(-6, 0).config.template);
             // the law firm asks for storage; the ad's candidates come at random, so others are declined until it answers
