@@ -1,6 +1,10 @@
-// Tickers, one-time hints and the unit info dialog in a session.
+// Tickers, one-time hints, the unit info dialog and a person's info dialog in a session.
+using System;
 using System.IO;
+using System.Linq;
 using Game.Session.Board;
+using Game.Session.Entities;
+using Game.Session.Entities.Data;
 using Game.Session.Sim;
 using UnityEngine.UI;
 using Xunit;
@@ -8,7 +12,7 @@ using G = global::Game.Game;
 
 namespace Game.Tests
 {
-    public class InfoTests : Booted
+    public class InfoTests : SimBooted
     {
         const string Ticker = "TickerPanel/TickerEntryText";
         const string Hint = "OneTimeHintPanel/Panel/";
@@ -50,6 +54,23 @@ namespace Game.Tests
             Run($"type {field} Tower Co", "click InfoUnit/Close Button", "frames 10");
             Assert.Equal("Tower Co", office.data.unit.instance.name);
             Assert.Null(host.Find<Button>("InfoUnit/Close Button"));
+        }
+
+        [Fact]
+        public void TapOnAShopperShowsItsThoughtInThePeepInfo()
+        {
+            StartSession();
+            Pick("utilities", "pipe-power");
+            Run("drag " + At(-2, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Place("shops", "retail-level-one-a", -1, 0);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Entity shopper = null;
+            Assert.True(RunUntil(() => (shopper = G.ctx.entityman.GetCachedPeepEntitiesUnsafe().FirstOrDefault(p => p.data.peep.log.Count > 0)) != null, 24));
+            Assert.Equal(PeepThought.VisitRetailOK, shopper.data.peep.log.Last().thought);
+            // paused, the player taps the person where it is drawn
+            var at = UnityEngine.Camera.main.WorldToScreenPoint(shopper.components.sprite.transform.position);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", FormattableString.Invariant($"tap {at.x} {at.y}"), "frames 10");
+            Assert.Contains("InfoPeeps/Thought \"\"Good shopping!\"\"", Host.Dump());
         }
     }
 }
