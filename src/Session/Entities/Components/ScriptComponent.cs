@@ -54,9 +54,11 @@ namespace Game.Session.Entities.Components
         }
 
         // a failed script hands its worker's support task back and runs the failure handler that it named
-        // (ActionSetOnFailure); the handler holds for the running script only
+        // (ActionSetOnFailure); the handler holds until its script ends, an interruption of it aside
         private void OnScriptStopped(GameScript script, bool success, object context)
         {
+            var resumed = queue.Head;
+            if (resumed != null && resumed.CurrentAction != null && resumed.CurrentAction.IsStarted) { return; }
             string onfail = queue.context.onfail;
             queue.context.onfail = null;
             if (success || script == null) { return; }
