@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             Pick(ribbon, template);
             Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5");
-            if (Host.Dump().Contains("Back Button/Button/Text \"ui.ribbon.button.icon.close\"")) Run("click Back Button/Button", "frames 30");
+            if (Host.Dump().Contains("Back Button/Button/Text \"Close\"")) Run("click Back Button/Button", "frames 30");
         }
 
         /// An empty office centred on x on the ground floor, advertised; its one candidate moves in.
