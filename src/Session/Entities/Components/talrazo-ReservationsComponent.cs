@@ -307,7 +307,8 @@ namespace Game.Session.Entities.Components
 			{
 				foreach (ResidentData resident in data.residents.peeps)
 				{
-					Game.ctx.sim.peeps.RemoveResident( resident, !shutdown );
+					// at shutdown the entity manager removes every peep itself
+					if (!shutdown) { Game.ctx.sim.peeps.RemoveResident( resident, true ); }
 				}
 			}
 
