@@ -1,4 +1,4 @@
-// Maintenance: the maintenance office's workers repair a broken meter, renovate a grimy office (single
+// Maintenance: the large maintenance office's workers repair a broken meter, renovate a grimy office (single
 // from its info, bulk and automatic from the office's info) and haul an evicted tenant's trash away.
 using System;
 using System.Linq;
@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             Pick(ribbon, template);
             Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5");
-            if (Host.Dump().Contains("Back Button/Button/Text \"ui.ribbon.button.icon.close\"")) Run("click Back Button/Button", "frames 30");
+            if (Host.Dump().Contains("Back Button/Button/Text \"Close\"")) Run("click Back Button/Button", "frames 30");
         }
 
         /// An empty office centred on x on the ground floor, advertised; its one candidate moves in.
@@ -48,11 +48,11 @@ namespace Game.Tests
     {
         static SupportTaskManager Support { get { return G.ctx.sim.support; } }
 
-        [Fact(Skip = "passes on its own branch, fails in the merged game: to be reworked")]
+        [Fact]
         public void BrokenMeterIsRepairedGrimyOfficeRenovatedFromItsInfoAndEvictionTrashHauledAway()
         {
             StartSession();
-            Place("tools", "support-maintenance", -3, 0);
+            Place("tools", "support-maintenance-expanded", -3, 0);
             MoveInOfficeAt(2);
             var law = UnitAt(2, 0);
             var meter = UnitAt(6, -1);
@@ -74,6 +74,16 @@ namespace Game.Tests
             Assert.True(Support.DoesTaskExist(SupportTaskType.TaskRenovate, law.id));
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => law.data.unit.grime == 0, 4));
+
+            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 24));
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "click InfoUnit/Close Button", "tap " + At(-3, 0), "frames 10");
+            cash = Cash;
+            Run("click Repair/Offices/Button", "frames 5", "toggle Repair/Automate", "click InfoUnit/Close Button", "frames 10");
+            Assert.Equal(cash - 1250, Cash);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Assert.True(RunUntil(() => law.data.unit.grime == 0, 4));
+            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 24));
+            Assert.True(RunUntil(() => law.data.unit.grime == 0, 30));
 
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "tap " + At(2, 0), "frames 10", "click Epilogue/Panel/Evict Button", "click InfoUnit/Close Button", "frames 10");
             var trash = UnitAt(2, 0);
