@@ -13,8 +13,6 @@ namespace Game.Tests
     /// Runs of several game days: the clock's fast speed, and the budget popup closed at each midnight.
     public class SimBooted : Booted
     {
-        public static Entity UnitAt(int x, int y) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).unitId); }
-
         /// Runs ten game minutes at a time until done holds; false when it did not within the hours.
         public bool RunUntil(Func<bool> done, int hours)
         {
