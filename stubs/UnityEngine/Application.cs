@@ -16,7 +16,6 @@ namespace UnityEngine
         public static event LowMemoryCallback lowMemory;
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
 
         // host: the folder for saves and PlayerPrefs
         public static void SetPersistentDataPath(string path)
@@ -93,7 +92,6 @@ namespace UnityEngine
             lowMemory = null;
             logMessageReceived = null;
             quitting = null;
-            focusChanged = null;
             targetFrameRate = -1;
         }
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, enabledCalled;
-        internal int order;
 
         public bool useGUILayout { get; set; } = true;
 
