@@ -2,7 +2,6 @@
 // household walks home and sleeps there at night; the residents contract pays favors and prestige,
 // and the tower's prestige rises with the people in it.
 using System.Linq;
-using Game.Session.Board;
 using Game.Session.Entities;
 using Xunit;
 using G = global::Game.Game;
@@ -23,7 +22,7 @@ namespace Game.Tests
             Run("drag " + At(-3, 1) + " " + At(2, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Place("transport", "path-stairs", 1, 0);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            Assert.True(RunUntil(() => Built(UnitAt(1, 0)) && Built(G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(-3, 1)).wallId)), 24));
+            Assert.True(RunUntil(() => Built(UnitAt(1, 0)) && Built(G.ctx.entityman.Find(Cell(-3, 1).wallId)), 24));
             Place("residences", "residence-level-one-low", -2, 1);
             var home = UnitAt(-2, 1);
             Assert.Equal("residence-level-one-low", home.config.template);
