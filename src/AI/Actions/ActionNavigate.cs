@@ -42,8 +42,7 @@ namespace Game.AI.Actions
             _legs = null;
             _next = 0;
             _waitedAt = -1;
-            if (context.targetpos == null)
-            {
+            if (context.targetpos == null) {
                 Stop(false);
                 return;
             }
@@ -57,13 +56,11 @@ namespace Game.AI.Actions
         // the result's links go back to the navigator's pool after this call: copy what we need
         private void OnPathFound(NavResult result)
         {
-            if (!IsActive)
-            {
+            if (!IsActive) {
                 return;
             }
             var goal = context.targetpos.Value;
-            if (result.status != NavResult.Status.SUCCESS)
-            {
+            if (result.status != NavResult.Status.SUCCESS) {
                 var target = new GridPos(Mathf.FloorToInt(goal.x), Mathf.RoundToInt(goal.y));
                 agent.components.peep.OnNavigationFail(Game.ctx.board.grid.FindGridCellOrNull(target), goal);
                 Stop(false);
@@ -71,12 +68,10 @@ namespace Game.AI.Actions
             }
             _legs = new List<Leg>();
             float y = _pos.y;
-            for (int i = 1, count = result.path.Count; i < count; i++)
-            {
+            for (int i = 1, count = result.path.Count; i < count; i++) {
                 var link = result.path[i];
                 PathModType? via = null;
-                if (link.conn != null)
-                {
+                if (link.conn != null) {
                     var e = SearchLink.GetPathingEntityOrNull(link.conn);
                     via = e != null && e.config.path != null ? e.config.path.type : PathModType.Stairs;
                 }
@@ -89,17 +84,14 @@ namespace Game.AI.Actions
         internal override void OnUpdate()
         {
             base.OnUpdate();
-            if (_legs == null)
-            {
+            if (_legs == null) {
                 return; // still searching
             }
             float step = Game.ctx.clock.deltaTimeSim;
-            while (step > 0 && _next < _legs.Count)
-            {
+            while (step > 0 && _next < _legs.Count) {
                 var leg = _legs[_next];
                 bool prevElevator = _next > 0 && IsElevator(_legs[_next - 1].via);
-                if (IsElevator(leg.via) != prevElevator && _waitedAt != _next)
-                {
+                if (IsElevator(leg.via) != prevElevator && _waitedAt != _next) {
                     // getting in or out of an elevator: wait for its car at this floor
                     _waitedAt = _next;
                     gamescript.InterruptWithActions(new List<Action> { new ActionWaitForElevator(!prevElevator) });
@@ -108,21 +100,17 @@ namespace Game.AI.Actions
                 float dx = leg.to.x - _pos.x, dy = leg.to.y - _pos.y;
                 float dist = Mathf.Sqrt(dx * dx + dy * dy);
                 float reach = step * leg.speed;
-                if (reach >= dist)
-                {
+                if (reach >= dist) {
                     _pos = leg.to;
                     step -= leg.speed > 0 ? dist / leg.speed : step;
                     _next++;
-                }
-                else
-                {
+                } else {
                     _pos = new GridPosF(_pos.x + dx / dist * reach, _pos.y + dy / dist * reach);
                     step = 0;
                 }
                 agent.components.peep.UpdateWalkingPosition(Game.ctx.board.grid.GridPosFToWorldPos(_pos), FindAnim(leg.via, dx >= 0));
             }
-            if (_next >= _legs.Count)
-            {
+            if (_next >= _legs.Count) {
                 agent.components.peep.PlayAnimation(PeepAnim.PeepStandR);
                 Stop(true);
             }
@@ -135,12 +123,10 @@ namespace Game.AI.Actions
 
         private static PeepAnim FindAnim(PathModType? via, bool right)
         {
-            if (via == null)
-            {
+            if (via == null) {
                 return right ? PeepAnim.PeepWalkR : PeepAnim.PeepWalkL;
             }
-            switch (via.Value)
-            {
+            switch (via.Value) {
                 case PathModType.Stairs: return right ? PeepAnim.PeepStairsR : PeepAnim.PeepStairsL;
                 case PathModType.Escalator: return right ? PeepAnim.PeepEscalatorR : PeepAnim.PeepEscalatorL;
                 default: return PeepAnim.PeepStandR;
