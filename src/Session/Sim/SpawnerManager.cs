@@ -129,7 +129,7 @@ namespace Game.Session.Sim
                 var units = Game.ctx.entityman.GetCachedUnitsByTagUnsafe(v.tag);
                 if (units == null)
                     continue;
-                foreach (var unit in new List<Entity>(units))
+                foreach (var unit in units)
                 {
                     bool open = unit.enabled && !unit.components.placement.NeedsToBeBuilt() && unit.components.unit.AreAllUtilityNeedsSatisfied() &&
                         (unit.components.workplace == null || unit.components.workplace.IsDuringBusinessHoursNow());
