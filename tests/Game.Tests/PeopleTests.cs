@@ -1,11 +1,8 @@
 // People and support: the construction office's worker comes from the bus stop, walks down the stairs to
 // its office, and builds what the player placed; a floor that no path reaches doesn't hold it up.
-using System;
 using System.Linq;
-using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Sim;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -13,7 +10,7 @@ namespace Game.Tests
     public class PeopleTests : Booted
     {
         static Entity Builder { get { return Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().FirstOrDefault(e => e.config.template == "peep-builder"); } }
-        static Entity Office { get { return Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, -1)).unitId); } }
+        static Entity Office { get { return UnitAt(-4, -1); } }
 
         [Fact]
         public void TheBuilderWalksFromTheBusStopDownTheStairsToItsOffice()
@@ -30,14 +27,19 @@ namespace Game.Tests
             Assert.Equal(Office.id, Game.ctx.board.grid.FindGridCellOrNull(builder.data.placement.gridpos).unitId);
         }
 
+        // a small office tapped onto the ground floor's cells -5..-3 from the offices ribbon
+        Entity PlaceSmallOffice()
+        {
+            Pick("offices", "office-small");
+            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            return UnitAt(-4, 0);
+        }
+
         [Fact]
         public void AnOfficeOnTheGroundFloorIsBuiltByTheBuilder()
         {
             StartSession();
-            Run("click Back Button/Button", "frames 30", "click Contents/offices", "frames 30", "click Contents/office-small", "frames 10");
-            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(-3.5f, 0.5f)));
-            Run(FormattableString.Invariant($"tap {a.x} {a.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            var office = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, 0)).unitId);
+            var office = PlaceSmallOffice();
             Assert.True(office.components.placement.NeedsToBeBuilt());
             Assert.True(Game.ctx.sim.support.IsTargetTaskWaiting(SupportTaskType.TaskBuild, office.id));
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 600");
@@ -52,14 +54,10 @@ namespace Game.Tests
         public void AFloorThatNoPathReachesIsHandedBackAndTheOfficeBelowIsBuilt()
         {
             StartSession();
-            Run("click Back Button/Button", "frames 30", "click Contents/floors", "frames 30", "click Contents/floor", "frames 10");
-            Vector3 a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(-2.5f, 1.5f)));
-            Run(FormattableString.Invariant($"tap {a.x} {a.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            var floor = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-3, 1)).wallId);
-            Run("click Back Button/Button", "frames 30", "click Contents/offices", "frames 30", "click Contents/office-small", "frames 10");
-            a = Camera.main.WorldToScreenPoint(Game.ctx.board.grid.GridPosFToWorldPos(new GridPosF(-3.5f, 0.5f)));
-            Run(FormattableString.Invariant($"tap {a.x} {a.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            var office = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, 0)).unitId);
+            Pick("floors", "floor");
+            Run("tap " + At(-3, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            var floor = Game.ctx.entityman.Find(Cell(-3, 1).wallId);
+            var office = PlaceSmallOffice();
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 3600");
             Assert.False(office.components.placement.NeedsToBeBuilt());
             Assert.True(floor.components.placement.NeedsToBeBuilt());
