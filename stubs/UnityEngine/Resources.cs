@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Resources. There is no art, so Load hands out a blank placeholder: a
 // GameObject prefab (not in the scene, named after the path's last part) that provides the children and
-// components asked of it, or a blank named asset (sprite, sound, texture, material...). The same path gives the same object.
+// components asked of it (holding what StreamingAssets/Prefabs.txt states of it), or a blank named asset
+// (sprite, sound, texture, material...). The same path gives the same object.
 using System;
 using System.Collections.Generic;
 
@@ -37,7 +38,7 @@ namespace UnityEngine
         {
             string name = LastPart(path);
             if (type == typeof(Object) || type == typeof(GameObject))
-                return new GameObject(name, true) { placeholder = true };
+                return PrefabData.Apply(new GameObject(name, true) { placeholder = true }, path);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 var prefab = (GameObject)Load(path, typeof(GameObject));

@@ -4,7 +4,6 @@ using System.Linq;
 using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Components;
-using Game.UI.Session.Hotels;
 using Game.Session.Sim;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -135,17 +134,6 @@ namespace Game.Tests
                 var events = Game.ctx.sim.eventspaces;
                 Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
                 RunUntil(() => events.data.performers.Count > 0);
-                // the list's filter toggles, as the popup's prefab carries them: one per group, on
-                var filters = Resources.Load<GameObject>("UI/HotelPerformerListPopup").transform.Find("Panel/Filters");
-                foreach (var f in new[] { new { group = PerformerListFilterContext.Group.Type, tag = "entertainment" }, new { group = PerformerListFilterContext.Group.Size, tag = "small" } })
-                {
-                    var go = new GameObject(f.tag);
-                    go.transform.SetParent(filters, false);
-                    go.AddComponent<Toggle>().isOn = true;
-                    var filter = go.AddComponent<PerformerListFilterContext>();
-                    filter.group = f.group;
-                    filter.tagname = f.tag;
-                }
                 Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
                     "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
                 Assert.Null(Host.Find<Button>("HotelPerformerListPopup/Panel/Close Button"));

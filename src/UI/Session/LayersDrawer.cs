@@ -139,7 +139,6 @@ namespace Game.UI.Session
                 Game.ctx.board.debug.shownav = !Game.ctx.board.debug.shownav;
             });
 
-            SetMaps(false); SetPipes(false); SetDebug(false); // the panels start hidden, as in the prefab
             SetWidth();
         }
 
