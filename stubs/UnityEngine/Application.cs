@@ -36,8 +36,6 @@ namespace UnityEngine
         }
 
         public static string streamingAssetsPath { get { return Path.Combine(GameDirectory, "StreamingAssets"); } }
-        public static string dataPath { get { return GameDirectory; } }
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
 
         static string GameDirectory
         {
@@ -54,19 +52,12 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isFocused { get { return true; } }
         public static string version { get; set; } = "1.0";
-        public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "";
         public static string identifier { get; set; } = "";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
 
         public static void Quit() { Quit(0); }
 
@@ -101,17 +92,5 @@ namespace UnityEngine
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
         LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20,
         PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32
-    }
-
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-    public enum SystemLanguage
-    {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-        Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
-        Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
-        SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
-        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
         public int frequency { get; internal set; } = 44100;
         public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
         public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {

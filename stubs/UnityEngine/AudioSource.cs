@@ -8,25 +8,19 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
-        public float spatialBlend { get; set; }
         public float panStereo { get; set; }
         public int priority { get; set; } = 128;
-        public bool ignoreListenerPause { get; set; }
         public bool isPlaying { get { return playing; } }
 
         public void Play() { playing = clip != null; time = 0f; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { playing = false; time = 0f; }
         public void Pause() { playing = false; }
-        public void UnPause() { playing = clip != null; }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }

@@ -64,12 +64,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return _mousePosition; } }
         public static Vector2 mouseScrollDelta { get { return new Vector2(0, scroll * 10f); } }
         public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return false; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static int touchCount { get { return _touches.Length; } }
         public static Touch[] touches { get { return _touches; } }
-        public static Touch GetTouch(int index) { return _touches[index]; }
 
         public static bool GetMouseButton(int button) { return mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
@@ -79,23 +74,9 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
-        public static bool anyKey
-        {
-            get { return keysHeld.Count > 0 || mouseHeld[0] || mouseHeld[1] || mouseHeld[2]; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return keysDown.Count > 0 || mouseDown[0] || mouseDown[1] || mouseDown[2]; }
-        }
-
         public static float GetAxis(string axisName)
         {
             return axisName == "Mouse ScrollWheel" ? scroll : 0f;
         }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        public static string inputString { get { return ""; } }
     }
 }

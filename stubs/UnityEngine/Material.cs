@@ -31,16 +31,12 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
-        public string[] shaderKeywords { get; set; } = new string[0];
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         T Get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
-
-        public bool HasProperty(string name) { return props.ContainsKey(name); }
 
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
@@ -48,22 +44,9 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetInt(string name, int value) { props[name] = value; }
         public int GetInt(string name) { return Get(name, 0); }
-        public void SetVector(string name, Vector4 value) { props[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-        public void SetTextureOffset(string name, Vector2 value) { props[name + "_ST_offset"] = value; }
-        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
         public void SetTextureScale(string name, Vector2 value) { props[name + "_ST_scale"] = value; }
         public Vector2 GetTextureScale(string name) { return Get(name + "_ST_scale", Vector2.one); }
-
-        public void EnableKeyword(string keyword) { props["keyword:" + keyword] = true; }
-        public void DisableKeyword(string keyword) { props.Remove("keyword:" + keyword); }
-        public bool IsKeywordEnabled(string keyword) { return props.ContainsKey("keyword:" + keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            foreach (var kv in mat.props) props[kv.Key] = kv.Value;
-        }
     }
 }

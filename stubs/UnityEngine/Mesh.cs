@@ -10,19 +10,10 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return vertices.Length; } }
 
-        public void MarkDynamic() { }
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0]; uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
-        public void SetVertices(System.Collections.Generic.List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetUVs(int channel, System.Collections.Generic.List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else if (channel == 1) uv2 = uvs.ToArray(); }
-        public void SetColors(System.Collections.Generic.List<Color> inColors) { colors = inColors.ToArray(); }
-        public void SetTriangles(int[] tris, int submesh) { triangles = tris; }
 
         internal static Mesh Quad()
         {
@@ -42,7 +33,6 @@ namespace UnityEngine
     {
         Mesh _mesh = Mesh.Quad();
 
-        public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
         public Mesh mesh { get { return _mesh; } set { _mesh = value; } }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledCalled;
 
-        public bool useGUILayout { get; set; } = true;
-
         internal override void OnCloned() { awoken = false; started = false; enabledCalled = false; }
 
         internal void DoAwake()
@@ -86,20 +84,9 @@ namespace UnityEngine
                 if (c.owner == this && c.methodName == methodName) c.Stop();
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Scene.coroutines.ToArray())
-                if (c.owner == this) c.Stop();
-        }
-
         // -- invokes
 
-        public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.PendingInvoke(this, methodName, Time.time + time, -1f)); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Scene.invokes.Add(new Scene.PendingInvoke(this, methodName, Time.time + time, repeatRate));
-        }
+        public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.PendingInvoke(this, methodName, Time.time + time)); }
 
         public void CancelInvoke() { Scene.invokes.RemoveAll(i => i.owner == this); }
 

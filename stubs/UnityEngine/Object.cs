@@ -23,8 +23,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public int GetInstanceID() { return instanceId; }
-
         public HideFlags hideFlags { get; set; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }

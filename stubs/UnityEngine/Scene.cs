@@ -13,10 +13,9 @@ namespace UnityEngine
             internal readonly MonoBehaviour owner;
             internal readonly string method;
             internal float due;
-            internal readonly float repeat;
-            internal PendingInvoke(MonoBehaviour owner, string method, float due, float repeat)
+            internal PendingInvoke(MonoBehaviour owner, string method, float due)
             {
-                this.owner = owner; this.method = method; this.due = due; this.repeat = repeat;
+                this.owner = owner; this.method = method; this.due = due;
             }
         }
 
@@ -184,7 +183,7 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(inv)) continue;
                 if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Messages.Call(inv.owner, inv.method);
             }
         }
