@@ -3,28 +3,22 @@ namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
-        bool playing, paused;
+        bool playing;
         MainModule _main = new MainModule { duration = 5f, loop = true, simulationSpeed = 1f, startColor = Color.white, playOnAwake = true };
 
         public float time { get; set; }
         public bool isPlaying { get { return playing; } }
-        public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !playing && !paused; } }
-        public bool isEmitting { get { return playing; } }
-        public int particleCount { get { return 0; } }
 
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule { enabled = true }; } }
 
         public void Play() { Play(true); }
-        public void Play(bool withChildren) { playing = true; paused = false; }
+        public void Play(bool withChildren) { playing = true; }
         public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { playing = false; paused = false; time = 0f; }
+        public void Stop(bool withChildren) { playing = false; time = 0f; }
         public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { if (playing) { playing = false; paused = true; } }
+        public void Pause(bool withChildren) { playing = false; }
         public void Clear() { }
         public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
         public bool IsAlive() { return playing; }
         public bool IsAlive(bool withChildren) { return playing; }
 
@@ -34,7 +28,6 @@ namespace UnityEngine
         {
             time = restart ? t : time + t;
             playing = false;
-            paused = true;
         }
 
         // a view on the system's main settings, as in Unity (a struct whose setters write through)
@@ -56,11 +49,6 @@ namespace UnityEngine
             public bool playOnAwake { get { return Data._playOnAwake; } set { var m = Data; m._playOnAwake = value; Write(m); } }
             public float simulationSpeed { get { return Data._simulationSpeed; } set { var m = Data; m._simulationSpeed = value; Write(m); } }
             public MinMaxGradient startColor { get { return Data._startColor; } set { var m = Data; m._startColor = value.color; Write(m); } }
-        }
-
-        public struct EmissionModule
-        {
-            public bool enabled { get; set; }
         }
 
         public struct MinMaxGradient

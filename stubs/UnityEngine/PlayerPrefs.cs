@@ -70,7 +70,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
@@ -91,9 +90,5 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
 
         internal static void Reset() { level = null; }
 
-        public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
     }
 }

@@ -94,8 +94,6 @@ namespace UnityEngine
             return Normalize(r);
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return Lerp(a, b, t); }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float m = Mathf.Sqrt(Dot(q, q));

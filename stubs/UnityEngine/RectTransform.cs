@@ -1,13 +1,10 @@
 // Stand-in for the Unity engine: RectTransform, a Transform with a rectangle (anchors, pivot, size). Every
 // GameObject of the stand-in carries one, so UI code finds it on any object. The anchored position is kept
 // as the local position; the size is sizeDelta, plus the parent's size share when the anchors stretch.
-using System;
-
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -15,15 +12,11 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
-        public static event Action<RectTransform> reapplyDrivenProperties { add { } remove { } }
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 
         Vector2 ParentSize
         {
@@ -73,17 +66,6 @@ namespace UnityEngine
             if (axis == Axis.Horizontal) d.x = size - ps.x * (anchorMax.x - anchorMin.x);
             else d.y = size - ps.y * (anchorMax.y - anchorMin.y);
             sizeDelta = d;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1 : 0;
-            var min = anchorMin; var max = anchorMax; var d = sizeDelta; var pos = anchoredPosition;
-            min[axis] = a; max[axis] = a; d[axis] = size;
-            pos[axis] = end ? -inset - size * (1 - pivot[axis]) : inset + size * pivot[axis];
-            anchorMin = min; anchorMax = max; sizeDelta = d; anchoredPosition = pos;
         }
 
         public void GetLocalCorners(Vector3[] corners)

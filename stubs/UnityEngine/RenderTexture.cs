@@ -15,10 +15,5 @@ namespace UnityEngine
 
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
-        public void DiscardContents() { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal override void OnCloned() { ownMaterial = false; }
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
         public Material sharedMaterial
         {
@@ -35,12 +34,6 @@ namespace UnityEngine
             set { _material = value; ownMaterial = value != null; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return _material != null ? new[] { _material } : new Material[0]; }
-            set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
         public Material[] materials
         {
             get { return new[] { material }; }
@@ -48,16 +41,11 @@ namespace UnityEngine
         }
 
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
-        public void GetPropertyBlock(MaterialPropertyBlock dest) { }
     }
 
     public class MeshRenderer : Renderer { }
@@ -66,16 +54,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
-    }
-
-    public sealed class MaterialPropertyBlock
-    {
-        public void SetColor(string name, Color value) { }
-        public void SetFloat(string name, float value) { }
-        public void SetTexture(string name, Texture value) { }
-        public void Clear() { }
     }
 }

@@ -60,7 +60,5 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

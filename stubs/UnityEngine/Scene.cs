@@ -32,11 +32,6 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() { return objects.Where(g => !g.destroyed); }
 
-        internal static int RootIndex(GameObject g)
-        {
-            return Live().Where(o => o.transform.parentInternal == null).ToList().IndexOf(g);
-        }
-
         internal static IEnumerable<Object> FindObjects(Type type)
         {
             if (type == typeof(GameObject) || type == typeof(Object))

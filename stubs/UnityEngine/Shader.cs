@@ -6,9 +6,5 @@ namespace UnityEngine
         internal Shader() { }
 
         public static Shader Find(string name) { return new Shader { name = name }; }
-
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
-
-        public bool isSupported { get { return true; } }
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static void ShowAchievementsUI() { }
 
-        public static void ShowLeaderboardUI() { }
-
         sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get { return false; } }

@@ -10,15 +10,12 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
         public static float timeScale
         {

@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 lossyScale
         {
@@ -57,10 +56,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
-
         public void Translate(Vector3 translation) { position += rotation * translation; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Translate(Vector3 translation, Space relativeTo)
@@ -71,8 +66,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) { localRotation = _localRotation * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 axis, float angle) { localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 
         // -- hierarchy
 
@@ -144,14 +137,6 @@ namespace UnityEngine
 
         public Transform FindChild(string n) { return Find(n); }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentInternal) if (t == p) return true;
-            return false;
-        }
-
-        public int GetSiblingIndex() { return parentInternal == null ? Scene.RootIndex(go) : parentInternal.children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentInternal == null) return;
@@ -163,11 +148,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray()) c.SetParent(null, true);
-        }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 

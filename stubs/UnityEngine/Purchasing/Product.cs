@@ -15,7 +15,6 @@ namespace UnityEngine.Purchasing
 
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
-		public bool availableToPurchase { get { return true; } }
 
 		public bool hasReceipt
 		{

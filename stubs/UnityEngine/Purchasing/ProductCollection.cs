@@ -19,10 +19,5 @@ namespace UnityEngine.Purchasing
 		{
 			return _products.FirstOrDefault(p => p.definition.id == id);
 		}
-
-		public Product WithStoreSpecificID(string id)
-		{
-			return _products.FirstOrDefault(p => p.definition.storeSpecificId == id);
-		}
 	}
 }

@@ -14,10 +14,5 @@ namespace TMPro
 		{
 			return linkId ?? string.Empty;
 		}
-
-		public string GetLinkText()
-		{
-			return linkText ?? string.Empty;
-		}
 	}
 }
