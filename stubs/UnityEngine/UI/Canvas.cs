@@ -2,14 +2,8 @@
 // covering the whole screen; nothing is drawn.
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-
-		public Camera worldCamera { get; set; }
-
 		public float scaleFactor { get; set; } = 1f;
 
 		public int sortingOrder { get; set; }

@@ -104,12 +104,5 @@ namespace UnityEngine.UI
 		public void Hide()
 		{
 		}
-
-		public void ClearOptions()
-		{
-			_options.Clear();
-			_value = 0;
-			RefreshShownValue();
-		}
 	}
 }

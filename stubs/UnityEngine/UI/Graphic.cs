@@ -24,24 +24,5 @@ namespace UnityEngine.UI
 		public virtual Texture mainTexture { get { return null; } }
 
 		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-
-		public virtual void SetAllDirty() { }
-		public virtual void SetLayoutDirty() { }
-		public virtual void SetVerticesDirty() { }
-
-		// No frames are drawn, so a fade reaches its end at once.
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			var c = color;
-			c.a = alpha;
-			color = c;
-		}
-
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			var c = targetColor;
-			if (!useAlpha) { c.a = color.a; }
-			color = c;
-		}
 	}
 }

@@ -33,11 +33,6 @@ namespace UnityEngine.UI
 			set { SetText(value, true); }
 		}
 
-		public void SetTextWithoutNotify(string input)
-		{
-			SetText(input, false);
-		}
-
 		private void SetText(string value, bool sendCallback)
 		{
 			string v = value ?? "";

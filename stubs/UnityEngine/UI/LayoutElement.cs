@@ -7,11 +7,7 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour
 	{
 		public bool ignoreLayout { get; set; }
-		public float minWidth { get; set; } = -1f;
 		public float minHeight { get; set; } = -1f;
-		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
 	}
 }

@@ -7,9 +7,5 @@ namespace UnityEngine.UI
 		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
 		{
 		}
-
-		public static void MarkLayoutForRebuild(RectTransform rect)
-		{
-		}
 	}
 }

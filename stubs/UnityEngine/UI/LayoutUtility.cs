@@ -21,17 +21,5 @@ namespace UnityEngine.UI
 			}
 			return h;
 		}
-
-		public static float GetPreferredWidth(RectTransform rect)
-		{
-			var le = FindLayoutElement(rect);
-			float w = rect.rect.width;
-			if (le != null && !le.ignoreLayout)
-			{
-				if (le.preferredWidth >= 0) { w = le.preferredWidth; }
-				if (le.minWidth >= 0) { w = Mathf.Max(w, le.minWidth); }
-			}
-			return w;
-		}
 	}
 }

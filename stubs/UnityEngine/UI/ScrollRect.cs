@@ -24,7 +24,6 @@ namespace UnityEngine.UI
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public MovementType movementType { get; set; } = MovementType.Elastic;
-		public bool inertia { get; set; } = true;
 		public float scrollSensitivity { get; set; } = 1f;
 		public Vector2 velocity { get; set; }
 		public Scrollbar horizontalScrollbar { get; set; }
@@ -32,12 +31,6 @@ namespace UnityEngine.UI
 
 		private Vector2 _normalizedPosition = new Vector2(0f, 1f);
 		private bool _dragging;
-
-		public Vector2 normalizedPosition
-		{
-			get { return _normalizedPosition; }
-			set { SetNormalized(value); }
-		}
 
 		public float horizontalNormalizedPosition
 		{
@@ -58,11 +51,6 @@ namespace UnityEngine.UI
 			if (horizontalScrollbar != null) { horizontalScrollbar.value = pos.x; }
 			if (verticalScrollbar != null) { verticalScrollbar.value = pos.y; }
 			onValueChanged.Invoke(pos);
-		}
-
-		public virtual void StopMovement()
-		{
-			velocity = Vector2.zero;
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)

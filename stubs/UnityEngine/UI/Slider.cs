@@ -39,16 +39,6 @@ namespace UnityEngine.UI
 			set { Set(value, true); }
 		}
 
-		public float normalizedValue
-		{
-			get
-			{
-				if (Mathf.Approximately(_minValue, _maxValue)) { return 0f; }
-				return Mathf.InverseLerp(_minValue, _maxValue, value);
-			}
-			set { this.value = Mathf.Lerp(_minValue, _maxValue, value); }
-		}
-
 		public virtual void SetValueWithoutNotify(float input)
 		{
 			Set(input, false);

@@ -10,9 +10,5 @@ namespace UnityEngine.UI
 			get { return _text; }
 			set { _text = value ?? ""; }
 		}
-
-		public int fontSize { get; set; } = 14;
-
-		public bool supportRichText { get; set; } = true;
 	}
 }

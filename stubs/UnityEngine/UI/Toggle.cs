@@ -11,8 +11,6 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-		public Graphic graphic { get; set; }
-
 		private bool _isOn;
 		private ToggleGroup _group;
 

@@ -36,11 +36,6 @@ namespace UnityEngine.UI
 			return _toggles.Any(t => t != null && t.isOn);
 		}
 
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return _toggles.Where(t => t != null && t.isOn);
-		}
-
 		public void SetAllTogglesOff(bool sendCallback = true)
 		{
 			bool old = allowSwitchOff;

@@ -18,12 +18,6 @@ namespace UnityEngine.EventSystems
 
 		public EventSystem eventSystem { get; private set; }
 		public object currentInputModule { get; private set; }
-
-		public GameObject selectedObject
-		{
-			get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
-			set { if (eventSystem != null) { eventSystem.SetSelectedGameObject(value); } }
-		}
 	}
 
 	public class PointerEventData : BaseEventData
@@ -32,28 +26,17 @@ namespace UnityEngine.EventSystems
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public Vector2 scrollDelta { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; }
-		public bool useDragThreshold { get; set; }
 		public InputButton button { get; set; }
 	}
 
 	public class AxisEventData : BaseEventData
 	{
 		public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-		public Vector2 moveVector { get; set; }
-		public MoveDirection moveDir { get; set; }
 	}
 
 	public enum MoveDirection

@@ -24,11 +24,6 @@ namespace UnityEngine.Events
 			_listeners.Clear();
 		}
 
-		public int GetListenerCount()
-		{
-			return _listeners.Count;
-		}
-
 		// A copy, so a listener may add or remove listeners while the event runs.
 		protected Delegate[] Snapshot()
 		{

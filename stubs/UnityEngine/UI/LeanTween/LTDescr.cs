@@ -9,8 +9,8 @@ public class LTDescr
 {
 	internal enum Kind
 	{
-		Value, Value2, Value3, Move, MoveX, MoveY, MoveLocal, MoveLocalX, MoveLocalY, Scale,
-		Alpha, AlphaCanvas, Callback
+		Value, Value2, Value3, Move, MoveX, MoveLocal, MoveLocalX, Scale,
+		Alpha, Callback
 	}
 
 	private static int _nextId = 1;
@@ -21,12 +21,10 @@ public class LTDescr
 	internal Kind kind;
 	internal GameObject target;
 	internal bool hasTarget;
-	internal CanvasGroup canvasGroup;
 	internal Vector3 from;
 	internal Vector3 to;
 	internal bool fromSet;
 	internal float time;
-	internal float delay;
 	internal float passed;
 	internal bool started;
 	internal bool ignoreTimeScale;
@@ -41,33 +39,22 @@ public class LTDescr
 	internal Action onComplete;
 	internal Action<object> onCompleteObject;
 	internal object onCompleteParam;
-	internal Action onStart;
 
 	public GameObject gameObject { get { return target; } }
 
 	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
-	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
-	public LTDescr setTime(float time) { this.time = time; return this; }
 	public LTDescr setIgnoreTimeScale(bool useUnScaledTime) { ignoreTimeScale = useUnScaledTime; return this; }
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 	public LTDescr setOnComplete(Action<object> onComplete, object param) { onCompleteObject = onComplete; onCompleteParam = param; return this; }
 	public LTDescr setOnUpdate(Action<float> onUpdate) { onUpdateFloat = onUpdate; return this; }
 	public LTDescr setOnUpdate(Action<Vector2> onUpdate) { onUpdateVector2 = onUpdate; return this; }
 	public LTDescr setOnUpdate(Action<Vector3> onUpdate) { onUpdateVector3 = onUpdate; return this; }
-	public LTDescr setOnStart(Action onStart) { this.onStart = onStart; return this; }
 	public LTDescr setFrom(float from) { return setFrom(new Vector3(from, 0f, 0f)); }
 	public LTDescr setFrom(Vector3 from) { this.from = from; fromSet = true; return this; }
-	public LTDescr setLoopOnce() { loopType = LeanTweenType.once; return this; }
 	public LTDescr setLoopClamp() { loopType = LeanTweenType.clamp; if (loopCount == 0) { loopCount = -1; } return this; }
 	public LTDescr setLoopClamp(int loops) { loopType = LeanTweenType.clamp; loopCount = loops; return this; }
 	public LTDescr setLoopPingPong() { loopType = LeanTweenType.pingPong; loopCount = -1; return this; }
 	public LTDescr setLoopPingPong(int loops) { loopType = LeanTweenType.pingPong; loopCount = loops == -1 ? -1 : loops * 2; return this; }
-	public LTDescr setRepeat(int repeatNum)
-	{
-		loopCount = repeatNum;
-		if (repeatNum != 1 && loopType == LeanTweenType.once) { loopType = LeanTweenType.clamp; }
-		return this;
-	}
 
 	// The target was given and has been destroyed since.
 	internal bool TargetLost { get { return hasTarget && target == null; } }
@@ -76,29 +63,20 @@ public class LTDescr
 	private void Init()
 	{
 		started = true;
-		if (onStart != null) { onStart(); }
 		if (fromSet) { return; }
 		var t = target != null ? target.transform : null;
 		switch (kind)
 		{
-			case Kind.Move: case Kind.MoveX: case Kind.MoveY: from = t.position; break;
-			case Kind.MoveLocal: case Kind.MoveLocalX: case Kind.MoveLocalY: from = t.localPosition; break;
+			case Kind.Move: case Kind.MoveX: from = t.position; break;
+			case Kind.MoveLocal: case Kind.MoveLocalX: from = t.localPosition; break;
 			case Kind.Scale: from = t.localScale; break;
 			case Kind.Alpha: from = new Vector3(CurrentAlpha(), 0f, 0f); break;
-			case Kind.AlphaCanvas: from = new Vector3(canvasGroup.alpha, 0f, 0f); break;
 		}
 	}
 
 	// Advances by dt seconds; true once the tween has finished.
 	internal bool Step(float dt)
 	{
-		if (delay > 0f)
-		{
-			delay -= dt;
-			if (delay > 0f) { return false; }
-			dt = -delay;
-			delay = 0f;
-		}
 		if (!started) { Init(); }
 
 		passed += dt;
@@ -131,13 +109,10 @@ public class LTDescr
 		{
 			case Kind.Move: t.position = v; break;
 			case Kind.MoveX: t.position = new Vector3(v.x, t.position.y, t.position.z); break;
-			case Kind.MoveY: t.position = new Vector3(t.position.x, v.y, t.position.z); break;
 			case Kind.MoveLocal: t.localPosition = v; break;
 			case Kind.MoveLocalX: t.localPosition = new Vector3(v.x, t.localPosition.y, t.localPosition.z); break;
-			case Kind.MoveLocalY: t.localPosition = new Vector3(t.localPosition.x, v.y, t.localPosition.z); break;
 			case Kind.Scale: t.localScale = v; break;
 			case Kind.Alpha: SetAlpha(v.x); break;
-			case Kind.AlphaCanvas: canvasGroup.alpha = v.x; break;
 		}
 		if (onUpdateFloat != null) { onUpdateFloat(v.x); }
 		if (onUpdateVector2 != null) { onUpdateVector2(new Vector2(v.x, v.y)); }

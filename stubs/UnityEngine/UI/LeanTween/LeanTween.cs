@@ -90,11 +90,6 @@ public static class LeanTween
 		return Push(LTDescr.Kind.MoveX, gameObject, new Vector3(to, 0f, 0f), time);
 	}
 
-	public static LTDescr moveY(GameObject gameObject, float to, float time)
-	{
-		return Push(LTDescr.Kind.MoveY, gameObject, new Vector3(0f, to, 0f), time);
-	}
-
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		return Push(LTDescr.Kind.MoveLocal, gameObject, to, time);
@@ -103,11 +98,6 @@ public static class LeanTween
 	public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
 	{
 		return Push(LTDescr.Kind.MoveLocalX, gameObject, new Vector3(to, 0f, 0f), time);
-	}
-
-	public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
-	{
-		return Push(LTDescr.Kind.MoveLocalY, gameObject, new Vector3(0f, to, 0f), time);
 	}
 
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
@@ -124,13 +114,6 @@ public static class LeanTween
 	public static LTDescr alpha(RectTransform rectTrans, float to, float time)
 	{
 		return Push(LTDescr.Kind.Alpha, rectTrans.gameObject, new Vector3(to, 0f, 0f), time);
-	}
-
-	public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time)
-	{
-		var d = Push(LTDescr.Kind.AlphaCanvas, canvasGroup.gameObject, new Vector3(to, 0f, 0f), time);
-		d.canvasGroup = canvasGroup;
-		return d;
 	}
 
 	// Calls the callback once the delay has passed.
@@ -181,10 +164,5 @@ public static class LeanTween
 	public static void cancel(int uniqueId)
 	{
 		_tweens.RemoveAll(d => d.uniqueId == uniqueId);
-	}
-
-	public static void cancelAll()
-	{
-		_tweens.Clear();
 	}
 }
