@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input. The host sets the mouse, keys, wheel and touches through the
+// Stand-in for the Unity engine: Input. The host sets the mouse, keys and wheel through the
 // setter methods below before each EngineLoop.Frame; the game reads them as from Unity's Input.
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keysWanted = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(),
             keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), pressOnce = new HashSet<KeyCode>();
         static float scrollPending, scroll;
-        static Touch[] _touches = new Touch[0];
 
         // host: puts the mouse at this screen point (pixels, origin bottom left)
         public static void SetMousePosition(Vector3 position) { _mousePosition = position; }
@@ -27,9 +26,6 @@ namespace UnityEngine
 
         // host: turns the mouse wheel during the next frame: GetAxis("Mouse ScrollWheel") gives this value, mouseScrollDelta.y ten times it
         public static void SetScroll(float delta) { scrollPending = delta; }
-
-        // host: the touches of the next frames (an empty array for none)
-        public static void SetTouches(Touch[] value) { _touches = value ?? new Touch[0]; }
 
         internal static void BeginFrame()
         {
@@ -58,13 +54,11 @@ namespace UnityEngine
             for (int b = 0; b < 3; b++) mouseWanted[b] = mouseHeld[b] = mouseDown[b] = mouseUp[b] = false;
             keysWanted.Clear(); keysHeld.Clear(); keysDown.Clear(); keysUp.Clear(); pressOnce.Clear();
             scroll = scrollPending = 0;
-            _touches = new Touch[0];
         }
 
         public static Vector3 mousePosition { get { return _mousePosition; } }
         public static Vector2 mouseScrollDelta { get { return new Vector2(0, scroll * 10f); } }
         public static bool mousePresent { get { return true; } }
-        public static Touch[] touches { get { return _touches; } }
 
         public static bool GetMouseButton(int button) { return mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
