@@ -13,10 +13,9 @@ namespace UnityEngine
             internal readonly MonoBehaviour owner;
             internal readonly string method;
             internal float due;
-            internal readonly float repeat;
-            internal PendingInvoke(MonoBehaviour owner, string method, float due, float repeat)
+            internal PendingInvoke(MonoBehaviour owner, string method, float due)
             {
-                this.owner = owner; this.method = method; this.due = due; this.repeat = repeat;
+                this.owner = owner; this.method = method; this.due = due;
             }
         }
 
@@ -32,11 +31,6 @@ namespace UnityEngine
         internal static void RegisterBehaviour(MonoBehaviour mb) { behaviours.Add(mb); }
 
         internal static IEnumerable<GameObject> Live() { return objects.Where(g => !g.destroyed); }
-
-        internal static int RootIndex(GameObject g)
-        {
-            return Live().Where(o => o.transform.parentInternal == null).ToList().IndexOf(g);
-        }
 
         internal static IEnumerable<Object> FindObjects(Type type)
         {
@@ -184,7 +178,7 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(inv)) continue;
                 if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Messages.Call(inv.owner, inv.method);
             }
         }
