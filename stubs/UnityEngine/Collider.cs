@@ -7,6 +7,4 @@ namespace UnityEngine
     }
 
     public class MeshCollider : Collider { }
-
-    public class BoxCollider : Collider { }
 }

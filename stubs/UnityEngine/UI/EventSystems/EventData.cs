@@ -34,11 +34,6 @@ namespace UnityEngine.EventSystems
 		public InputButton button { get; set; }
 	}
 
-	public class AxisEventData : BaseEventData
-	{
-		public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-	}
-
 	public enum MoveDirection
 	{
 		Left = 0,

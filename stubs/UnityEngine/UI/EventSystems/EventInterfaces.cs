@@ -12,9 +12,5 @@ namespace UnityEngine.EventSystems
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
-	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-	public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
-	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
 }
