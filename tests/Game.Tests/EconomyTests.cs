@@ -21,7 +21,7 @@ namespace Game.Tests
             var dump = Host.Dump();
             Assert.Contains("Revenues: $500,000", dump);
             Assert.Contains("Expenses: $-550,000", dump);
-            int costs = (int)Player.history.today.SumByReason(Reason.OtherOpx);
+            int costs = (int)(Player.history.today.SumByReason(Reason.OtherOpx) + Player.history.today.SumByReason(Reason.Utilities));
             Assert.True(costs < 0);
             Run("click BudgetPopup/Panel/Close Button", "click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
             Assert.Contains("Costs: $" + costs, Host.Dump());
@@ -38,6 +38,23 @@ namespace Game.Tests
             Run("click OKCancelPopup/Panel/Cancel Button");
             Assert.Equal(1f, rents.Get(RentMultipliers.Type.Offices));
             Assert.DoesNotContain("RentPopup", Host.Dump());
+        }
+
+        [Fact]
+        public void MaintenanceOfficeAndMeterAreChargedAsDailyCostsAndSecurityShowsItsCost()
+        {
+            StartSession();
+            Pick("tools", "services-office");
+            Assert.DoesNotContain("[ ] Operating cost", Host.Dump());
+            Run("click MoveInsServicesDialog/Panel/Close Button", "frames 5");
+            Pick("tools", "support-maintenance-expanded");
+            Run("tap " + At(-3, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5");
+            var office = UnitAt(-3, 0);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820");
+            Assert.Contains(Player.history.today.entries, e => e.reason == Reason.OtherOpx && e.targetid == office.id && e.amount == -500);
+            // the construction office's $100, the large maintenance office's $500 and the meter's $100
+            Run("click BudgetPopup/Panel/Close Button", "click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
+            Assert.Contains("Costs: $-700", Host.Dump());
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Game.Session.Entities.Components
         public Money GetUtilitiesOpx()
         {
             if (config.opx == null || _entity.components.placement.NeedsToBeBuilt()) { return new Money(0f); }
-            return new Money(-config.opx.Evaluate(_entity));
+            return new Money(config.opx.Evaluate(_entity));
         }
 
         // what a closet or meter of this template provides, one line per utility; null if nothing

@@ -91,7 +91,7 @@ namespace Game.Session.Entities.Components
         // daily operating costs, as a (negative) delta
         public Money GetOperatingExpenses()
         {
-            return new Money(config.opx != null ? -config.opx.Evaluate(_entity) : 0f);
+            return new Money(config.opx != null ? config.opx.Evaluate(_entity) : 0f);
         }
 
         #endregion
