@@ -25,6 +25,7 @@ namespace UnityEngine
             Time.Advance();
             Input.BeginFrame();
             var list = Scene.behaviours.ToArray();
+            Array.Reverse(list); // the newest behaviours first, as the engine calls them
             foreach (var mb in list)
             {
                 if (mb.destroyed || !mb.isActiveAndEnabled) continue;

@@ -126,5 +126,18 @@ namespace Game.Tests
             Run("click Panel/Ok Button", "frames 300");
             Assert.Equal("s1-tower", Game.ctx.scenario.scenarioid);
         }
+
+        [Fact]
+        public void MapsPopupClosesByEscapeBackAndCloseWithNoError()
+        {
+            var host = Start();
+            Run("click Main Ribbon/Buttons/Start", "frames 5");
+            foreach (var close in new[] { "key Escape", "click Current Map/Close Button", "click ScenarioMapsPopup/Panel/Button" })
+            {
+                Run("click Scenarios/Button", "frames 10", close, "frames 5");
+                Assert.DoesNotContain("ScenarioMapsPopup", host.Dump());
+            }
+            Assert.DoesNotContain("Error", Log.ToString());
+        }
     }
 }
