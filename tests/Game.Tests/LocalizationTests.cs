@@ -1,4 +1,8 @@
 // Strings: German where it has them, English for the keys that German lacks, and no raw key on screen.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -20,6 +24,19 @@ namespace Game.Tests
             Assert.Contains("Title \"Kredite\"", dump);
             Assert.Matches(@"TimeText ""\d+:\d\d am""", dump);     // German has no 12-hour clock: the English one
             Assert.DoesNotMatch(@"\b[a-z]+\.[a-z][a-z.\-]*", dump);
+        }
+
+        [Fact]
+        public void EveryKeyTheCodeNamesHasEnglishText()
+        {
+            Start();
+            var src = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(src.FullName, "src", "Game.csproj"))) src = src.Parent;
+            // key-like literals of the code (comments left out), not the prefixes that a key is built on
+            var missing = Directory.GetFiles(Path.Combine(src.FullName, "src"), "*.cs", SearchOption.AllDirectories)
+                .SelectMany(f => Regex.Matches(Regex.Replace(File.ReadAllText(f), "//.*", ""), @"(?<!\+\s*)""([a-z]+(?:\.[a-z0-9_-]+)+)""(?!\s*\+)"))
+                .Select(m => m.Groups[1].Value).Where(k => !global::Game.Game.serv.loc.HasKey(k)).Distinct();
+            Assert.False(missing.Any(), string.Join(" ", missing));
         }
     }
 }
