@@ -38,5 +38,14 @@ namespace Game.Tests
                 .Select(m => m.Groups[1].Value).Where(k => !global::Game.Game.serv.loc.HasKey(k)).Distinct();
             Assert.False(missing.Any(), string.Join(" ", missing));
         }
+
+        [Fact]
+        public void TheRentLockTextStartsOnALineOfItsOwn()
+        {
+            StartSession();
+            Run("click Canvas/HUDClock/Financials/MoneyButton", "click CashflowTodayPopup/Panel/More Button", "slider RentPopup/Panel/Sliders/0/Slider 0.75",
+                "click RentPopup/Panel/Close Button", "click OKCancelPopup/Panel/Ok Button", "click Canvas/HUDClock/Financials/MoneyButton", "click CashflowTodayPopup/Panel/More Button");
+            Assert.Contains("RentPopup/Panel/Description \"Set the rents of your tenants.\nRents can change again in 48:00 hours.\"", Host.Dump());
+        }
     }
 }

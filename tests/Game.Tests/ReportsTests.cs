@@ -35,6 +35,7 @@ namespace Game.Tests
             var buttons = host.Find<RectTransform>(Ada + "Selections/Reports").Cast<Transform>().Select(t => t.Find("Button").GetComponent<Button>()).ToList();
             var titles = buttons.Select(b => { b.onClick.Invoke(); Run("frames 1"); return Text(Ada + "Printout/Title"); }).ToList();
             Assert.Equal(12, titles.Distinct().Count());
+            Assert.Equal(buttons.Select(b => b.transform.Find("Text").GetComponent<TextMeshProUGUI>().text), titles);   // each report titled as its button
             Assert.DoesNotContain("Error", Log.ToString());
 
             buttons[6].onClick.Invoke();    // utilities: one row per utility, then the closets (the board's electrical closet)
