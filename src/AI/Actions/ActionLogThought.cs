@@ -33,6 +33,8 @@ namespace Game.AI.Actions
             if (peep == null || peep.data.peep == null)
                 return;
             peep.data.peep.AddThought(thought, valence, Game.ctx.clock.elapsedSimSeconds);
+            // step 1 of the happiness adjustment: the thought moves the goal (step 2 is PeepComponent's daily one)
+            peep.data.peep.happiness.SetGoal(peep.data.peep.happiness.goal + valence);
             if (peep.config.peep != null && peep.config.peep.isHotelGuest)
                 Game.ctx.sim.hotel.OnHotelGuestLoggedThought(peep, thought, valence);
         }
