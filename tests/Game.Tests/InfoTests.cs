@@ -50,7 +50,7 @@ namespace Game.Tests
             Run("tap " + At(-4, 0), "frames 10");
             const string field = "InfoUnit/Scroll View/Contents/NameAndInfo/Custom Name/Input Field";
             Assert.Equal("Law firm", host.Find<InputField>(field).text);
-            Assert.Contains("Satisfaction: very happy", host.Dump());
+            Assert.Contains("Satisfaction: neutral", host.Dump());
             Run($"type {field} Tower Co", "click InfoUnit/Close Button", "frames 10");
             Assert.Equal("Tower Co", office.data.unit.instance.name);
             Assert.Null(host.Find<Button>("InfoUnit/Close Button"));

@@ -51,6 +51,8 @@ namespace Game.Tests
         {
             StartSession();
             Place("tools", "support-maintenance-expanded", -3, 0);
+            Pick("utilities", "pipe-power"); // powered, so that the law firm stays
+            Run("drag " + At(1, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             MoveInOfficeAt(2);
             var law = UnitAt(2, 0);
             var meter = UnitAt(6, -1);

@@ -10,7 +10,7 @@ using G = global::Game.Game;
 
 namespace Game.Tests
 {
-    public class TenantsTests : Booted
+    public class TenantsTests : SimBooted
     {
         static Entity UnitAt(int x) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 0)).unitId); }
 
@@ -47,7 +47,7 @@ namespace Game.Tests
 
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
             Assert.Equal(800, (int)G.ctx.sim.player.history.today.SumByReason(Reason.RentIncome));
-            Assert.Equal(0.25f, law.data.unit.satvalue.goal);
+            Assert.Equal(0f, law.data.unit.satvalue.goal);
             Run("tap " + At(-4, 0), "frames 10");
             Assert.Contains("No power line", Host.Dump());
 
@@ -63,6 +63,8 @@ namespace Game.Tests
         public void TwoTenantsRentsShowAsDailyRentsAndFollowTheOfficeRentSetting()
         {
             StartSession();
+            Pick("utilities", "pipe-power"); // powered, so that neither leaves
+            Run("drag " + At(-5, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Advertise(true, -4, 2);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
             Run("click Canvas/HUDClock/Financials/MoneyButton", "frames 5");
@@ -87,6 +89,30 @@ namespace Game.Tests
             Assert.DoesNotContain("No power line", Host.Dump());
             Run("tap " + At(-4, 0), "frames 10");
             Assert.Contains("No power line", Host.Dump());
+        }
+
+        [Fact]
+        public void WithoutPowerATenantIsWarnedAndLeavesUnhappyWhileThePoweredOneBesideItStays()
+        {
+            StartSession();
+            G.ctx.scenario.rngseed = 3; // the tenants' daily draws to leave: with this seed the unpowered one leaves at its first chance
+            Pick("utilities", "pipe-power");
+            Run("drag " + At(1, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Advertise(true, -4, 2);
+            var powered = UnitAt(2);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Assert.True(RunUntil(() => G.ctx.clock.currentDayNumber == 1 && G.ctx.clock.currentHourOfDay >= 2, 48));
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "tap " + At(-4, 0), "frames 10");
+            Assert.Contains("Satisfaction: mad", Host.Dump());
+            Assert.Contains("Unhappy: may move out soon!", Host.Dump());
+            Run("click InfoUnit/Close Button", "tap " + At(2, 0), "frames 10");
+            Assert.DoesNotContain("Unhappy: may move out soon!", Host.Dump());
+
+            Run("click InfoUnit/Close Button", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Assert.True(RunUntil(() => UnitAt(-4).config.template == "trash-moveout", 24));
+            Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.LeftUnhappy && r.name == "Law firm");
+            Assert.Same(powered, UnitAt(2));
+            Assert.False(powered.components.unit.IsInDangerOfMovingOut());
         }
     }
 }

@@ -29,6 +29,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => (shopper = Visitors("peep-visitor-shopper").FirstOrDefault()) != null, 24));
             Assert.Equal(shop.id, shopper.data.peep.visitid);
             Assert.True(RunUntil(() => shop.data.service.today.customers > 0, 3));
+            Assert.True(RunUntil(() => shopper.data.peep.happiness.goal == 1f, 1)); // the good visit's thought
             Assert.True(RunUntil(() => G.ctx.entityman.Find(shopper.id) == null, 3));
 
             Assert.True(RunUntil(() => (eater = Visitors("peep-visitor-diner").FirstOrDefault()) != null, 24));
