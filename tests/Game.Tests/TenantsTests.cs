@@ -95,10 +95,10 @@ namespace Game.Tests
         public void WithoutPowerATenantIsWarnedAndLeavesUnhappyWhileThePoweredOneBesideItStays()
         {
             StartSession();
-            G.ctx.scenario.rngseed = 3; // the tenants' daily draws to leave: with this seed the unpowered one leaves at its first chance
             Pick("utilities", "pipe-power");
             Run("drag " + At(1, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Advertise(true, -4, 2);
+            var unpowered = UnitAt(-4);
             var powered = UnitAt(2);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => G.ctx.clock.currentDayNumber == 1 && G.ctx.clock.currentHourOfDay >= 2, 48));
@@ -109,7 +109,9 @@ namespace Game.Tests
             Assert.DoesNotContain("Unhappy: may move out soon!", Host.Dump());
 
             Run("click InfoUnit/Close Button", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            Assert.True(RunUntil(() => UnitAt(-4).config.template == "trash-moveout", 24));
+            Assert.True(RunUntil(() => G.ctx.clock.currentHourOfDay == 23, 24));
+            unpowered.data.ident.rng.Init(26); // its draw to leave at midnight, fixed below the daily chance
+            Assert.True(RunUntil(() => UnitAt(-4).config.template == "trash-moveout", 2));
             Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.LeftUnhappy && r.name == "Law firm");
             Assert.Same(powered, UnitAt(2));
             Assert.False(powered.components.unit.IsInDangerOfMovingOut());
