@@ -172,5 +172,32 @@ namespace Game.Tests
             Assert.Single(Log.ToString().Split('\n'), l => l.Trim() == "[stats] achievement id=ach-floor-1");
             Assert.False(Game.serv.platform.handler.GetAchievement(def));
         }
+
+        [Fact]
+        public void PaidEventSpaceInfoGuestFeedbackReportAndRatingsPopupShowTheirTexts()
+        {
+            StandInBilling.Paid = true;
+            try
+            {
+                StartSession();
+                Place("hotel-front-desk", -7, 0);
+                Place("hotel-room", -5, 0);
+                Place("hotel-eventspace", 0, 0);
+                Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+                RunUntil(() => Game.ctx.sim.hotel.data.allratings.overall.total >= 1);
+                Run("tap " + At(1, 0), "frames 10");
+                var info = Host.Dump();
+                Assert.Contains("NameAndInfo/Config Name \"Event space\"", info);
+                Assert.Contains("Epilogue/Other Text \"Ready for an event. Book a performer in the performer list.\"", info);
+                Run("click InfoUnit/Close Button", "frames 5", "click DialogDrawer/Shelf/Contents/ADA", "frames 5", "toggle Panel/Toggle Panel/Toggle Hotels", "frames 5",
+                    "click Reports/AdaButton/Button #6", "frames 5");
+                var report = Host.Dump();
+                Assert.Contains("Printout/Title \"Guest feedback\"", report);
+                Assert.Matches(@"Printout/ScrollView/Content/Text "" +1 +\w", report);     // the row: its count, then the thought
+                Run("click AdaReport/Panel/Selections/Close Button", "frames 5", "click Texts/Rooms", "frames 5");
+                Assert.Matches(@"HotelRatingsPopup/Panel/Scroll View/Contents/Text ""\(.\) \w+: \w", Host.Dump());
+            }
+            finally { StandInBilling.Paid = false; }
+        }
     }
 }
