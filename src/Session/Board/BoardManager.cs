@@ -188,13 +188,8 @@ namespace Game.Session.Board
                 DoDeselectAll();
             }
             // the info dialogs that show the entity close with it
-            // (not at shutdown, once the HUD is released)
-            var hud = Game.ctx.hud;
-            if (hud != null)
-            {
-                if (hud.unitinfo != null && hud.unitinfo.GetEid() == e.id) hud.unitinfo.Hide();
-                if (hud.peepinfo != null && hud.peepinfo.GetEid() == e.id) hud.peepinfo.Hide();
-            }
+            if (Game.ctx.hud.unitinfo.GetEid() == e.id) Game.ctx.hud.unitinfo.Hide();
+            if (Game.ctx.hud.peepinfo.GetEid() == e.id) Game.ctx.hud.peepinfo.Hide();
 
             int eid = e.id;
             string template = e.config.template;
@@ -249,10 +244,20 @@ namespace Game.Session.Board
 
         #endregion
 
-        // Runs before the session's managers are released: drops the selection, overlays and peep map.
+        // Runs before the session's managers are released, while the HUD is still there: drops the
+        // selection, takes every entity off the board and destroys the people, overlays and peep map.
         public void ClearGameBoardOnShutdown()
         {
             DoDeselectAll();
+            foreach (var e in new List<Entity>(Game.ctx.entityman.GetAllEntities()))
+            {
+                if (e.initialized)
+                    e.Remove(true);
+            }
+            foreach (var peep in new List<Entity>(Game.ctx.entityman.GetCachedPeepEntitiesUnsafe()))
+            {
+                DestroyEntity(peep, false, "shutdown");
+            }
             debug.Reset();
             peeppos.Clear();
         }

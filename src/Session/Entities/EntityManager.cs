@@ -47,14 +47,8 @@ namespace Game.Session.Entities
 
         public override void Release()
         {
-            // everything still alive goes away at shutdown
-            var all = new List<Entity>(_entities.Values);
-            foreach (var e in all)
-            {
-                if (e.initialized)
-                    e.Remove(true);
-            }
-            foreach (var e in all)
+            // everything still alive goes away at shutdown (the board took it off first)
+            foreach (var e in new List<Entity>(_entities.Values))
             {
                 e.Destroy();
             }

@@ -98,7 +98,6 @@ namespace Game.Session.Sim
             economy.Release();
             player.Release();
             biz.Release();
-            // the sub-managers stay reachable: the entities are removed after this, when the entity manager is released
 
             base.Release();
         }

@@ -44,8 +44,8 @@ namespace Game.Session.Entities.Components
         {
             foreach (var worker in data.workers)
             {
-                // at shutdown the entity manager removes every peep itself
-                if (!shutdown) { Game.ctx.sim.peeps.KillAndRemovePeep(worker.id); }
+                if (shutdown) { Game.ctx.sim.peeps.KillPeepAtShutdown(worker.id); }
+                else { Game.ctx.sim.peeps.KillAndRemovePeep(worker.id); }
             }
             data.workers.Clear();
         }

@@ -307,8 +307,7 @@ namespace Game.Session.Entities.Components
 			{
 				foreach (ResidentData resident in data.residents.peeps)
 				{
-					// at shutdown the entity manager removes every peep itself
-					if (!shutdown) { Game.ctx.sim.peeps.RemoveResident( resident, true ); }
+					Game.ctx.sim.peeps.RemoveResident( resident, !shutdown );
 				}
 			}
 
