@@ -75,6 +75,11 @@ namespace Game.Services
 			OnPopupAdded.Invoke();
 		}
 
+		public void AddPopup<T>() where T : BasePopup, new()
+		{
+			AddPopup(new T());
+		}
+
 		public void RemovePopup(BasePopup popup)
 		{
 			int index = _popups.IndexOf(popup);

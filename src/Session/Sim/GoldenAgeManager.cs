@@ -147,7 +147,7 @@ namespace Game.Session.Sim {
     }
 
     public void ShowPopup() {
-      Game.serv.dialogs.AddPopup(new GoldenAgePopup());
+      Game.serv.dialogs.AddPopup<GoldenAgePopup>();
     }
 
     // EVENTS

@@ -40,7 +40,7 @@ public class HotelRoomsPopup : BasePopup
         UIUtil.GetButton(GetLeftPanelDetails(), "Explain Button").onClick.SetListener(() => OnExplainButton(true));
 
         UIUtil.GetButton(GetLeftPanelDetails(), "Ratings Button").onClick.SetListener(
-            () => Game.serv.dialogs.AddPopup(new HotelRatingsPopup()));
+            () => Game.serv.dialogs.AddPopup<HotelRatingsPopup>());
 
         HotelManager.AllRatings allr = Game.ctx.sim.hotel.data.allratings;
 
