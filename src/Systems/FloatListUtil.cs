@@ -5,16 +5,16 @@ using System.Collections.Generic;
 
 namespace Game.Systems
 {
-    public static class FloatListUtil
-    {
-        public static float? Average(this List<float> values)
-        {
-            if (values == null || values.Count == 0)
-                return null;
-            float sum = 0f;
-            for (int i = 0; i < values.Count; i++)
-                sum += values[i];
-            return sum / values.Count;
-        }
-    }
+	public static class FloatListUtil
+	{
+		public static float? Average(this List<float> values)
+		{
+			if (values == null || values.Count == 0)
+				return null;
+			float sum = 0f;
+			for (int i = 0; i < values.Count; i++)
+				sum += values[i];
+			return sum / values.Count;
+		}
+	}
 }

@@ -30,13 +30,7 @@ namespace Game.Util
 		/// </summary>
 		public static void Add<K, V>(Dictionary<K, List<V>> dict, K key, V value)
 		{
-			List<V> list;
-			if (!dict.TryGetValue(key, out list))
-			{
-				list = new List<V>();
-				dict[key] = list;
-			}
-			list.Add(value);
+			FindOrMakeSubList(dict, key).Add(value);
 		}
 
 		public static void Add<K, V>(Dictionary<K, HashSet<V>> dict, K key, V value)

@@ -105,7 +105,8 @@ public class PerformerRoomPopup : BasePopup {
 
 	private void OnConfirm() {
 		if( _lastcard == null ) { return; }
-		var room = _lastcard.room; var successFn = _successFn;
+		var room = _lastcard.room;
+		var successFn = _successFn;
 		Close(); // closing releases the fields; the caller then closes the details and the list beneath
 		successFn(room);
 	}

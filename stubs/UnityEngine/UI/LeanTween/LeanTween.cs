@@ -62,7 +62,7 @@ public static class LeanTween
 
 	public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
 	{
-		return Push(LTDescr.Kind.Value, gameObject, new Vector3(to, 0f, 0f), time).setFrom(from).setOnUpdate(callOnUpdate);
+		return value(gameObject, from, to, time).setOnUpdate(callOnUpdate);
 	}
 
 	public static LTDescr value(GameObject gameObject, Action<Vector2> callOnUpdate, Vector2 from, Vector2 to, float time)
@@ -123,7 +123,7 @@ public static class LeanTween
 
 	public static LTDescr alpha(RectTransform rectTrans, float to, float time)
 	{
-		return Push(LTDescr.Kind.Alpha, rectTrans.gameObject, new Vector3(to, 0f, 0f), time);
+		return alpha(rectTrans.gameObject, to, time);
 	}
 
 	public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time)
@@ -136,7 +136,7 @@ public static class LeanTween
 	// Calls the callback once the delay has passed.
 	public static LTDescr delayedCall(float delayTime, Action callback)
 	{
-		return Push(LTDescr.Kind.Callback, null, Vector3.zero, delayTime).setOnComplete(callback);
+		return delayedCall(null, delayTime, callback);
 	}
 
 	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback)
