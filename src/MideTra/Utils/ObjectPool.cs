@@ -10,8 +10,6 @@ namespace MideTra.Utils
     {
         private Stack<T> _free = new Stack<T>();
 
-        public int FreeCount { get { return _free.Count; } }
-
         public void Initialize()
         {
             _free.Clear();

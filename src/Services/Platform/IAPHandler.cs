@@ -30,11 +30,6 @@ namespace Game.Services.Platform
             return pack.ToString().ToLowerInvariant();
         }
 
-        public bool IsInitialized
-        {
-            get { return _controller != null; }
-        }
-
         public void Initialize(List<IAPDefinition> iaps)
         {
             _iaps = iaps;
