@@ -26,7 +26,6 @@ namespace MideTra.Serializer
         private readonly Dictionary<string, Type> _nameToType = new Dictionary<string, Type>();
         private readonly Dictionary<Type, string> _typeToName = new Dictionary<Type, string>();
         private readonly Dictionary<Type, MemberInfo[]> _members = new Dictionary<Type, MemberInfo[]>();
-        private readonly List<object> _path = new List<object>();
 
         // Class names in data are looked up in ns as well. With shortnames, classes of ns are also
         // written by their name alone.
@@ -75,7 +74,6 @@ namespace MideTra.Serializer
         // typed: the top table names its class too, so it reads back as that class
         public object Serialize(object obj, bool typed = true)
         {
-            _path.Clear();
             return SerializeValue(obj, typed ? typeof(object) : (obj != null ? obj.GetType() : typeof(object)));
         }
 
@@ -88,28 +86,9 @@ namespace MideTra.Serializer
             if (type.IsPrimitive || obj is decimal) { return obj; }
             if (obj is Type) { return GetTypeName((Type) obj); }
 
-            if (!type.IsValueType)
-            {
-                foreach (var o in _path)
-                {
-                    if (ReferenceEquals(o, obj))
-                    {
-                        UnityEngine.Debug.LogError("Serializer: reference cycle through " + type.Name + ", written as null");
-                        return null;
-                    }
-                }
-            }
-            _path.Add(obj);
-            try
-            {
-                if (obj is IDictionary) { return SerializeDictionary((IDictionary) obj); }
-                if (obj is IEnumerable) { return SerializeList((IEnumerable) obj); }
-                return SerializeObject(obj, type, declared);
-            }
-            finally
-            {
-                _path.RemoveAt(_path.Count - 1);
-            }
+            if (obj is IDictionary) { return SerializeDictionary((IDictionary) obj); }
+            if (obj is IEnumerable) { return SerializeList((IEnumerable) obj); }
+            return SerializeObject(obj, type, declared);
         }
 
         private Hashtable SerializeDictionary(IDictionary dict)
