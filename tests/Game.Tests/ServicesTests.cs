@@ -37,7 +37,7 @@ namespace Game.Tests
             Run("click MoveInsServicesDialogEntry/Explanation/Contents/Select #" + (entries.FindIndex(l => l.EndsWith("\"Storage room\"")) + 1), "frames 5",
                 "tap " + At(-6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5", "click Back Button/Button", "frames 30");
             Assert.Equal("service-storage", UnitAt(-6, 0).config.template);
-            // the law firm asks for storage; the ad's candidates come at random, so others are declined until it answers
+            // the law firm asks for storage; the ad's candidates come at random
             Place("offices", "office-empty", 2, 0);
             Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click MoveInsAdDialog/Close Button", "frames 5",
                 "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
@@ -45,8 +45,6 @@ namespace Game.Tests
             Func<int> law = () => status.candidates.FindIndex(c => c.template == "office-law");
             for (int h = 0; h < 48 && law() < 0; h++)
             {
-                if (status.candidates.Count == MoveInsManager.MAX_CANDIDATES)
-                    Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click MoveInsTenantsDialog/Decline Button", "frames 5");
                 RunUntil(() => law() >= 0, 1);
             }
             Run("tap " + At(2, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 10", "click MoveInsTenantEntry/Explanation/Contents/Select #" + (law() + 1), "frames 30");
