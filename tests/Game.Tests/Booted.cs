@@ -32,11 +32,14 @@ namespace Game.Tests
             return host;
         }
 
-        /// A new game named MyTower, a few game minutes in.
+        /// A new game named MyTower, a few game minutes in. Its seed, which the summary draws from the clock, is set as a
+        /// scenario's is, before the session has drawn anything, so that each run draws the same.
         public Host StartSession()
         {
             var host = ToNewGameSummary();
-            Run("type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button", "frames 300");
+            Run("type Name Panel/Name Text MyTower", "click Ok Panel/Ok Button");
+            global::Game.Game.ctx.scenario.rngseed = 1;
+            Run("frames 300");
             return host;
         }
 

@@ -964,7 +964,7 @@ namespace Game.Session.Sim
 
          public uint GetSourceId()
          {
-            return (uint) (name?.GetHashCode() ?? 0);
+            return (uint) (name?.GetStableHashCode() ?? 0);
          }
       }
 

@@ -165,7 +165,7 @@ public class Player : SubManager<SimManager>, ISaveLoadProvider, ISaveLoadObserv
         Xorshift outrng;
         if (!_data.rngs.TryGetValue(id, out outrng))
         {
-            uint xrandseed = Game.ctx.scenario.rngseed ^ (uint)id.GetHashCode();
+            uint xrandseed = Game.ctx.scenario.rngseed ^ (uint)id.GetStableHashCode();
             outrng = new Xorshift();
             outrng.Init(xrandseed);
             _data.rngs[id] = outrng;
