@@ -43,6 +43,16 @@ namespace Game.Tests
             return host;
         }
 
+        /// The hotels pack bought at the main menu's store (its second card), billing paid while the store takes the payment.
+        public void BuyHotels()
+        {
+            Start();
+            Run("click Main Ribbon/Buttons/DLC", "frames 40", "click Cards/PurchaseCard/Card/Button #2", "frames 10");
+            UnityEngine.Purchasing.StandInBilling.Paid = true;
+            try { Run("click Panel/Ok Button", "frames 10"); }
+            finally { UnityEngine.Purchasing.StandInBilling.Paid = false; }
+        }
+
         public static int Cash { get { return (int)global::Game.Game.ctx.sim.player.cash; } }
 
         /// The screen point at the middle of a board cell.

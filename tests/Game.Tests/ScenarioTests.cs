@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Game.Session.Board;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests
@@ -42,27 +41,23 @@ namespace Game.Tests
         [Fact]
         public void PaidHotelScenarioStartsWithItsBuilding()
         {
-            StandInBilling.Paid = true;
-            try
-            {
-                var host = Start();
-                Run("click Main Ribbon/Buttons/Start", "frames 5", "click Scenarios/Button", "frames 10",
-                    "click Current Map/Right Button", "frames 30");
-                Assert.DoesNotContain("Title/Button", host.Dump());
-                Run("click Pending Map/Pins/ScenarioPin/Button", "frames 5", "click Buttons/Restart Button", "frames 300");
-                Assert.Equal("s2-hotel", Game.ctx.scenario.scenarioid);
-                Assert.Equal("Grand Hotel", Game.ctx.scenario.bldgname);
-                Assert.Contains("MoneyButton/Text \"500,000\"", host.Dump());
-                var cell = Game.ctx.board.grid.FindGridCellOrNull(new GridPos(0, 1));
-                Assert.True(cell.hasFloor && !Game.ctx.entityman.Find(cell.wallId).components.placement.NeedsToBeBuilt());
-                Assert.Equal("path-stairs", Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-9, 0)).unitId).config.template);
-                Assert.False(Won("s2-bronze") || Won("s2-silver") || Won("s2-gold"));
-                Pick("transport", "path-stairs");
-                Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
-                BuildFloorRow(2);
-                Assert.True(Won("s2-bronze"));
-            }
-            finally { StandInBilling.Paid = false; }
+            BuyHotels();
+            var host = Start();
+            Run("click Main Ribbon/Buttons/Start", "frames 5", "click Scenarios/Button", "frames 10",
+                "click Current Map/Right Button", "frames 30");
+            Assert.DoesNotContain("Title/Button", host.Dump());
+            Run("click Pending Map/Pins/ScenarioPin/Button", "frames 5", "click Buttons/Restart Button", "frames 300");
+            Assert.Equal("s2-hotel", Game.ctx.scenario.scenarioid);
+            Assert.Equal("Grand Hotel", Game.ctx.scenario.bldgname);
+            Assert.Contains("MoneyButton/Text \"500,000\"", host.Dump());
+            var cell = Game.ctx.board.grid.FindGridCellOrNull(new GridPos(0, 1));
+            Assert.True(cell.hasFloor && !Game.ctx.entityman.Find(cell.wallId).components.placement.NeedsToBeBuilt());
+            Assert.Equal("path-stairs", Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-9, 0)).unitId).config.template);
+            Assert.False(Won("s2-bronze") || Won("s2-silver") || Won("s2-gold"));
+            Pick("transport", "path-stairs");
+            Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+            BuildFloorRow(2);
+            Assert.True(Won("s2-bronze"));
         }
 
         // a row of floor with stairs up to it from the row below, run fast until the builder has finished the floor;

@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using Game.Services.Platform;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -40,17 +39,15 @@ namespace Game.Tests
         [Fact]
         public void PaidPurchaseOwnsThePack()
         {
+            BuyHotels();
+            Assert.True(Owned);
+            Assert.Null(Host.Find<Button>("PurchasePopup/Panel/Ok Button"));
+            Assert.Contains("Card/Button/Text \"Owned\"", Host.Dump());
+
             Start();
-            OpenHotels();
-            StandInBilling.Paid = true; // the player pays at the store
-            try
-            {
-                Run("click Panel/Ok Button", "frames 10");
-                Assert.True(Owned);
-                Assert.Null(Host.Find<Button>("PurchasePopup/Panel/Ok Button"));
-                Assert.Contains("Card/Button/Text \"Owned\"", Host.Dump());
-            }
-            finally { StandInBilling.Paid = false; }
+            Assert.True(Owned);
+            Run("click Main Ribbon/Buttons/Options", "frames 30", "click Game/IAP Restore Button", "frames 10");
+            Assert.Contains("OKPopup/Panel/Body \"Purchases restored.\"", Host.Dump());
         }
 
         [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP billing: the store extensions. The Apple one restores purchases; with
-// billing unpaid there is nothing to restore and the restore reports failure.
+// nothing bought there is nothing to restore and the restore reports failure.
 namespace UnityEngine.Purchasing
 {
 	public interface IStoreExtension

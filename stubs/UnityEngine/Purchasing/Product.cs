@@ -1,5 +1,4 @@
-// Stand-in for Unity IAP billing: a product of the store. It has a receipt (is owned) only once bought,
-// or, for a non-consumable, while StandInBilling.Paid is on.
+// Stand-in for Unity IAP billing: a product of the store. It has a receipt (is owned) only once bought.
 namespace UnityEngine.Purchasing
 {
 	public class Product
@@ -19,7 +18,7 @@ namespace UnityEngine.Purchasing
 
 		public bool hasReceipt
 		{
-			get { return purchased || (StandInBilling.Paid && definition.type != ProductType.Consumable); }
+			get { return purchased; }
 		}
 
 		public string transactionID { get { return hasReceipt ? (transaction ?? "standin." + definition.id) : null; } }

@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP billing: sets up the store. Setup succeeds on the next frame with the asked
-// products, none of them owned; a purchase then fails (PurchasingUnavailable) unless
-// StandInBilling.Paid is on, in which case it is processed and the product is owned.
+// products, owned those that were bought before; a purchase then fails (PurchasingUnavailable) unless
+// StandInBilling.Paid is on, in which case it is processed and the product is owned from then on.
+// A restore reports the products bought, and fails when there are none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,7 @@ namespace UnityEngine.Purchasing
 	{
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var store = new Store(listener, builder.definitions.Select(d => new Product(d)).ToList());
+			var store = new Store(listener, builder.definitions.Select(d => new Product(d) { purchased = StandInBilling.WasBought(d.id) }).ToList());
 			Store.Later(() => listener.OnInitialized(store, store));
 		}
 
@@ -46,6 +47,7 @@ namespace UnityEngine.Purchasing
 					}
 					product.purchased = true;
 					product.transaction = "standin." + product.definition.id + "." + (++_transactions);
+					StandInBilling.Keep(product.definition.id);
 					_listener.ProcessPurchase(new PurchaseEventArgs(product));
 				});
 			}
@@ -67,11 +69,9 @@ namespace UnityEngine.Purchasing
 			public void RestoreTransactions(Action<bool> callback)
 			{
 				Later(() => {
-					if (StandInBilling.Paid)
-					{
-						foreach (var p in _products.Where(p => p.hasReceipt)) { _listener.ProcessPurchase(new PurchaseEventArgs(p)); }
-					}
-					callback(StandInBilling.Paid);
+					var bought = _products.Where(p => p.hasReceipt).ToList();
+					foreach (var p in bought) { _listener.ProcessPurchase(new PurchaseEventArgs(p)); }
+					callback(bought.Count > 0);
 				});
 			}
 		}
