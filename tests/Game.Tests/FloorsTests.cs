@@ -10,16 +10,6 @@ namespace Game.Tests
     public class FloorsTests : Booted
     {
 
-        // drags over row y with a floors ribbon button; false when nothing is there to confirm
-        bool Drag(string button, int x1, int x2, int y)
-        {
-            Pick("floors", button);
-            Run("drag " + At(x1, y) + " " + At(x2, y), "frames 5");
-            if (Host.Find<UnityEngine.UI.Button>("HUDPlacementConfirmation/Ok Button") == null) return false;
-            Run("click HUDPlacementConfirmation/Ok Button", "frames 5");
-            return true;
-        }
-
         [Fact]
         public void ExtendedFloorSkybridgeAndGrandLobbyAreBuiltWhereTheyMayBe()
         {
@@ -31,23 +21,23 @@ namespace Game.Tests
             Run("frames 60");   // the starter contract for ten floors pays out
 
             int before = Cash;
-            Assert.False(Drag("floor-extended", 7, 8, 10));
+            Assert.False(Drag("floors", "floor-extended", 7, 8, 10));
             Assert.Contains(Loc.Get("ui.mohint.floor.extended"), Host.Dump());
-            Assert.True(Drag("floor-extended", 4, 6, 10));
+            Assert.True(Drag("floors", "floor-extended", 4, 6, 10));
             Assert.True(Cell(4, 10).hasFloor && Cell(5, 10).hasFloor && !Cell(6, 10).hasFloor);
             Assert.Equal(before - 2 * 1500, Cash);
 
             before = Cash;
-            Assert.False(Drag("floor-skybridge", -12, -10, 0));
+            Assert.False(Drag("floors", "floor-skybridge", -12, -10, 0));
             Assert.Contains(Loc.Get("ui.mohint.skybridgefloor"), Host.Dump());
-            Assert.True(Drag("floor-skybridge", -6, -4, 9));
+            Assert.True(Drag("floors", "floor-skybridge", -6, -4, 9));
             Assert.True(Enumerable.Range(-6, 3).All(x => Cell(x, 9).hasFloor && Cell(x, 9).floorType == FloorType.Skybridge));
             Assert.Equal(before - 3 * 2000, Cash);
 
             before = Cash;
-            Assert.False(Drag("lobby-granite", 5, 6, 0));
+            Assert.False(Drag("floors", "lobby-granite", 5, 6, 0));
             Assert.Contains(Loc.Get("ui.mohint.lobby.failure"), Host.Dump());
-            Assert.True(Drag("lobby-granite", -2, 0, 0));
+            Assert.True(Drag("floors", "lobby-granite", -2, 0, 0));
             Assert.True(Enumerable.Range(-2, 3).All(x => Cell(x, 0).floorType == FloorType.TallLobbyBottom
                 && Cell(x, 1).floorType == FloorType.TallLobbyMiddle && Cell(x, 2).floorType == FloorType.TallLobbyTop));
             Assert.Equal(before - 3 * 3000, Cash);

@@ -1,7 +1,6 @@
 // Hotels (pack EPHotels, locked while billing is unpaid) and achievements (platform and stats log).
 using System;
 using System.Linq;
-using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Components;
 using Game.UI.Session.Hotels;
@@ -12,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class HotelTests : Booted
+    public class HotelTests : SimBooted
     {
 
         [Fact]
@@ -35,9 +34,8 @@ namespace Game.Tests
         {
             BuyHotels();
             StartSession();
-            Run("click Back Button/Button", "frames 30", "click Contents/hotels", "frames 30", "click Contents/hotel-room", "frames 10",
-                "tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            var room = Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-4, 0)).unitId);
+            Place("hotels", "hotel-room", -4, 0);
+            var room = UnitAt(-4, 0);
             Assert.Equal("hotel-room", room.config.template);
             Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Hotels", "frames 10");
             var dump = Host.Dump();
@@ -49,32 +47,15 @@ namespace Game.Tests
         }
 
 
-        void Place(string template, int x, int y)
-        {
-            Pick("hotels", template);
-            Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-        }
-
-        /// Runs the clock (closing each day's budget popup) until done holds.
-        void RunUntil(Func<bool> done, int maxframes = 30000)
-        {
-            for (int f = 0; f < maxframes && !done(); f += 60)
-            {
-                if (Host.Find<Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button");
-                Run("frames 60");
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void PaidGuestsBookCheckInStayCheckOutAndPayThenHousekeepingCleansAndTheReviewAdvancesTheHotelGoal()
         {
             BuyHotels();
             StartSession();
-            Place("hotel-front-desk", -7, 0);
-            Place("hotel-room", -5, 0);
-            Place("hotel-room", -3, 0);
-            Place("support-housekeeping", 0, -1);
+            Place("hotels", "hotel-front-desk", -7, 0);
+            Place("hotels", "hotel-room", -5, 0);
+            Place("hotels", "hotel-room", -3, 0);
+            Place("hotels", "support-housekeeping", 0, -1);
             var rooms = new[] { UnitAt(-5, 0), UnitAt(-3, 0) };
             Assert.All(rooms, r => Assert.Equal("hotel-room", r.config.template));
             Assert.Equal("hotel-front-desk", UnitAt(-7, 0).config.template);
@@ -82,14 +63,14 @@ namespace Game.Tests
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
 
             var hotel = Game.ctx.sim.hotel;
-            RunUntil(() => rooms.Any(r => hotel.GetRoomReservationUnsafe(r).hasReservation));
+            Assert.True(RunUntil(() => rooms.Any(r => hotel.GetRoomReservationUnsafe(r).hasReservation), 48));
             var room = rooms.First(r => hotel.GetRoomReservationUnsafe(r).hasReservation);
             var entry = hotel.GetRoomReservationUnsafe(room);
             Assert.Equal("tourists", entry.guestdefid);
-            RunUntil(() => entry.guestids.Count > 0);
+            Assert.True(RunUntil(() => entry.guestids.Count > 0, 48));
             var guest = Game.ctx.entityman.Find(entry.guestids.Last());
             var spawned = guest.data.placement.gridpos;
-            RunUntil(() => guest.data.peep.homeid == room.id);
+            Assert.True(RunUntil(() => guest.data.peep.homeid == room.id, 4));
             Assert.NotEqual(spawned, guest.data.placement.gridpos);
             int night = Game.ctx.clock.currentDayNumber;
             Run("tap " + At(room.data.placement.gridpos.x, 0), "frames 10");
@@ -98,16 +79,16 @@ namespace Game.Tests
             Assert.Contains("HotelRoomInfo/Occupancy \"Booked for 1 more day\"", info);
             Run("click InfoUnit/Close Button", "frames 5");
 
-            RunUntil(() => guest.data.peep.homeid == 0);
+            Assert.True(RunUntil(() => guest.data.peep.homeid == 0, 48));
             Assert.Equal(night + 1, Game.ctx.clock.currentDayNumber);
             Assert.True((int)Game.ctx.sim.player.history.today.SumByReason(Reason.HotelRevenues) >= 100);
             Assert.True(hotel.IsRoomDirty(room));
             Assert.True(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
             Assert.True(hotel.data.allratings.overall.total >= 1);
-            RunUntil(() => Game.ctx.sim.prestige.data.fromhotels == 1, 600);
+            Assert.True(RunUntil(() => Game.ctx.sim.prestige.data.fromhotels == 1, 2));
             Assert.False(Game.ctx.goal.HasRegisteredGoal("hotel-goal-reviews"));
 
-            RunUntil(() => !hotel.IsRoomDirty(room), 8000);
+            Assert.True(RunUntil(() => !hotel.IsRoomDirty(room), 8));
             Assert.False(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
         }
 
@@ -116,14 +97,14 @@ namespace Game.Tests
         {
             BuyHotels();
             StartSession();
-            Place("hotel-front-desk", -7, 0);
-            Place("hotel-room", -5, 0);
-            Place("hotel-eventspace", 0, 0);
-            Place("service-hotel-eventprep", 0, -1);
+            Place("hotels", "hotel-front-desk", -7, 0);
+            Place("hotels", "hotel-room", -5, 0);
+            Place("hotels", "hotel-eventspace", 0, 0);
+            Place("hotels", "service-hotel-eventprep", 0, -1);
             var space = UnitAt(0, 0);
             var events = Game.ctx.sim.eventspaces;
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            RunUntil(() => events.data.performers.Count > 0);
+            Assert.True(RunUntil(() => events.data.performers.Count > 0, 48));
             // the list's filter toggles, as the popup's prefab carries them: one per group, on
             var filters = Resources.Load<GameObject>("UI/HotelPerformerListPopup").transform.Find("Panel/Filters");
             foreach (var f in new[] { new { group = PerformerListFilterContext.Group.Type, tag = "entertainment" }, new { group = PerformerListFilterContext.Group.Size, tag = "small" } })
@@ -142,15 +123,15 @@ namespace Game.Tests
             Assert.True(rec.isBooked);
             Assert.Equal(Game.ctx.clock.currentDayNumber + 1, rec.eventday);
 
-            RunUntil(() => rec.peepid != 0 && Game.ctx.entityman.Find(rec.peepid).data.peep.homeid == UnitAt(-5, 0).id);
-            RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Active);
-            RunUntil(() => rec.attendeespaid == 3);
+            Assert.True(RunUntil(() => rec.peepid != 0 && Game.ctx.entityman.Find(rec.peepid).data.peep.homeid == UnitAt(-5, 0).id, 72));
+            Assert.True(RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Active, 12));
+            Assert.True(RunUntil(() => rec.attendeespaid == 3, 6));
             Assert.Equal(60, (int)Game.ctx.sim.player.history.today.SumByReason(Reason.EventRevenues));
             Assert.Equal(3, Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().Count(e => e.config.template == "peep-event-visitor" && e.data.peep.eventstate.atevent));
 
-            RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Dirty);
+            Assert.True(RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Dirty, 6));
             Assert.Null(events.FindRecordForEventSpace(space));
-            RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Ready);
+            Assert.True(RunUntil(() => space.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Ready, 8));
         }
 
         [Fact]
@@ -158,16 +139,11 @@ namespace Game.Tests
         {
             StartSession();
             var def = Game.serv.globals.settings.platform.achievements.Single(a => a.id == "ach-floor-1");
-            Run("click Back Button/Button", "frames 30", "click Contents/floors", "frames 30", "click Contents/floor", "frames 10",
-                "drag " + At(-2, 1) + " " + At(1, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
+            Drag("floors", "floor", -2, 1, 1);
             // the height counts built floors: stairs up, then the game runs until the builder has built one
-            Pick("transport", "path-stairs");
-            Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            for (int i = 0; i < 300 && Enumerable.Range(-2, 4).All(x => Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 1)).wallId).components.placement.NeedsToBeBuilt()); i++)
-            {
-                Run("frames 100");
-                if (Host.Find<Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button", "frames 2");
-            }
+            Place("transport", "path-stairs", 1, 0);
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Assert.True(RunUntil(() => Enumerable.Range(-2, 4).Any(x => Built(x, 1)), 12));
             Assert.Single(Log.ToString().Split('\n'), l => l.Trim() == "[stats] achievement id=ach-floor-1");
             Assert.False(Game.serv.platform.handler.GetAchievement(def));
         }

@@ -12,21 +12,13 @@ namespace Game.Tests
     {
         static string Paper(int x, int y) { return Game.ctx.entityman.Find(Cell(x, y).wallId).data.floor.wallpaperid; }
 
-
-
-        void Paint(string button, int x1, int x2, int y)
-        {
-            Pick("floors", button);
-            Run("drag " + At(x1, y) + " " + At(x2, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-        }
-
         [Fact]
         public void TallLobbyOverTheGroundAndFirstFloorsIsPaidAndWritten()
         {
             StartSession();
             for (int x = -4; x <= 4; x++) Game.ctx.board.grid.AddFloor(new GridPos(x, 1), true);
             int before = Cash;
-            Paint("lobby-marble", -2, 0, 0);
+            Drag("floors", "lobby-marble", -2, 0, 0);
             Assert.Equal(before - 3 * 2000, Cash);
             Assert.True(Enumerable.Range(-2, 3).All(x => Cell(x, 0).floorType == FloorType.TallLobbyBottom && Cell(x, 1).floorType == FloorType.TallLobbyTop));
             Assert.True(Paper(-2, 0) == "lobby-marble" && Paper(-2, 1) == "invisible" && Cell(-3, 0).floorType == FloorType.Default);
@@ -37,11 +29,11 @@ namespace Game.Tests
         {
             StartSession();
             int before = Cash;
-            Paint("wallpaper-white", -3, 0, 0);
+            Drag("floors", "wallpaper-white", -3, 0, 0);
             Assert.Equal(before - 4 * 100, Cash);
             Assert.True(Enumerable.Range(-3, 4).All(x => Paper(x, 0) == "wallpaper-white") && Paper(-4, 0) != "wallpaper-white");
             Assert.Contains("[stats] achievement id=ach-wallpaper", Log.ToString());
-            Paint("none", -3, -2, 0);
+            Drag("floors", "none", -3, -2, 0);
             Assert.True(Paper(-3, 0) == "none" && Paper(-2, 0) == "none" && Paper(-1, 0) == "wallpaper-white");
             Assert.Equal(before - 4 * 100, Cash);
         }
@@ -50,12 +42,11 @@ namespace Game.Tests
         public void OfficeIsRelocatedFromItsInfoDialogForFavorsAndCash()
         {
             StartSession();
-            Pick("offices", "office-small");
-            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            var office = Game.ctx.entityman.Find(Cell(-4, 0).unitId);
+            Place("offices", "office-small", -4, 0);
+            var office = UnitAt(-4, 0);
             Game.ctx.sim.player.IncrementTokens(Session.Sim.TokenType.Favors, 20);
             int before = Cash;
-            Run("click Back Button/Button", "frames 10", "tap " + At(-4, 0), "frames 10", "click Epilogue/Panel/Relocate Button", "frames 10",
+            Run("tap " + At(-4, 0), "frames 10", "click Epilogue/Panel/Relocate Button", "frames 10",
                 "tap " + At(2, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Assert.Equal(before - 5000, Cash);
             Assert.Equal(18, Game.ctx.sim.player.GetTokens(Session.Sim.TokenType.Favors));

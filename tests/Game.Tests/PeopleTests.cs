@@ -27,19 +27,12 @@ namespace Game.Tests
             Assert.Equal(Office.id, Game.ctx.board.grid.FindGridCellOrNull(builder.data.placement.gridpos).unitId);
         }
 
-        // a small office tapped onto the ground floor's cells -5..-3 from the offices ribbon
-        Entity PlaceSmallOffice()
-        {
-            Pick("offices", "office-small");
-            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            return UnitAt(-4, 0);
-        }
-
         [Fact]
         public void AnOfficeOnTheGroundFloorIsBuiltByTheBuilder()
         {
             StartSession();
-            var office = PlaceSmallOffice();
+            Place("offices", "office-small", -4, 0);
+            var office = UnitAt(-4, 0);
             Assert.True(office.components.placement.NeedsToBeBuilt());
             Assert.True(Game.ctx.sim.support.IsTargetTaskWaiting(SupportTaskType.TaskBuild, office.id));
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 600");
@@ -54,10 +47,10 @@ namespace Game.Tests
         public void AFloorThatNoPathReachesIsHandedBackAndTheOfficeBelowIsBuilt()
         {
             StartSession();
-            Pick("floors", "floor");
-            Run("tap " + At(-3, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Place("floors", "floor", -3, 1);
             var floor = Game.ctx.entityman.Find(Cell(-3, 1).wallId);
-            var office = PlaceSmallOffice();
+            Place("offices", "office-small", -4, 0);
+            var office = UnitAt(-4, 0);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 3600");
             Assert.False(office.components.placement.NeedsToBeBuilt());
             Assert.True(floor.components.placement.NeedsToBeBuilt());

@@ -12,15 +12,6 @@ namespace Game.Tests
     {
         static bool Power(int x) { return Game.ctx.sim.infra.DoesHavePipe(RangeType.UtilPower, new GridPos(x, 0)); }
 
-
-
-        // the small office centred on x, on the ground floor (cells x-1..x+1)
-        void PlaceOffice(int x)
-        {
-            Pick("offices", "office-small");
-            Run("tap " + At(x, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-        }
-
         [Fact]
         public void OfficeIsRefusedWithoutFloorAndInTheBasementThenPlacedOnTheGroundFloorForItsCost()
         {
@@ -34,7 +25,7 @@ namespace Game.Tests
             Assert.Equal(before, Cash);
             Run("drag " + At(-1, -1) + " " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Assert.Equal(before - 20000, Cash);
-            var office = Game.ctx.entityman.Find(Cell(-4, 0).unitId);
+            var office = UnitAt(-4, 0);
             Assert.Equal("office-small", office.config.template);
             Assert.True(new[] { -5, -4, -3 }.All(x => Cell(x, 0).unitId == office.id) && !Cell(-2, 0).hasUnit && !Cell(-1, -1).hasUnit);
         }
@@ -44,12 +35,10 @@ namespace Game.Tests
         {
             StartSession();
             int before = Cash;
-            Pick("utilities", "pipe-power");
-            Run("drag " + At(-3, 0) + " " + At(2, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("utilities", "pipe-power", -3, 2, 0);
             Assert.Equal(before - 6 * 100, Cash);
             Assert.True(Enumerable.Range(-3, 6).All(Power) && !Power(-4) && !Power(3));
-            Pick("utilities", "pipe-power-remove");
-            Run("drag " + At(-1, 0) + " " + At(2, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("utilities", "pipe-power-remove", -1, 2, 0);
             Assert.True(Power(-3) && Power(-2) && !Enumerable.Range(-1, 4).Any(Power));
             Assert.Equal(before - 6 * 100, Cash);
         }
@@ -58,10 +47,9 @@ namespace Game.Tests
         public void BulldozingTheOfficeRemovesItWithoutTrashOrRefund()
         {
             StartSession();
-            PlaceOffice(-4);
+            Place("offices", "office-small", -4, 0);
             int before = Cash;
-            Pick("tools", "bulldoze");
-            Run("tap " + At(-4, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Place("tools", "bulldoze", -4, 0);
             Assert.Equal(before, Cash);
             Assert.True(new[] { -5, -4, -3 }.All(x => !Cell(x, 0).hasUnit && Cell(x, 0).hasFloor));
             Assert.Contains(Game.ctx.sim.moveins.stats.records, r => r.type == Session.Sim.MoveOutType.DeletedNoTrash);

@@ -19,13 +19,6 @@ namespace Game.Tests
         string Text(string path) { return Host.Find<TextMeshProUGUI>(path).text; }
         string[] Rows() { return Text(Ada + "Printout/ScrollView/Content/Text").Split('\n'); }
 
-        // taps the middle of a board cell, then confirms the placement
-        void PlaceAt(int x, int y)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(G.ctx.board.grid.GridPosFToWorldPos(new GridPosF(x + 0.5f, y + 0.5f)));
-            Run(FormattableString.Invariant($"tap {p.x} {p.y}"), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-        }
-
 
         [Fact]
         public void EachReportButtonShowsItsReportAndAHeaderLinkClickSortsIt()

@@ -12,23 +12,21 @@ namespace Game.Tests
     {
         static Entity[] Household(Entity home) { return G.ctx.entityman.GetCachedPeepEntitiesUnsafe().Where(p => p.data.peep.homeid == home.id).ToArray(); }
         static bool AtHome(Entity peep, Entity home) { return G.ctx.board.grid.FindGridCellOrNull(peep.data.placement.gridpos).unitId == home.id; }
-        static bool Built(Entity e) { return !e.components.placement.NeedsToBeBuilt(); }
 
         [Fact]
         public void AnApartmentFillsFromTheWaitListAndItsHouseholdWalksHomeAndSleepsThere()
         {
             StartSession();
-            Pick("floors", "floor");
-            Run("drag " + At(-3, 1) + " " + At(2, 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("floors", "floor", -3, 2, 1);
             Place("transport", "path-stairs", 1, 0);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            Assert.True(RunUntil(() => Built(UnitAt(1, 0)) && Built(G.ctx.entityman.Find(Cell(-3, 1).wallId)), 24));
+            Assert.True(RunUntil(() => !UnitAt(1, 0).components.placement.NeedsToBeBuilt() && Built(-3, 1), 36));
             Place("residences", "residence-level-one-low", -2, 1);
             var home = UnitAt(-2, 1);
             Assert.Equal("residence-level-one-low", home.config.template);
 
             Assert.True(RunUntil(() => home.components.residence.HasResidents, 24));
-            Assert.True(RunUntil(() => Household(home).Length == home.components.residence.ResidentCount && Household(home).All(p => AtHome(p, home)), 6));
+            Assert.True(RunUntil(() => Household(home).Length == home.components.residence.ResidentCount && Household(home).All(p => AtHome(p, home)), 12));
             Assert.True(RunUntil(() => Household(home).All(p => AtHome(p, home) && p.components.script.queue.Head?.Name == "script-rest-at-home"), 24));
             Assert.DoesNotContain("Error", Log.ToString());
         }

@@ -1,7 +1,6 @@
 // Scenarios from the main menu's maps popup, and their medals kept across games.
 using System.IO;
 using System.Linq;
-using Game.Session.Board;
 using UnityEngine;
 using Xunit;
 
@@ -50,9 +49,8 @@ namespace Game.Tests
             Assert.Equal("s2-hotel", Game.ctx.scenario.scenarioid);
             Assert.Equal("Grand Hotel", Game.ctx.scenario.bldgname);
             Assert.Contains("MoneyButton/Text \"500,000\"", host.Dump());
-            var cell = Game.ctx.board.grid.FindGridCellOrNull(new GridPos(0, 1));
-            Assert.True(cell.hasFloor && !Game.ctx.entityman.Find(cell.wallId).components.placement.NeedsToBeBuilt());
-            Assert.Equal("path-stairs", Game.ctx.entityman.Find(Game.ctx.board.grid.FindGridCellOrNull(new GridPos(-9, 0)).unitId).config.template);
+            Assert.True(Built(0, 1));
+            Assert.Equal("path-stairs", UnitAt(-9, 0).config.template);
             Assert.False(Won("s2-bronze") || Won("s2-silver") || Won("s2-gold"));
             Pick("transport", "path-stairs");
             Run("tap " + At(1, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10");
@@ -69,8 +67,7 @@ namespace Game.Tests
             Pick("transport", "path-stairs");
             Run("tap " + At(y % 2, y - 1), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 10", "click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             string medals = null;
-            for (int i = 0; i < 100 && Enumerable.Range(-3, 6).Any(x => Game.ctx.entityman.Find(
-                Game.ctx.board.grid.FindGridCellOrNull(new GridPos(x, y)).wallId).components.placement.NeedsToBeBuilt()); i++)
+            for (int i = 0; i < 100 && !Enumerable.Range(-3, 6).All(x => Built(x, y)); i++)
             {
                 Run("frames 100");
                 if (Host.Find<UnityEngine.UI.Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button");

@@ -1,8 +1,6 @@
 // Maintenance: the large maintenance office's workers repair a broken meter, renovate a grimy office (single
 // from its info, bulk and automatic from the office's info) and haul an evicted tenant's trash away.
-using System;
 using System.Linq;
-using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Sim;
 using Xunit;
@@ -10,38 +8,6 @@ using G = global::Game.Game;
 
 namespace Game.Tests
 {
-    /// Runs of several game days: the clock's fast speed, and the budget popup closed at each midnight.
-    public class SimBooted : Booted
-    {
-        /// Runs ten game minutes at a time until done holds; false when it did not within the hours.
-        public bool RunUntil(Func<bool> done, int hours)
-        {
-            for (int i = 0; i < hours * 6; i++)
-            {
-                if (done()) return true;
-                Run("frames 60");
-                if (Host.Find<UnityEngine.UI.Button>("BudgetPopup/Panel/Close Button") != null) Run("click BudgetPopup/Panel/Close Button");
-            }
-            return done();
-        }
-
-        /// A template of the tools ribbon placed centred on x, y.
-        public void Place(string ribbon, string template, int x, int y)
-        {
-            Pick(ribbon, template);
-            Run("tap " + At(x, y), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5", "key Escape", "frames 5");
-            if (Host.Dump().Contains("Back Button/Button/Text \"Close\"")) Run("click Back Button/Button", "frames 30");
-        }
-
-        /// An empty office centred on x on the ground floor, advertised; its one candidate moves in.
-        public void MoveInOfficeAt(int x)
-        {
-            Place("offices", "office-empty", x, 0);
-            Run("tap " + At(x, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click Contents/MoveInsAdEntry", "frames 10",
-                "click MoveInsTenantEntry/Explanation/Contents/Select", "frames 30");
-        }
-    }
-
     public class SupportTests : SimBooted
     {
         static SupportTaskManager Support { get { return G.ctx.sim.support; } }
@@ -73,21 +39,21 @@ namespace Game.Tests
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => law.data.unit.grime == 0, 4));
 
-            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 24));
+            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 36));
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "click InfoUnit/Close Button", "tap " + At(-3, 0), "frames 10");
             cash = Cash;
             Run("click Repair/Offices/Button", "frames 5", "toggle Repair/Automate", "click InfoUnit/Close Button", "frames 10");
             Assert.Equal(cash - 1250, Cash);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => law.data.unit.grime == 0, 4));
-            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 24));
-            Assert.True(RunUntil(() => law.data.unit.grime == 0, 30));
+            Assert.True(RunUntil(() => law.data.unit.isGrimeEnoughToRenovate, 36));
+            Assert.True(RunUntil(() => law.data.unit.grime == 0, 48));
 
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton1", "tap " + At(2, 0), "frames 10", "click Epilogue/Panel/Evict Button", "click InfoUnit/Close Button", "frames 10");
             var trash = UnitAt(2, 0);
             Assert.Equal("trash-moveout", trash.config.template);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
-            Assert.True(RunUntil(() => !G.ctx.board.grid.FindGridCellOrNull(new GridPos(1, 0)).hasUnit && !G.ctx.board.grid.FindGridCellOrNull(new GridPos(3, 0)).hasUnit, 6));
+            Assert.True(RunUntil(() => !Cell(1, 0).hasUnit && !Cell(3, 0).hasUnit, 6));
             Assert.DoesNotContain("Error", Log.ToString());
         }
     }

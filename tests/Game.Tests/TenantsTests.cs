@@ -2,7 +2,6 @@
 // the power they need is claimed only over a pipe from the meter.
 using System;
 using Game.Session.Board;
-using Game.Session.Entities;
 using Game.Session.Sim;
 using UnityEngine;
 using Xunit;
@@ -12,19 +11,10 @@ namespace Game.Tests
 {
     public class TenantsTests : Booted
     {
-        static Entity UnitAt(int x) { return G.ctx.entityman.Find(G.ctx.board.grid.FindGridCellOrNull(new GridPos(x, 0)).unitId); }
-
-
-
         // empty offices centred on each x; then each one's ad is started, its one candidate shown and maybe moved in
         void Advertise(bool moveIn, params int[] xs)
         {
-            foreach (int x in xs)
-            {
-                Pick("offices", "office-empty");
-                Run("tap " + At(x, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
-            }
-            Run("key Escape", "frames 5");
+            foreach (int x in xs) Place("offices", "office-empty", x, 0);
             foreach (int x in xs) Run("tap " + At(x, 0), "frames 10", "click Contents/MoveInsAdEntry", "frames 5", "click Contents/MoveInsAdEntry", "frames 10", moveIn ? "click " + Select : "frames 1", "frames 30");
         }
 
@@ -40,7 +30,7 @@ namespace Game.Tests
             Assert.Contains("MoveInsTenantEntry/Cost \"Pays $800/day", dump);
             int cash = Cash;
             Run("click " + Select, "frames 30");
-            var law = UnitAt(-4);
+            var law = UnitAt(-4, 0);
             Assert.Equal("Law firm", law.data.unit.instance.name);
             Assert.Equal(cash - 5000, Cash);
             Assert.DoesNotContain("MoveInsTenantsDialog", Host.Dump());
@@ -55,7 +45,7 @@ namespace Game.Tests
             Run("click Epilogue/Panel/Evict Button", "frames 60");
             Assert.DoesNotContain("InfoUnit", Host.Dump());
             Assert.Equal(cash - 2000, Cash);
-            Assert.Equal("trash-moveout", UnitAt(-4).config.template);
+            Assert.Equal("trash-moveout", UnitAt(-4, 0).config.template);
             Assert.Contains(G.ctx.sim.moveins.stats.records, r => r.type == MoveOutType.Evicted && r.name == "Law firm");
         }
 
@@ -77,12 +67,11 @@ namespace Game.Tests
         public void OnlyTheTenantOnAPowerLineFromTheMeterClaimsItsPower()
         {
             StartSession();
-            Pick("utilities", "pipe-power");
-            Run("drag " + At(1, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("utilities", "pipe-power", 1, 6, 0);
             Advertise(true, -4, 2);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3", "frames 5820", "click BudgetPopup/Panel/Close Button", "frames 600");
-            Assert.Equal(0f, UnitAt(-4).components.unit.GetUtilityClaimed(RangeType.UtilPower));
-            Assert.Equal(5f, UnitAt(2).components.unit.GetUtilityClaimed(RangeType.UtilPower));
+            Assert.Equal(0f, UnitAt(-4, 0).components.unit.GetUtilityClaimed(RangeType.UtilPower));
+            Assert.Equal(5f, UnitAt(2, 0).components.unit.GetUtilityClaimed(RangeType.UtilPower));
             Run("tap " + At(2, 0), "frames 10");
             Assert.DoesNotContain("No power line", Host.Dump());
             Run("tap " + At(-4, 0), "frames 10");

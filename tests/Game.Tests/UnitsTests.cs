@@ -10,16 +10,6 @@ namespace Game.Tests
     {
         static string Hint(string template) { return Game.ctx.entityman.FindTemplate(template).placement.reqs[0].Explain().text; }
 
-        // places the template by tapping the cell (x, y); a refused spot leaves the hint shown and nothing to confirm
-        bool Place(string ribbon, string template, int x, int y)
-        {
-            Pick(ribbon, template);
-            Run("tap " + At(x, y), "frames 5");
-            if (Host.Find<UnityEngine.UI.Button>("HUDPlacementConfirmation/Ok Button") == null) return false;
-            Run("click HUDPlacementConfirmation/Ok Button", "frames 5");
-            return true;
-        }
-
         [Fact]
         public void ShopRestaurantsApartmentAndDecorationsArePlacedForTheirCostAndBadSpotsRefusedWithTheirHints()
         {

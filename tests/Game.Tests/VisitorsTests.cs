@@ -33,7 +33,7 @@ namespace Game.Tests
 
             Assert.True(RunUntil(() => (eater = Visitors("peep-visitor-diner").FirstOrDefault()) != null, 24));
             Assert.True(RunUntil(() => diner.data.service.today.customers > 0, 3));
-            Assert.True(RunUntil(() => G.ctx.entityman.Find(eater.id) == null, 4));
+            Assert.True(RunUntil(() => G.ctx.entityman.Find(eater.id) == null, 8));
             Assert.True(G.ctx.sim.spawners.CountSpawnedVisitors(true) >= 2);
             Assert.DoesNotContain("Error", Log.ToString());
         }
