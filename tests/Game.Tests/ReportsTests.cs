@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using Game.Session.Board;
-using Game.Session.Entities;
 using Game.Session.Input;
 using TMPro;
 using UnityEngine;
@@ -18,7 +17,6 @@ namespace Game.Tests
 
         string Text(string path) { return Host.Find<TextMeshProUGUI>(path).text; }
         string[] Rows() { return Text(Ada + "Printout/ScrollView/Content/Text").Split('\n'); }
-
 
         [Fact]
         public void EachReportButtonShowsItsReportAndAHeaderLinkClickSortsIt()
