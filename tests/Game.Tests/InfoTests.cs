@@ -60,8 +60,7 @@ namespace Game.Tests
         public void TapOnAShopperShowsItsThoughtInThePeepInfo()
         {
             StartSession();
-            Pick("utilities", "pipe-power");
-            Run("drag " + At(-2, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("utilities", "pipe-power", -2, 6, 0);
             Place("shops", "retail-level-one-a", -1, 0);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Entity shopper = null;

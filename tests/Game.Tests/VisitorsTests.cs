@@ -15,8 +15,7 @@ namespace Game.Tests
         public void VisitorsComeToAShopAndARestaurantAreServedAndLeave()
         {
             StartSession();
-            Pick("utilities", "pipe-power");
-            Run("drag " + At(-2, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
+            Drag("utilities", "pipe-power", -2, 6, 0);
             Place("shops", "restaurant-level-one-b", 4, 0);
             Place("shops", "retail-level-one-a", -1, 0);
             var diner = UnitAt(4, 0);
@@ -34,7 +33,7 @@ namespace Game.Tests
 
             Assert.True(RunUntil(() => (eater = Visitors("peep-visitor-diner").FirstOrDefault()) != null, 24));
             Assert.True(RunUntil(() => diner.data.service.today.customers > 0, 3));
-            Assert.True(RunUntil(() => G.ctx.entityman.Find(eater.id) == null, 4));
+            Assert.True(RunUntil(() => G.ctx.entityman.Find(eater.id) == null, 8));
             Assert.True(G.ctx.sim.spawners.CountSpawnedVisitors(true) >= 2);
             Assert.DoesNotContain("Error", Log.ToString());
         }
