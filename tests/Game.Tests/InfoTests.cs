@@ -60,7 +60,8 @@ namespace Game.Tests
         public void TapOnAShopperShowsItsThoughtInThePeepInfo()
         {
             StartSession();
-            Drag("utilities", "pipe-power", -2, 6, 0);
+            Pick("utilities", "pipe-power");
+            Run("drag " + At(-2, 0) + " " + At(6, 0), "frames 5", "click HUDPlacementConfirmation/Ok Button", "frames 5");
             Place("shops", "retail-level-one-a", -1, 0);
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Entity shopper = null;
