@@ -11,10 +11,13 @@ namespace UnityEngine
 {
     internal static class PrefabData
     {
+        static string[] s_lines;
+
         internal static GameObject Apply(GameObject prefab, string path)
         {
             bool mine = false;
-            foreach (var line in File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Prefabs.txt")))
+            if (s_lines == null) s_lines = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Prefabs.txt"));
+            foreach (var line in s_lines)
             {
                 if (line.Trim().Length == 0 || line[0] == '#') continue;
                 if (!char.IsWhiteSpace(line[0])) { mine = line.Trim() == path; continue; }
