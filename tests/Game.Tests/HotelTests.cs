@@ -90,14 +90,20 @@ namespace Game.Tests
             Assert.False(Game.ctx.sim.support.DoesTaskExist(SupportTaskType.ServiceHotelHousekeeping, room.id));
         }
 
-        [Fact]
-        public void PaidEventSpaceBooksAPerformerWhoseVisitorsAttendThenTheCrewPreparesTheSpace()
+        /// A session with the hotels pack bought: a front desk, a room and an event space centred on 0.
+        void StartHotelWithEventSpace()
         {
             BuyHotels();
             StartSession();
             Place("hotels", "hotel-front-desk", -7, 0);
             Place("hotels", "hotel-room", -5, 0);
             Place("hotels", "hotel-eventspace", 0, 0);
+        }
+
+        [Fact]
+        public void PaidEventSpaceBooksAPerformerWhoseVisitorsAttendThenTheCrewPreparesTheSpace()
+        {
+            StartHotelWithEventSpace();
             Place("hotels", "service-hotel-eventprep", 0, -1);
             var space = UnitAt(0, 0);
             var events = Game.ctx.sim.eventspaces;
@@ -138,11 +144,7 @@ namespace Game.Tests
         [Fact]
         public void PaidEventSpaceInfoGuestFeedbackReportAndRatingsPopupShowTheirTexts()
         {
-            BuyHotels();
-            StartSession();
-            Place("hotels", "hotel-front-desk", -7, 0);
-            Place("hotels", "hotel-room", -5, 0);
-            Place("hotels", "hotel-eventspace", 0, 0);
+            StartHotelWithEventSpace();
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => Game.ctx.sim.hotel.data.allratings.overall.total >= 1, 72));
             Run("tap " + At(1, 0), "frames 10");
