@@ -25,7 +25,7 @@ namespace Game.AI {
 		}
 
 		public void InterruptWithActions(List<Action> actions){
-			var newscript = new GameScript(task, Name, actions);
+			var newscript = new GameScript(Name, task, actions);
 			this.Queue.PushHead(newscript);
 		}
 	}
