@@ -457,6 +457,9 @@ namespace Game.AI {
                     continue;
                 }
                 foreach (Entity unit in units) {
+                    if (tmp_entities.Contains(unit)) {
+                        continue;
+                    }
                     bool defaultFound = unit.config.unit != null;
                     if (!defaultFound) {
                         continue;
