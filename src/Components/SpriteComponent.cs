@@ -400,7 +400,7 @@ namespace Game.Components {
 
 					if (checkEmissive) {
 						var ils = ic.GetComponent<LayoutSubsprite>() as LayoutSubsprite;
-						if (ils.state.anim.emissive) {
+						if (ils.state.anim != null && ils.state.anim.emissive) {
 							colors = tmp_emissive;
 						}
 					}
@@ -767,6 +767,8 @@ namespace Game.Components {
 		private void RemoveBorder() {
 			for (int i = 0, ilen = _borderPieces.Count; i < ilen; i++) {
 				var piece = _borderPieces[i];
+				Game.ctx.materials.animStates.Free(piece.state);
+				piece.state = null;
 				piece.transform.SetParent(null);
 				Destroy(piece.gameObject);
 			}
