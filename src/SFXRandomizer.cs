@@ -28,6 +28,7 @@ public class SFXRandomizer : MonoBehaviour {
 	void Start () {
 		
 		waitTime = Random.Range(minTime,maxTime);
+		Invoke("PlayHorns", waitTime);
 	
 	}
 	
