@@ -141,6 +141,9 @@ namespace Game.Services
 
 		public void PlayCharacterSFX(Entity e, bool happy)
 		{
+			if(_uisfx == null)
+				return;
+
 			_uisfx.PlayCharacterFX(e, happy);
 		}
 
