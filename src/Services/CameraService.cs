@@ -341,7 +341,8 @@ namespace Game.Services
 			LeanTween.cancel(main.gameObject);
 			// Position and zoom tween in parallel with different easing; each position step is
 			// clamped with the zoom reached so far.
-			LeanTween.value(main.gameObject, CameraPosHelper, startPos, pos, tweenSeconds).setEase(LeanTweenType.easeInOutQuad);
+			LeanTween.value(main.gameObject, CameraPosHelper, startPos, pos, tweenSeconds).setOnComplete(ResetIsTweeningPosition).setEase(LeanTweenType.easeInOutQuad);
+			_isTweeningPosition = true;
 			LeanTween.value(main.gameObject, CameraZoomHelper, startZoom, zoom, tweenSeconds).setEase(LeanTweenType.easeOutQuad);
 		}
 
@@ -370,7 +371,7 @@ namespace Game.Services
 					newZoom = MIN_ZOOM;
 				
 				Camera cam = Game.serv.camera.main;
-				float newWidth = cam.aspect * zoom * 2f;
+				float newWidth = cam.aspect * newZoom * 2f;
 				if (newWidth > bounds.width)
 					newZoom = bounds.width / cam.aspect * 0.5f;
 			}
