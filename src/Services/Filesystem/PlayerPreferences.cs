@@ -124,6 +124,9 @@ namespace Game.Services.Filesystem
 			prefs = null;
 			_prefshandler.Release();
 			_prefshandler = null;
+			progress = null;
+			_progresshandler.Release();
+			_progresshandler = null;
 		}
 
 		private bool Exists(DefaultPreferencesProvider handler)
