@@ -36,7 +36,7 @@ namespace Game.Services.Settings
 
 			if (thisActive)
 			{
-				return -1;
+				return otherActive ? CompareHelper(this, other) : -1;
 			}
 
 			if (otherActive)
