@@ -257,6 +257,7 @@ namespace Game.Services
             if (scenario == null || !scenario.ContainsKey("tutorial") || !((bool)scenario["tutorial"]))
             {
                 Logger.Warning("You don't have a 'tutorial' entry in this save file. You probably forgot to manually fix it up after saving out. Again. Sigh.");
+                _current = null;
                 return;
             }
             // Launch session
