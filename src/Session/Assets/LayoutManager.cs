@@ -20,14 +20,13 @@ namespace Game.Session.Assets
     class LayoutStack
     {
         /// <summary>
-        /// The active array is indexed by (int)LayoutType, and index 0 is the open layout, which
-        /// starts out active.
+        /// The active array is indexed by (int)LayoutType, and the open layout starts out active.
         /// </summary>
         public const int LAYOUT_COUNT = 6;
         public LayoutType top = LayoutType.None;
         // layouts not currently active should not be in the stack
         // open layout is only active when everything else is inactive (basically, open layout is the fallback)
-        public bool[] active = new bool[LAYOUT_COUNT] { true, false, false, false, false, false };
+        public bool[] active = new bool[LAYOUT_COUNT] { false, true, false, false, false, false };
         // Activate needs to handle construction layout being activated (as no other layouts should be deactivated in that case)
         public bool Activate(LayoutType layout)
         {
@@ -65,10 +64,10 @@ namespace Game.Session.Assets
         {
             if (top != LayoutType.None)
             {
-                // The loop stops before index 0, so the open layout keeps its flag while top
+                // The loop stops before the open layout's index, so the open layout keeps its flag while top
                 // becomes None, and a later FindNewTop can fall back to open. When top is already
                 // None, no flags are touched and the method returns false.
-                for (int i = LAYOUT_COUNT - 1; i > 0; i--) // except open layout
+                for (int i = LAYOUT_COUNT - 1; i > (int)LayoutType.Open; i--) // except open layout
                 {
                     active[i] = false;
                 }
