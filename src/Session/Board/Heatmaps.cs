@@ -112,7 +112,7 @@ public class Heatmaps : SubManager<BoardManager>, ISaveLoadProvider {
 			            // After placement, we want to refresh the heatmap so the deltas are shown
 			            var settings = heatmap.FindSettings();
 			            for (int j = 0, jmax = settings.placementrefresh; j < jmax; j++) {
-				                UpdateHeatmap(heatmap.type);
+				                _heatmapsToUpdate.Add(heatmap.type);
 				            }
 			        }
 		    }
