@@ -181,7 +181,7 @@ public class NavTask : IObjectPoolElement {
 				            }
 			        }
 		        var edgedist = current.target.DistanceTo(neighbor.pos); // Edge length
-		        var up = Math.Abs(current.target.y) * 0.1f;
+		        var up = Math.Abs(neighbor.pos.y - current.target.y) * 0.1f;
 		        var edgecost = edgedist * costmulti + up;
 		        var knowng = (current.targetnode != null) ? current.targetnode.nav.g : 0f;
 		        var tentative_g = knowng + edgecost;
@@ -199,6 +199,7 @@ public class NavTask : IObjectPoolElement {
 				                var success = AddToOpenSet(link);
 				                if (!success) {
 					                    Logger.Error("Ran out of open set space");
+					                    manager.linkpool.Free(link);
 					                }
 				            }
 			        }
