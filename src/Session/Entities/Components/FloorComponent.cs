@@ -200,7 +200,7 @@ namespace Game.Session.Entities.Components
                 Entity leftWallEnt = Game.ctx.entityman.Find(left.wallId);
 
                 string leftWallpaperId = (leftWallEnt != null && leftWallEnt.data.floor != null) ? leftWallEnt.data.floor.wallpaperid : null;
-                bool matchingWallpaper = leftWallpaperId != WallpaperConfig.NO_WALLPAPER_ID || leftunitEnt.config.unit.lobbytype == LobbyType.InLobby;
+                bool matchingWallpaper = leftWallpaperId == wallpaperid || leftunitEnt.config.unit.lobbytype == LobbyType.InLobby;
 
                 return matchingWallpaper ? wallpaper.animfront : wallpaper.animside;
             }
