@@ -136,7 +136,7 @@ namespace Game.Session.Entities.Components {
 
             // find my cell
             var me = Game.ctx.board.grid.FindGridCellOrNull(_entity);
-            return me.pos.y != 0 &&
+            return me != null && me.pos.y != 0 &&
                 !me.hasFloor;
         }
 
