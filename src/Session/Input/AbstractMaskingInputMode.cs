@@ -181,7 +181,7 @@ namespace Game.Session.Input
             {
                 var worldpos = Game.serv.camera.ScreenToWorldPos(pos, 0);
                 var gridpos = this._grid.WorldPosToGridPos(worldpos);
-                if(Game.ctx.scenario.board.lot.IsInsideBoundaries(this._cursorpos))
+                if(Game.ctx.scenario.board.lot.IsInsideBoundaries(gridpos))
                 {
                     this._mask.DoStart(gridpos);
                 }
