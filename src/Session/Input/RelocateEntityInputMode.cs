@@ -120,7 +120,7 @@ namespace Game.Session.Input
 			var favorsneeded = GetFavorsCost();
 			GridPosF botCenter = _cursor.components.placement.GetFootprintCenter(true);
 			int height = _cursortemplate.placement.size.y;
-			var msg = Loc.Get("ui.mode.reloc.both", "cost", cost, "num", favorsneeded);
+			var msg = Loc.Get((favorsneeded == 0) ? "ui.mode.reloc.cash" : "ui.mode.reloc.both", "cost", cost, "num", favorsneeded);
 
 			// The box is anchored at the bottom centre of the cursor footprint, using the
 			// template's height. Cancel routes to OnCancel and confirm routes to
