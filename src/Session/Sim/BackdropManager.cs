@@ -180,6 +180,10 @@ namespace Game.Session.Sim
 			_buildingContainer = _rockContainer = _greenscreen = null;
 			
 			// zamm goes the pipes
+			UnityEngine.Object.Destroy(_pipe.GetComponent<Renderer>().sharedMaterial);
+			UnityEngine.Object.Destroy(_ground.GetComponent<Renderer>().sharedMaterial);
+			UnityEngine.Object.Destroy(_bedrock.GetComponent<Renderer>().sharedMaterial);
+			UnityEngine.Object.Destroy(_sky.GetComponent<Renderer>().sharedMaterial);
 			UnityEngine.Object.Destroy(_pipe);
 			UnityEngine.Object.Destroy(_ground);	
 			UnityEngine.Object.Destroy(_bedrock);
@@ -220,7 +224,7 @@ namespace Game.Session.Sim
 			go.transform.localPosition = new Vector3(rect.x, rect.y, depth);
 			
 			if (texw != null) {
-				Material mat = go.GetComponent<Renderer>().material;
+				Material mat = rend.sharedMaterial;
 				mat.mainTextureScale = new Vector2(rect.width/(float)texw, 1);
 			}
 			
@@ -395,7 +399,7 @@ namespace Game.Session.Sim
 			{
 				// Change floor colors.
 				GridCell cell = Game.ctx.board.grid.FindGridCellOrNull(e);
-				if (cell != null && cell.isRecolorizable)
+				if (cell != null)
 				{
 					UpdateFloorSpriteColor(cell);
 				}
