@@ -128,6 +128,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APerformerWithNoHotelRoomLeftIsCancelledOnItsDayWithNoError()
+        {
+            StartHotelWithEventSpace();
+            var events = Game.ctx.sim.eventspaces;
+            Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
+            Assert.True(RunUntil(() => events.data.performers.Count > 1, 48));
+            Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
+                "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
+            var rec = events.FindRecordForEventSpace(UnitAt(0, 0));
+            Place("tools", "bulldoze", -5, 0);
+            Assert.True(RunUntil(() => !events.data.performers.Contains(rec), 48));
+            Assert.DoesNotContain("Exception", Log.ToString());
+        }
+
+        [Fact]
         public void FirstFloorUpIsLoggedAsAchievementButNotReportedWhileSignedOut()
         {
             StartSession();

@@ -573,7 +573,7 @@ namespace Game.Session.Sim
         {
             Entity room = Game.ctx.entityman.Find(rec.eventroom);
             bool wasbooked = rec.isBooked && rec.attendeesnotified; // We don't want to dirty the spaces that aren't yet  active but by a performer
-            bool wasactive = wasbooked && room.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Active;
+            bool wasactive = wasbooked && room != null && room.components.eventspace.GetCurrentState() == EventSpaceComponent.State.Active;
 
             if (wasbooked)
             {
@@ -679,7 +679,7 @@ namespace Game.Session.Sim
         private void MakePerformerReservations()
         {
             int cday = Game.ctx.clock.currentDayNumber;
-            for (int i = 0, n = data.performers.Count; i < n; i++)
+            for (int i = data.performers.Count - 1; i >= 0; i--)
             {
                 PerformerRecord performer = data.performers[i];
                 if (performer.isBooked && performer.eventday == cday)
