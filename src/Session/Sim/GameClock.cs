@@ -156,10 +156,9 @@ namespace Game.Session.Sim {
     }
 
     public void SetSpeedNormal() {
-      bool wasPaused = Game.ctx.clock.paused;
       speedMultiplier = 1;
       Unpause(UI_PAUSE_SENTINEL);
-      Game.serv.audio.PlayUISFX(wasPaused ? UIEffectType.SpeedNormal : UIEffectType.SpeedPause);
+      Game.serv.audio.PlayUISFX(UIEffectType.SpeedNormal);
     }
 
     /// This will help to unpause the game...
@@ -274,9 +273,9 @@ namespace Game.Session.Sim {
 
     public AlarmId ScheduleAlarmRepeatingRange(float from, float to, float period, Action callback) {
       AlarmId id = AlarmId.Generate();
-      var interval = new Entities.Config.DailyInterval { from = from, to = to };
-      for (float hour = from; hour < 24 || interval.crossesMidnight && (hour > 24 && interval.InsideInterval(hour)); hour += period) {
-        _dailyAlarms.Add(new DailyAlarm { hour = hour, callback = callback, id = id });
+      float end = to < from ? to + 24 : to;
+      for (float hour = from; hour <= end; hour += period) {
+        _dailyAlarms.Add(new DailyAlarm { hour = hour % 24, callback = callback, id = id });
       }
       _dirtyFlag = true;
       return id;
