@@ -727,8 +727,7 @@ namespace Game.Session.Sim
 			var by = b.data.placement.gridpos.y;
 			// Otherwise, go by y coordinate,
 			// if the y coordinate is 0, that should come first
-			var diff = ay - by;
-			return ay > 0 ? diff : -diff;
+			return Math.Abs(ay) - Math.Abs(by);
 		}
 	}
 }
