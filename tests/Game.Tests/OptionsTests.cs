@@ -30,7 +30,9 @@ namespace Game.Tests
         public void QualityChangeAsksThenQuitsAndAppliesAtTheNextStart()
         {
             var host = Start();
-            Run(Open, "frames 10", "dropdown Graphics/Quality Dropdown 2", "frames 3");
+            Run(Open, "frames 10", "dropdown Graphics/Quality Dropdown 2", "frames 3", "click Panel/Cancel Button", "frames 5");
+            Assert.DoesNotContain("The game must restart", host.Dump());
+            Run("dropdown Graphics/Quality Dropdown 2", "frames 3");    // a cancelled choice can be made again
             Assert.Contains("The game must restart", host.Dump());
             Assert.False(host.Quit);
             Run("click Panel/Ok Button", "frames 5");

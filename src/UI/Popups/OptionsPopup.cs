@@ -234,6 +234,7 @@ public class OptionsPopup : BasePopup {
 	private void UpdateDropdownTexts() {
 		// drop down selection does not update captionText with localized version
 		var qualityDropdown = UIUtil.GetChild(_container, "Graphics/Quality Dropdown").GetComponent<Dropdown>();
+		qualityDropdown.value = QualitySettings.GetQualityLevel();
 		qualityDropdown.captionText.text = Loc.GetPluralized("ui.options.quality", QualitySettings.GetQualityLevel());
 		qualityDropdown.Hide();
 	}
