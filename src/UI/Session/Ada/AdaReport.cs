@@ -401,8 +401,11 @@ namespace Game.UI.Session.Ada
         {
             // Adding a type that is already in the set changes nothing, so repeat views don't
             // count.
-            _seenThisSession.Add(type);
-            // For example, after twelve distinct types have been viewed in any order, the count
+            if (BASE_TYPES.Contains(type))
+            {
+                _seenThisSession.Add(type);
+            }
+            // For example, after twelve distinct base types have been viewed in any order, the count
             // reaches 12, the achievement call fires, and the emptied set starts counting again
             // from zero.
             if (_seenThisSession.Count == TOTAL_BASE)
