@@ -363,9 +363,9 @@ namespace Game.UI.Session.Ada {
             if (template == null) {
                 Logger.Warning("Missing service for task type " + type);
             }
-            var servicename = template.service.servicecat ?? template.unit.loccat ?? template.unit.locname;
+            var servicename = template != null ? (template.service.servicecat ?? template.unit.loccat ?? template.unit.locname) : null;
             return new ReportCell[] {
-                new ReportCell(25, Loc.Get(servicename), ReportCell.Alignment.Left),
+                new ReportCell(25, servicename != null ? Loc.Get(servicename) : type.ToString(), ReportCell.Alignment.Left),
                 new ReportCell(8, supporters != null? supporters.Count : 0),
                 new ReportCell(8, added),
                 new ReportCell(8, complete),
@@ -599,7 +599,7 @@ namespace Game.UI.Session.Ada {
                 ReportDataModel.Options.InitialSortNone,
                 new ReportHeaderCell(0, 10, Loc.Get("adarep.prestige.amount"), Loc.Get("adarep.prestige.amount.mo")),
                 new ReportHeaderCell(1, 1, " ", Loc.Get("adarep.prestige.source.mo")),
-                new ReportHeaderCell(1, 55, Loc.Get("adarep.prestige.source"), Loc.Get("adarep.prestige.source.mo"), ReportCell.Alignment.Left)
+                new ReportHeaderCell(2, 55, Loc.Get("adarep.prestige.source"), Loc.Get("adarep.prestige.source.mo"), ReportCell.Alignment.Left)
             );
             var pmd = Game.ctx.sim.prestige.data;
             var bucket = Game.ctx.sim.prestige.GetCurrentPrestigeBucket();
@@ -671,9 +671,9 @@ namespace Game.UI.Session.Ada {
                 ReportDataModel.Options.InitialSortNone,
                 new ReportHeaderCell(0, 25, Loc.Get("adarep.hotelroomratings.type"), Loc.Get("adarep.hotelroomratings.type.mo"), ReportCell.Alignment.Left),
                 new ReportHeaderCell(1, 10, Loc.Get("adarep.hotelroomratings.count"), Loc.Get("adarep.hotelroomratings.count.mo")),
-                new ReportHeaderCell(1, 12, Loc.Get("adarep.hotelroomratings.total"), Loc.Get("adarep.hotelroomratings.total.mo")),
-                new ReportHeaderCell(2, 7, Loc.Get("adarep.hotelroomratings.pos"), Loc.Get("adarep.hotelroomratings.pos.mo")),
-                new ReportHeaderCell(3, 7, Loc.Get("adarep.hotelroomratings.neg"), Loc.Get("adarep.hotelroomratings.neg.mo"))
+                new ReportHeaderCell(2, 12, Loc.Get("adarep.hotelroomratings.total"), Loc.Get("adarep.hotelroomratings.total.mo")),
+                new ReportHeaderCell(3, 7, Loc.Get("adarep.hotelroomratings.pos"), Loc.Get("adarep.hotelroomratings.pos.mo")),
+                new ReportHeaderCell(4, 7, Loc.Get("adarep.hotelroomratings.neg"), Loc.Get("adarep.hotelroomratings.neg.mo"))
             );
 
             var hotel = Game.ctx.sim.hotel;
