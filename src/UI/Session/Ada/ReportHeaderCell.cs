@@ -31,7 +31,7 @@ namespace Game.UI.Session.Ada
 
             _sb.Append("<link=\"");
             _sb.Append(index);
-            _sb.Append(">");
+            _sb.Append("\">");
             _sb.Append(trimmed);
             _sb.Append("</link>");
             this.text = _sb.ToStringAndReset();
