@@ -124,6 +124,7 @@ namespace Game.UI.Session.HUD
         {
             ForceCloseRibbon();
             Open();
+            SetIcon();
         }
 
         private void SetIcon()
