@@ -209,7 +209,7 @@ namespace Game.UI.Session.HUD {
 
             if (def.type != UIButtonType.ribbon) return false;
 
-            var newribbon = UIRibbonsUtil.GetConfigOrNull(record.id);
+            var newribbon = UIRibbonsUtil.GetConfigOrNull(def.id);
             foreach (var newbutton in newribbon.buttons)
             {
                 var newrecord = records.GetOrNull(newbutton);
@@ -247,7 +247,7 @@ namespace Game.UI.Session.HUD {
 
             if (!isribbonheader) return false;
 
-            var newribbon = UIRibbonsUtil.GetConfigOrNull(record.id);
+            var newribbon = UIRibbonsUtil.GetConfigOrNull(def.id);
             foreach (var newbutton in newribbon.buttons)
             {
                 var newrecord = records.GetOrNull(newbutton);
@@ -421,7 +421,7 @@ namespace Game.UI.Session.HUD {
             }
             else
             {
-                UIRibbonsUtil.GetResetAction();
+                UIRibbonsUtil.GetResetAction()();
             }
             ShowInfoOnClick();
         }
