@@ -6,6 +6,7 @@ using Game.Session.Board;
 using Game.Session.Entities;
 using Game.Session.Entities.Data;
 using Game.Session.Sim;
+using Game.UI.Session;
 using UnityEngine.UI;
 using Xunit;
 using G = global::Game.Game;
@@ -36,6 +37,20 @@ namespace Game.Tests
             GoBroke();
             Run("frames 5");
             Assert.Null(host.Find<Button>(Ticker));
+        }
+
+        [Fact]
+        public void AHintWhoseTickerRanOutUnclickedLetsTheNextHintShow()
+        {
+            var host = StartSession();
+            GoBroke();
+            Run("frames 5");
+            Assert.NotNull(host.Find<Button>(Ticker + "/VPanel/Button"));
+            Run("frames 3700");     // the ticker's minute
+            Assert.Null(host.Find<Button>(Ticker + "/VPanel/Button"));
+            OneTimeHintUtil.ShowHint("hints.rain");
+            Run("frames 5", "click " + Ticker + "/VPanel/Button", "frames 20");
+            Assert.Contains("It's raining", host.Dump());
         }
 
         [Fact]

@@ -42,6 +42,8 @@ namespace Game.UI.Session.HUD
 
 		private Context _ctx = new Context();
 		private GameObject _panel;
+		private const float TICKER_SECONDS = 60f;
+		private float _tickerExpiry;
 
 		private Dictionary<string, bool> _hintHistory = new Dictionary<string, bool>();
 
@@ -127,8 +129,8 @@ namespace Game.UI.Session.HUD
 
 		private bool MaybeShowHint(string hintid, string message, int eid = 0, GridPosF? pos = null, Action callback = null)
 		{
-			// Hint panel is already displayed
-			if (_ctx.hintid != null) {
+			// Hint panel is already displayed, or its ticker is still pending
+			if (_ctx.hintid != null && Time.unscaledTime < _tickerExpiry) {
 				return false;
 			}
 
@@ -140,6 +142,7 @@ namespace Game.UI.Session.HUD
 			// Set up context and history
 			_ctx = new Context(hintid, eid, pos, callback);
 			_hintHistory[hintid] = true;
+			_tickerExpiry = Time.unscaledTime + TICKER_SECONDS;
 
 			// Generate ticker object
 			string prompt = Loc.Get("ui.hints.prompttext");
@@ -150,13 +153,14 @@ namespace Game.UI.Session.HUD
 				{
 					OnTickerClick(message);
 				},
-				60f
+				TICKER_SECONDS
 			));
 			return true;
 		}
 
 		private void OnTickerClick(string message)
 		{
+			_tickerExpiry = float.MaxValue;
 			Show();
 
 			UIUtil.GetTextMesh(_panel, "Text").text = message;
