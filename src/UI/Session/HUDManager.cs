@@ -106,6 +106,7 @@ namespace Game.UI.Session
             tenantsdialog = RemoveDialogHelper(tenantsdialog);
             addialog = RemoveDialogHelper(addialog);
 
+            peepinfo = RemoveDialogHelper(peepinfo);
             placing = RemoveDialogHelper(placing);
             unitinfo = RemoveDialogHelper(unitinfo);
 
