@@ -117,7 +117,7 @@ public class PerformerDetailsPopup : BasePopup
             Loc.Get("ui.performerdetails.attendance", "min", attendance.from, "max", attendance.to) + "\n" +
             Loc.Get("ui.performerdetails.attendancecash",
                 "min", Loc.Money((int)ticketrev * attendance.from),
-                "max", Loc.FormatNumber((int)ticketrev * attendance.to)); // show int mult as it's "budget"-based
+                "max", Loc.Money((int)ticketrev * attendance.to)); // show int mult as it's "budget"-based
         UIUtil.GetTextMesh(_go, "Panel/Details/Slider/Text Right").text = Loc.Percentage(_rec.ticketpricemultiplier);
 
         UIUtil.GetTextMesh(_go, "Panel/Scroll View/Contents/Reqs").text = reqslines;
