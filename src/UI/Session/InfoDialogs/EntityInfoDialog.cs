@@ -108,6 +108,10 @@ namespace Game.UI.Session.InfoDialogs
         protected void OnRelocateButton()
         {
             Entity entity = GetEntity();
+            if (entity == null)
+            {
+                return;
+            }
             bool relocationEnable = RelocationConfig.CanBuyAndReqsPass(entity);
             string relocationString = ProduceRelocationString(entity);
 
