@@ -114,6 +114,11 @@ namespace Game.UI.Session.InfoDialogs
         workOrHome = Game.ctx.entityman.Find(peep.data.peep.homeid);
       }
 
+      if (workOrHome == null)
+      {
+        return;
+      }
+
       workOrHome.components.placement.GetFootprintCenter(out var position);
       Vector2 worldpos = position.ToWorldPos();
       worldpos = new Vector2(((int)worldpos.x), (int)worldpos.y);
@@ -133,6 +138,8 @@ namespace Game.UI.Session.InfoDialogs
       {
         Logger.Warning("Peep works and lives in the building, this is not yet supported by the peep info dialog");
       }
+
+      UIUtil.GetButton(_go, "Location/Button").gameObject.SetActive(true);
 
       if (peep.data.peep.workid == 0 && peep.data.peep.homeid == 0)
       {
