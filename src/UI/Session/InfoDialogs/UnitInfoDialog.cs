@@ -631,7 +631,7 @@ namespace Game.UI.Session.InfoDialogs {
 		private string FindMeterInfo(Entity entity) {
 			StringBuilder sb = StringBuilderPool.Instance.Allocate();
 			if (entity.config.closet.provides.Count < 1) {
-				return string.Empty;
+				return StringBuilderPool.Instance.ProduceValueAndFree(sb);
 			}
 			UtilityProvidedPair template = entity.config.closet.provides[0];
 			RangeType type = template.type;
