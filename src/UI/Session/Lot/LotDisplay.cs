@@ -55,6 +55,8 @@ namespace Game.UI.Session.Lot
     {
       if (showing)
       {
+        _grid.Hide();
+        _grid.Show();
         _grid.RecreateAllRulers();
       }
     }
