@@ -11,7 +11,7 @@ namespace Game.Util {
 		public static bool ContainsValue<T>(this T[] array, T candidate) {
 			for (int i = 0, n = array.Length; i < n; i++) {
 				var val = array[i];
-				if (val.Equals(candidate)) return true;
+				if (val != null && val.Equals(candidate)) return true;
 			}
 
 			return false;
