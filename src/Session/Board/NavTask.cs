@@ -167,14 +167,14 @@ public class NavTask : IObjectPoolElement {
 
 	void AddToSearch(SearchLink current, RangeNode neighbor, RangeConnector conn) {
 		        float costmulti = DEFAULT_COST_MULTI;
-		        var negespr = (conn == null) ? null : SearchLink.GetPathingEntityOrNull(conn);
-		        if (negespr != null) {
+		        var pathentity = (conn == null) ? null : SearchLink.GetPathingEntityOrNull(conn);
+		        if (pathentity != null) {
 			            // Entities provide a cost multiplier to help pick routes
-			            costmulti = negespr.config.path.vcost;
-			            if (negespr.config.path.usePathFiltering) {
+			            costmulti = pathentity.config.path.vcost;
+			            if (pathentity.config.path.usePathFiltering) {
 				                var agent = Game.ctx.entityman.Find(agentid);
 				                // Do not allow use of this connector, this is an impassable connector due to pathfiltering on the entity itself
-				                var canUseThisPath = negespr.components.path.CanUseThisPath(agent);
+				                var canUseThisPath = pathentity.components.path.CanUseThisPath(agent);
 				                if (!canUseThisPath) {
 				                    return;
 				                }

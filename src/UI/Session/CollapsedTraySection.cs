@@ -246,10 +246,10 @@ namespace Game.UI.Session
 		{
 			if (onChildExpanded != ChildExpandedBehavior.CollapseOthers)
 				return;
-			CollapsingPanelLayout[] cpsb = transform.GetComponentsInChildren<CollapsingPanelLayout>();
-			if (cpsb == null)
+			CollapsingPanelLayout[] panels = transform.GetComponentsInChildren<CollapsingPanelLayout>();
+			if (panels == null)
 				return;
-			foreach (CollapsingPanelLayout cp in cpsb) 
+			foreach (CollapsingPanelLayout cp in panels) 
 			{
 				if (cp != child && cp.IsShowing) 
 				{

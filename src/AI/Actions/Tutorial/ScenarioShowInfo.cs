@@ -585,7 +585,7 @@ namespace Game.AI.Actions.Tutorial
             {
                 WorldPos highlightpos = Game.ctx.board.grid.GridPosFToWorldPos(pos.Add(size.x / 2f, -0.5f));
                 Vector2 screenpos = Game.serv.camera.WorldToScreenPos(highlightpos);
-                string limout = Loc.Get("ui.mode.fingertutorial");
+                string fingertext = Loc.Get("ui.mode.fingertutorial");
 
                 HUDPlacementConfirm confirm = Game.ctx.hud.placeconfirm;
                 if (confirm.showing)
@@ -593,7 +593,7 @@ namespace Game.AI.Actions.Tutorial
                     confirm.Hide();
                 }
 
-                confirm.ShowPlacement(screenpos, limout, true);
+                confirm.ShowPlacement(screenpos, fingertext, true);
             }
 
             Stop(true);

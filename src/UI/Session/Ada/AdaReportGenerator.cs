@@ -443,14 +443,14 @@ namespace Game.UI.Session.Ada {
             var apts = Game.ctx.entityman.GetCachedUnitEntitiesUnsafe().Values.Where(ent => ent.data.residence != null && ent.data.residence.residents != null)
                             .SelectMany(ent => ent.data.residence.residents.peeps).Select(data => data.id).ToList();
             var allworkplaces = Game.ctx.entityman.GetCachedUnitEntitiesUnsafe().Values.Where(ent => ent.config.workplace != null).ToList();
-            var joworkers = allworkplaces.SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList(); //all workers
+            var allworkers = allworkplaces.SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList(); //all workers
             var offices = allworkplaces.Where(ent => ent.config.office != null).SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList();
             var restaurants = allworkplaces.Where(ent => ent.config.service != null && ent.config.service.servicetype == ScoringType.Restaurant).SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList();
             var retail = allworkplaces.Where(ent => ent.config.service != null && ent.config.service.servicetype == ScoringType.Retail).SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList();
             var services = allworkplaces.Where(ent => ent.config.service != null && ent.config.service.servicetype == ScoringType.Service).SelectMany(ent => ent.data.workplace.workers).Select(data => data.id).ToList();
             var guests = Game.ctx.entityman.GetCachedPeepEntitiesUnsafe().Where(e => e.config.peep.isHotelGuest).Select(e => e.id).ToList();
             //find the remaining workers by taking the difference of the categorized sets from all workers
-            var hs = new HashSet<int>(joworkers);
+            var hs = new HashSet<int>(allworkers);
             hs.ExceptWith(apts);
             hs.ExceptWith(offices);
             hs.ExceptWith(restaurants);
@@ -679,15 +679,15 @@ namespace Game.UI.Session.Ada {
             var hotel = Game.ctx.sim.hotel;
             var stats = hotel.GenerateAllStats();
             foreach (var cat in stats.allcategories.Values) {
-                var posthtr = 0;
-                var totalpher = 0;
-                AddRatings(Game.ctx.sim.hotel.data.allratings.rtstoday, cat.def, ref posthtr, ref totalpher);
-                AddRatings(Game.ctx.sim.hotel.data.allratings.rtsyesterday, cat.def, ref posthtr, ref totalpher);
+                var positive = 0;
+                var total = 0;
+                AddRatings(Game.ctx.sim.hotel.data.allratings.rtstoday, cat.def, ref positive, ref total);
+                AddRatings(Game.ctx.sim.hotel.data.allratings.rtsyesterday, cat.def, ref positive, ref total);
                 data.AddCells(new ReportCell(25, cat.def.GetRoomName(), ReportCell.Alignment.Left),
                     new ReportCell(10, cat.total),
-                    new ReportCell(12, totalpher),
-                    new ReportCell(7, posthtr),
-                    new ReportCell(7, totalpher - posthtr));
+                    new ReportCell(12, total),
+                    new ReportCell(7, positive),
+                    new ReportCell(7, total - positive));
             }
             return data;
         }

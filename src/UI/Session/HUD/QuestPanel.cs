@@ -50,14 +50,14 @@ namespace Game.UI.Session.HUD
 		private static int SortTickers(TickerEntry a, TickerEntry b)
 		{
 			// Non-mandatory sorts before mandatory, then lexicographical
-			var ahlq = a as TickerEntryQuest;
-			var bhlq = b as TickerEntryQuest;
-			if ( ahlq.mandatory && !bhlq.mandatory ){
+			var aquest = a as TickerEntryQuest;
+			var bquest = b as TickerEntryQuest;
+			if ( aquest.mandatory && !bquest.mandatory ){
 				return 1;
-			} else if ( bhlq.mandatory && !ahlq.mandatory ){
+			} else if ( bquest.mandatory && !aquest.mandatory ){
 				return -1;
 			} else {
-				return ahlq.def.id.CompareTo(bhlq.def.id);
+				return aquest.def.id.CompareTo(bquest.def.id);
 			}
 		}
 	}

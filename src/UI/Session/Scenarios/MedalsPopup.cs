@@ -77,14 +77,14 @@ namespace Game.UI.Session.Scenarios
                     OnExplainClick(ctx);
                 });
 
-                var medalodsobj = UIUtil.GetChild(card, "Medals");
-                var medalods = medalodsobj.transform;
+                var medalsobj = UIUtil.GetChild(card, "Medals");
+                var medals = medalsobj.transform;
 
                 var status = Game.ctx.medals.IsMedalCompletedInScenario(medaldef.id);
-                for (int i = 0, count = medalods.childCount; i < count; i++)
+                for (int i = 0, count = medals.childCount; i < count; i++)
                 {
                     var active = status && i == medaldef.level;
-                    medalods.GetChild(i).gameObject.SetActive(active);
+                    medals.GetChild(i).gameObject.SetActive(active);
                 }
             }
         }
