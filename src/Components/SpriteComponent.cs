@@ -399,7 +399,7 @@ namespace Game.Components {
 					var colors = tmp_colors;
 
 					if (checkEmissive) {
-						var ils = ic.GetComponent<LayoutSubsprite>() as LayoutSubsprite;
+						var ils = ic.GetComponent<LayoutSubsprite>();
 						if (ils.state.anim != null && ils.state.anim.emissive) {
 							colors = tmp_emissive;
 						}
@@ -496,7 +496,7 @@ namespace Game.Components {
 			if (this.config.haslayouts) {		
 				for (int i = 0, ilen = (int)transform.childCount; i < ilen; i++) {
 					var ic = transform.GetChild(i);
-					var ils = ic.GetComponent<LayoutSubsprite>() as LayoutSubsprite;
+					var ils = ic.GetComponent<LayoutSubsprite>();
 					if (ils == null) { continue; }
 
 					if (ils.type == LayoutPieceType.LayoutPiece) {
