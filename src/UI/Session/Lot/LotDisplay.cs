@@ -55,9 +55,7 @@ namespace Game.UI.Session.Lot
     {
       if (showing)
       {
-        _grid.Hide();
-        _grid.Show();
-        _grid.RecreateAllRulers();
+        _grid.RepositionElements();
       }
     }
 
