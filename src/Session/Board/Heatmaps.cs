@@ -152,13 +152,6 @@ public class Heatmaps : SubManager<BoardManager>, ISaveLoadProvider {
 		        return _heatmaps[(int) type];
 		    }
 
-	// Update a heatmap, probably on a just-changed heatmap?
-	void UpdateHeatmap(HeatmapType type) {
-		        if (!_heatmapsToUpdate.Contains(type)) {
-			            _heatmapsToUpdate.Add(type);
-			        }
-		    }
-
 	// Update the requested type - think Profitable heatmap, for example
 	void ActuallyUpdateHeatmap(HeatmapType type) {
 		        var heatmap = GetHeatmap(type);
