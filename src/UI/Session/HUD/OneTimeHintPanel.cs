@@ -42,8 +42,7 @@ namespace Game.UI.Session.HUD
 
 		private Context _ctx = new Context();
 		private GameObject _panel;
-		private const float TICKER_SECONDS = 60f;
-		private float _tickerExpiry;
+		private TickerEntryText _ticker;
 
 		private Dictionary<string, bool> _hintHistory = new Dictionary<string, bool>();
 
@@ -130,7 +129,7 @@ namespace Game.UI.Session.HUD
 		private bool MaybeShowHint(string hintid, string message, int eid = 0, GridPosF? pos = null, Action callback = null)
 		{
 			// Hint panel is already displayed, or its ticker is still pending
-			if (_ctx.hintid != null && Time.unscaledTime < _tickerExpiry) {
+			if (_ctx.hintid != null && (showing || _ticker.timeleft > 0f)) {
 				return false;
 			}
 
@@ -142,25 +141,23 @@ namespace Game.UI.Session.HUD
 			// Set up context and history
 			_ctx = new Context(hintid, eid, pos, callback);
 			_hintHistory[hintid] = true;
-			_tickerExpiry = Time.unscaledTime + TICKER_SECONDS;
 
 			// Generate ticker object
 			string prompt = Loc.Get("ui.hints.prompttext");
-			Game.ctx.hud.tickers.Add(new TickerEntryText(
+			Game.ctx.hud.tickers.Add(_ticker = new TickerEntryText(
 				TickerEntryText.ICON_INFO,
 				prompt,
 				delegate ()
 				{
 					OnTickerClick(message);
 				},
-				TICKER_SECONDS
+				60f
 			));
 			return true;
 		}
 
 		private void OnTickerClick(string message)
 		{
-			_tickerExpiry = float.MaxValue;
 			Show();
 
 			UIUtil.GetTextMesh(_panel, "Text").text = message;
