@@ -100,6 +100,13 @@ namespace Game.Tests
             Place("hotels", "hotel-eventspace", 0, 0);
         }
 
+        // the performers' list, the first performer's details and its event room, as a player books one
+        void BookTheFirstPerformer()
+        {
+            Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
+                "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
+        }
+
         [Fact]
         public void PaidEventSpaceBooksAPerformerWhoseVisitorsAttendThenTheCrewPreparesTheSpace()
         {
@@ -109,8 +116,7 @@ namespace Game.Tests
             var events = Game.ctx.sim.eventspaces;
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => events.data.performers.Count > 0, 48));
-            Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
-                "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
+            BookTheFirstPerformer();
             Assert.Null(Host.Find<Button>("HotelPerformerListPopup/Panel/Close Button"));
             var rec = events.FindRecordForEventSpace(space);
             Assert.True(rec.isBooked);
@@ -134,8 +140,7 @@ namespace Game.Tests
             var events = Game.ctx.sim.eventspaces;
             Run("click Canvas/HUDClock/Time/Buttons/SpeedButton3");
             Assert.True(RunUntil(() => events.data.performers.Count > 1, 48));
-            Run("click DialogDrawer/Toggle/Button", "click DialogDrawer/Shelf/Contents/Performers", "frames 5", "click HotelPerformerListCard", "frames 5",
-                "click HotelPerformerDetailsPopup/Panel/Buttons/Ok Button", "frames 5", "toggle HotelPerformerRoomCard", "click HotelPerformerRoomPopup/Panel/Ok Button", "frames 5");
+            BookTheFirstPerformer();
             var rec = events.FindRecordForEventSpace(UnitAt(0, 0));
             Place("tools", "bulldoze", -5, 0);
             Assert.True(RunUntil(() => !events.data.performers.Contains(rec), 48));
